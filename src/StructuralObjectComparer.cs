@@ -210,9 +210,12 @@ namespace IOComponents
       // Only Object-coded values are reduced, which matches the wrappers that Equals reduces
       // before its table lookup.
       if (objTypeCode == TypeCode.Object)
+      {
         obj = DegenerateDowncast(obj);
+        objTypeCode = Convert.GetTypeCode(obj);
+      }
 
-      // The switch uses the type code read before any downcast.
+      // The switch uses the type code of the downcast value.
       switch (objTypeCode)
       {
         case TypeCode.Empty:

@@ -3,8 +3,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Rhinoceros.Params;
-using IOComponents.Extensions;
-using IOComponents.IOUtils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,7 +47,7 @@ namespace IOComponents.FileSystem
 		
 		public override Guid ComponentGuid => new Guid("{546298C8-BCB4-4FC9-8BA9-E793FCE3E8E5}");
 		public override GH_Exposure Exposure => GH_Exposure.septenary | GH_Exposure.obscure;
-		protected override Bitmap Icon => Extensions.BitmapExtension.LoadSVG("QueryFileSystem");
+		protected override Bitmap Icon => BitmapExtension.LoadSVG("QueryFileSystem");
 
 		// This is a tweak to the expected behaviour of query directory.
 		// The user may prefer to have all trees to be lists (like Wires)

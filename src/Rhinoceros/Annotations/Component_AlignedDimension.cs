@@ -1,3 +1,4 @@
+using IO = IOComponents;
 namespace IOComponents.Rhinoceros.Annotations
 {
   public sealed class Component_AlignedDimension : Component_Annotation

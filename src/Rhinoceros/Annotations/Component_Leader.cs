@@ -7,10 +7,6 @@ using Grasshopper.Rhinoceros.Annotations;
 using Grasshopper.Rhinoceros.Annotations.Params;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using ZdthUtilities;
-using ZUI;
-using ZUI.Shapes;
-using ZUI.Shapes.Primitive;
 
 namespace IOComponents.Rhinoceros.Annotations
 {

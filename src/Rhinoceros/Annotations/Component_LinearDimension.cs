@@ -8,7 +8,7 @@ using Grasshopper.Rhinoceros.Annotations;
 using Grasshopper.Rhinoceros.Annotations.Params;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using ParamDefinition = ZuiComponent.ParamDefinition;
+using ParamDefinition = IOComponents.ZuiComponent.ParamDefinition;
 
 namespace IOComponents.Rhinoceros.Annotations
 {

@@ -1,7 +1,5 @@
 using Grasshopper.Kernel;
 using Grasshopper.Rhinoceros;
-using IO.Api;
-using IO.Extensions;
 using Rhino.Display;
 using Rhino.DocObjects;
 using Rhino.Render;

@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;
-using ZuiComponent;
 using OpenFileDialog = Eto.Forms.OpenFileDialog;
 using DialogResult = Eto.Forms.DialogResult;
 

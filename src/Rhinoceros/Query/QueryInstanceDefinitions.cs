@@ -5,7 +5,6 @@ using Grasshopper.Rhinoceros;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Model.Params;
 using Grasshopper.Rhinoceros.Params;
-using IOComponents.ParameterAttributes;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.DocObjects.Tables;

@@ -10,7 +10,6 @@ using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Model.Params;
 using Grasshopper.Rhinoceros.Params;
 using IOComponents.Properties;
-using ZUI;
 
 // ReSharper disable once CheckNamespace
 

@@ -1,6 +1,4 @@
 using Grasshopper.Kernel;
-using IOComponents.Data;
-using IOComponents.ParameterAttributes;
 using Rhino;
 using Rhino.DocObjects;
 using System;

@@ -8,7 +8,6 @@ using Grasshopper.Rhinoceros;
 using Grasshopper.Rhinoceros.Display;
 using Grasshopper.Rhinoceros.Display.Params;
 using Grasshopper.Rhinoceros.Params;
-using ZUI;
 
 // ReSharper disable once CheckNamespace
 

@@ -68,21 +68,21 @@ namespace IOComponents.Rhinoceros.Render
             var list = new ParamDefinition[]
             {
                 new ParamDefinition(new Param_ModelContent() { Name = "Sun", NickName = "S", Description = "The Rhino sun", Optional = true }),
-                new ParamDefinition(new Param_Boolean() { Name = "Enabled", NickName = "E", Description = "Defines if the sun is turned on (True) or off (False)", Optional = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Intensity", NickName = "I", Description = "Light intensity", Optional = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Azimuth", NickName = "Az", Description = "The Azimuth angle. Azimuth is the compass angle from North.\r\n[0..+360]", Optional = true, AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Altitude", NickName = "Al", Description = "The Altitude angle. Altitude is the angle above the ground plane.\r\n[-90..+90]", Optional = true, AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "North", NickName = "N", Description = "The angle of North. North is the angle between positive World X axis and model North, as measured on World XY plane.\r\n[0..+360]", Optional = true, AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Secondary)
+                new ParamDefinition(new Param_Boolean() { Name = "Enabled", NickName = "E", Description = "Defines if the sun is turned on (True) or off (False)", Optional = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Intensity", NickName = "I", Description = "Light intensity", Optional = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Azimuth", NickName = "Az", Description = "The Azimuth angle. Azimuth is the compass angle from North.\r\n[0..+360]", Optional = true, AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Altitude", NickName = "Al", Description = "The Altitude angle. Altitude is the angle above the ground plane.\r\n[-90..+90]", Optional = true, AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "North", NickName = "N", Description = "The angle of North. North is the angle between positive World X axis and model North, as measured on World XY plane.\r\n[0..+360]", Optional = true, AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Secondary)
             };
             inputs = list;
             outputs = new ParamDefinition[]
             {
                 new ParamDefinition(new Param_ModelContent() { Name = "Sun", NickName = "S", Description = "The Rhino sun" }),
-                new ParamDefinition(new Param_Boolean() { Name = "Enabled", NickName = "E", Description = "Defines if the sun is turned on (True) or off (False)" }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Intensity", NickName = "I", Description = "Light intensity" }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Azimuth", NickName = "Az", Description = "The Azimuth angle. Azimuth is the compass angle from North.\r\n[0..+360]", AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "Altitude", NickName = "Al", Description = "The Altitude angle. Altitude is the angle above the ground plane.\r\n[-90..+90]", AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Primary),
-                new ParamDefinition(new Param_Number() { Name = "North", NickName = "N", Description = "The angle of North. North is the angle between positive World X axis and model North, as measured on World XY plane.\r\n[0..+360]", AngleParameter = true, UseDegrees = true }, relevance: ParamRelevance.Secondary)
+                new ParamDefinition(new Param_Boolean() { Name = "Enabled", NickName = "E", Description = "Defines if the sun is turned on (True) or off (False)" }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Intensity", NickName = "I", Description = "Light intensity" }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Azimuth", NickName = "Az", Description = "The Azimuth angle. Azimuth is the compass angle from North.\r\n[0..+360]", AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "Altitude", NickName = "Al", Description = "The Altitude angle. Altitude is the angle above the ground plane.\r\n[-90..+90]", AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Primary),
+                new ParamDefinition(new Param_Number() { Name = "North", NickName = "N", Description = "The angle of North. North is the angle between positive World X axis and model North, as measured on World XY plane.\r\n[0..+360]", AngleParameter = true, UseDegrees = true }, rel: ParamRelevance.Secondary)
             };
         }
 

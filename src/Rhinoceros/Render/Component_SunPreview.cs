@@ -19,9 +19,9 @@ using Rhino.UI;
 
 namespace IOComponents.Rhinoceros.Render
 {
-    public class Component_SunPreview : WellebexComponent
+    public class Component_SunPreview : ZuiComponent
     {
-        private static readonly WellebexComponent.ParamDefinition[] inputs = new ParamDefinition[]
+        private static readonly ZuiComponent.ParamDefinition[] inputs = new ParamDefinition[]
         {
             new ParamDefinition
             (
@@ -68,7 +68,7 @@ namespace IOComponents.Rhinoceros.Render
             ),
         };
 
-        private static readonly WellebexComponent.ParamDefinition[] outputs = new ParamDefinition[]
+        private static readonly ZuiComponent.ParamDefinition[] outputs = new ParamDefinition[]
         {
             new ParamDefinition
             (

@@ -48,7 +48,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available lights in the model.",
 				Access = GH_ParamAccess.list
 			},
-				relevance: ParamRelevance.Primary,
+				rel: ParamRelevance.Primary,
 				tag: LightStyle.None),
 			new ParamDefinition(new Param_ModelObject()
 			{
@@ -57,7 +57,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available directional lights in the model.",
 				Access = GH_ParamAccess.list,
 			},
-				relevance: ParamRelevance.Secondary,
+				rel: ParamRelevance.Secondary,
 				tag: LightStyle.WorldDirectional),
 			new ParamDefinition(new Param_ModelObject()
 			{
@@ -66,7 +66,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available linear lights in the model.",
 				Access = GH_ParamAccess.list,
 			},
-				relevance: ParamRelevance.Secondary,
+				rel: ParamRelevance.Secondary,
 				tag: LightStyle.WorldLinear),
 			new ParamDefinition(new Param_ModelObject()
 			{
@@ -75,7 +75,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available point lights in the model.",
 				Access = GH_ParamAccess.list,
 			},
-				relevance: ParamRelevance.Secondary,
+				rel: ParamRelevance.Secondary,
 				tag: LightStyle.WorldPoint),
 			new ParamDefinition(new Param_ModelObject()
 			{
@@ -84,7 +84,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available rectangular lights in the model.",
 				Access = GH_ParamAccess.list,
 			},
-				relevance: ParamRelevance.Secondary,
+				rel: ParamRelevance.Secondary,
 				tag: LightStyle.WorldRectangular),
 			new ParamDefinition(new Param_ModelObject()
 			{
@@ -93,7 +93,7 @@ namespace IOComponents.Rhinoceros.Render
 				Description = "The resultant list of available spotlights in the model.",
 				Access = GH_ParamAccess.list,
 			},
-				relevance: ParamRelevance.Secondary,
+				rel: ParamRelevance.Secondary,
 				tag: LightStyle.WorldSpot),
 		};
 

@@ -1,0 +1,20 @@
+// Stand-in for the node editor's model content: ModelHatchPattern, a hatch pattern (the Drafting slice adds its lines).
+namespace Grasshopper.Rhinoceros.Drafting
+{
+    /// <summary>A hatch pattern, by name.</summary>
+    public class ModelHatchPattern : ModelContent
+    {
+        public new class Attributes : ModelContent.Attributes
+        {
+            public override ModelData ToModelData() => new ModelHatchPattern((Attributes)Copy());
+        }
+
+        public ModelHatchPattern() : base(new Attributes()) { }
+        protected ModelHatchPattern(Attributes attributes) : base(attributes) { }
+
+        public Attributes ToAttributes() => (Attributes)Content.Copy();
+
+        protected override ModelContent.Attributes CastFromSource(object source) =>
+            source is string text && !string.IsNullOrWhiteSpace(text) ? new Attributes { Name = text.Trim() } : null;
+    }
+}

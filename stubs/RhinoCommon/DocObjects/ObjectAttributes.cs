@@ -1,0 +1,91 @@
+// Stand-in for the CAD host's SDK: the attributes of a document object (name, layer, colours, groups, user text).
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Drawing;
+
+namespace Rhino.DocObjects
+{
+    public class ObjectAttributes
+    {
+        List<int> groups = new List<int>();
+        NameValueCollection userStrings = new NameValueCollection();
+
+        public Guid ObjectId { get; set; }
+        public string Name { get; set; }
+        public int LayerIndex { get; set; }
+        public Guid ViewportId { get; set; }
+        public ActiveSpace Space { get; set; } = ActiveSpace.ModelSpace;
+        public bool Visible { get; set; } = true;
+        public ObjectMode Mode { get; set; } = ObjectMode.Normal;
+
+        public ObjectColorSource ColorSource { get; set; } = ObjectColorSource.ColorFromLayer;
+        public Color ObjectColor { get; set; } = Color.Black;
+
+        public ObjectPlotColorSource PlotColorSource { get; set; } = ObjectPlotColorSource.PlotColorFromLayer;
+        public Color PlotColor { get; set; } = Color.Black;
+        public ObjectPlotWeightSource PlotWeightSource { get; set; } = ObjectPlotWeightSource.PlotWeightFromLayer;
+        public double PlotWeight { get; set; }
+
+        public ObjectLinetypeSource LinetypeSource { get; set; } = ObjectLinetypeSource.LinetypeFromLayer;
+        public int LinetypeIndex { get; set; } = -1;
+        public double LinetypePatternScale { get; set; } = 1.0;
+
+        public ObjectMaterialSource MaterialSource { get; set; } = ObjectMaterialSource.MaterialFromLayer;
+        public int MaterialIndex { get; set; } = -1;
+
+        public int DisplayOrder { get; set; }
+        public int WireDensity { get; set; } = 1;
+        public bool CastsShadows { get; set; } = true;
+        public bool ReceivesShadows { get; set; } = true;
+
+        public ObjectAttributes Duplicate()
+        {
+            var copy = (ObjectAttributes)MemberwiseClone();
+            copy.groups = new List<int>(groups);
+            copy.userStrings = new NameValueCollection(userStrings);
+            return copy;
+        }
+
+        #region groups
+        public int GroupCount => groups.Count;
+
+        // Null when the object is in no group.
+        public int[] GetGroupList() => groups.Count == 0 ? null : groups.ToArray();
+
+        public void AddToGroup(int groupIndex)
+        {
+            if (groupIndex >= 0 && !groups.Contains(groupIndex))
+                groups.Add(groupIndex);
+        }
+
+        public void RemoveFromGroup(int groupIndex) => groups.Remove(groupIndex);
+
+        public void RemoveFromAllGroups() => groups.Clear();
+        #endregion
+
+        #region user strings
+        public int UserStringCount => userStrings.Count;
+
+        // A null value removes the key.
+        public bool SetUserString(string key, string value)
+        {
+            if (string.IsNullOrEmpty(key))
+                return false;
+            if (value is null)
+                userStrings.Remove(key);
+            else
+                userStrings[key] = value;
+            return true;
+        }
+
+        public string GetUserString(string key) => key is null ? null : userStrings[key];
+
+        public NameValueCollection GetUserStrings() => new NameValueCollection(userStrings);
+
+        public bool DeleteUserString(string key) => SetUserString(key, null);
+
+        public void DeleteAllUserStrings() => userStrings.Clear();
+        #endregion
+    }
+}

@@ -1,0 +1,166 @@
+// Stand-in for the CAD host's SDK: an object in the document's object table, and its kinds by geometry.
+using System;
+using System.Collections.Generic;
+using Rhino.Geometry;
+
+namespace Rhino.DocObjects
+{
+    public class RhinoObject : ModelComponent
+    {
+        ObjectAttributes attributes = new ObjectAttributes();
+        bool selected;
+
+        internal RhinoObject(GeometryBase geometry) { Geometry = geometry; }
+
+        // Picks the object kind of a piece of geometry.
+        internal static RhinoObject Create(GeometryBase geometry)
+        {
+            switch (geometry)
+            {
+                case Point _: return new PointObject(geometry);
+                case Curve _: return new CurveObject(geometry);
+                case Brep _: return new BrepObject(geometry);
+                case Mesh _: return new MeshObject(geometry);
+                case PointCloud _: return new PointCloudObject(geometry);
+                default: return new RhinoObject(geometry);
+            }
+        }
+
+        public GeometryBase Geometry { get; internal set; }
+
+        public virtual ObjectType ObjectType => Geometry?.ObjectType ?? ObjectType.None;
+
+        public override string Name
+        {
+            get => attributes.Name;
+            set => attributes.Name = value;
+        }
+
+        // The live attributes; CommitChanges stores edits made to them in the document.
+        public ObjectAttributes Attributes
+        {
+            get => attributes;
+            set => attributes = value?.Duplicate() ?? new ObjectAttributes();
+        }
+
+        internal ObjectAttributes CommittedAttributes { get; set; }
+
+        public bool IsInstanceDefinitionGeometry { get; internal set; }
+
+        public bool IsHidden => !attributes.Visible || attributes.Mode == ObjectMode.Hidden;
+
+        public bool IsLocked => attributes.Mode == ObjectMode.Locked;
+
+        public bool IsNormal => attributes.Mode == ObjectMode.Normal && attributes.Visible;
+
+        public bool Visible => !IsHidden;
+
+        public virtual bool IsValid => Geometry?.IsValid ?? false;
+
+        public uint RuntimeSerialNumber { get; internal set; }
+
+        public GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
+
+        // 0 when not selected, 2 when the whole object is selected.
+        public int IsSelected(bool checkSubObjects) => selected ? 2 : 0;
+
+        public int Select(bool on)
+        {
+            if (IsDeleted || (on && (IsHidden || IsLocked)))
+                return 0;
+            selected = on;
+            return on ? 1 : 0;
+        }
+
+        // Stores edits to Attributes in the document, raising its attribute event.
+        public bool CommitChanges() => Document?.Objects.ModifyAttributes(this, attributes, false) ?? false;
+
+        public override string ToString() => $"{ObjectType} {Id}";
+    }
+
+    public class PointObject : RhinoObject
+    {
+        internal PointObject(GeometryBase geometry) : base(geometry) { }
+
+        public Point PointGeometry => Geometry as Point;
+    }
+
+    public class CurveObject : RhinoObject
+    {
+        internal CurveObject(GeometryBase geometry) : base(geometry) { }
+
+        public Curve CurveGeometry => Geometry as Curve;
+    }
+
+    public class BrepObject : RhinoObject
+    {
+        internal BrepObject(GeometryBase geometry) : base(geometry) { }
+
+        public Brep BrepGeometry => Geometry as Brep;
+    }
+
+    public class MeshObject : RhinoObject
+    {
+        internal MeshObject(GeometryBase geometry) : base(geometry) { }
+
+        public Mesh MeshGeometry => Geometry as Mesh;
+    }
+
+    public class PointCloudObject : RhinoObject
+    {
+        internal PointCloudObject(GeometryBase geometry) : base(geometry) { }
+
+        public PointCloud PointCloudGeometry => Geometry as PointCloud;
+    }
+
+    // A block instance: a definition placed by a transform; it has no geometry of its own.
+    public class InstanceObject : RhinoObject
+    {
+        internal InstanceObject(InstanceDefinition definition, Transform xform) : base(null)
+        {
+            InstanceDefinition = definition;
+            InstanceXform = xform;
+        }
+
+        public InstanceDefinition InstanceDefinition { get; internal set; }
+
+        public Transform InstanceXform { get; internal set; }
+
+        public override ObjectType ObjectType => ObjectType.InstanceReference;
+
+        public Point3d InsertionPoint => InstanceXform * Point3d.Origin;
+
+        public override bool IsValid => InstanceDefinition != null && !InstanceDefinition.IsDeleted;
+
+        // The definition's objects, each placed by this instance's transform; nested instances are
+        // exploded too when explodeNestedInstances is true.
+        public void Explode(bool explodeNestedInstances, out RhinoObject[] pieces, out ObjectAttributes[] pieceAttributes, out Transform[] pieceTransforms)
+        {
+            var objects = new List<RhinoObject>();
+            var attributes = new List<ObjectAttributes>();
+            var transforms = new List<Transform>();
+            foreach (var item in InstanceDefinition.GetObjects())
+            {
+                if (explodeNestedInstances && item is InstanceObject nested)
+                {
+                    nested.Explode(true, out var p, out var a, out var t);
+                    for (int i = 0; i < p.Length; i++)
+                    {
+                        objects.Add(p[i]);
+                        attributes.Add(a[i]);
+                        transforms.Add(InstanceXform * t[i]);
+                    }
+                    continue;
+                }
+                objects.Add(item);
+                attributes.Add(item.Attributes.Duplicate());
+                transforms.Add(InstanceXform);
+            }
+            pieces = objects.ToArray();
+            pieceAttributes = attributes.ToArray();
+            pieceTransforms = transforms.ToArray();
+        }
+
+        public override string ToString() => $"{ObjectType} {InstanceDefinition?.Name} {Id}";
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for the CAD host's SDK: the shared part of the document's component tables (layers, linetypes, ...).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.DocObjects.Tables
+{
+    public abstract class CommonComponentTable<T> : IEnumerable<T> where T : ModelComponent
+    {
+        internal readonly List<T> Items = new List<T>();
+
+        internal CommonComponentTable(RhinoDoc document) { Document = document; }
+
+        public RhinoDoc Document { get; }
+
+        // Deleted entries are counted too: indices never move.
+        public int Count => Items.Count;
+
+        public int ActiveCount => Items.Count(x => !x.IsDeleted);
+
+        // Null for an index out of range.
+        public T this[int index] => index >= 0 && index < Items.Count ? Items[index] : null;
+
+        public T FindId(Guid id) => Items.FirstOrDefault(x => x.Id == id && !x.IsDeleted);
+
+        public T FindIndex(int index) => this[index];
+
+        // Takes the component into the table: its index, document and (when it has none) id.
+        internal int AddItem(T item)
+        {
+            if (item.Id == Guid.Empty || Items.Any(x => x.Id == item.Id))
+                item.Id = Guid.NewGuid();
+            item.Index = Items.Count;
+            item.Document = Document;
+            item.IsDeleted = false;
+            Items.Add(item);
+            return item.Index;
+        }
+
+        internal T Live(int index)
+        {
+            var item = this[index];
+            return item is null || item.IsDeleted ? null : item;
+        }
+
+        public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for the CAD host's SDK: the document's group table; members are the objects listing the group's index.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.DocObjects.Tables
+{
+    public class GroupTable : CommonComponentTable<Group>
+    {
+        internal GroupTable(RhinoDoc document) : base(document) { }
+
+        public int Add() => Add(null, Enumerable.Empty<Guid>());
+
+        public int Add(string groupName) => Add(groupName, Enumerable.Empty<Guid>());
+
+        public int Add(IEnumerable<Guid> objectIds) => Add(null, objectIds);
+
+        // An unnamed group gets the next free "Group NN" name; -1 for a name already used.
+        public int Add(string groupName, IEnumerable<Guid> objectIds)
+        {
+            if (groupName is null)
+                for (int n = Count; groupName is null || Find(groupName) >= 0; n++)
+                    groupName = $"Group{n:D2}";
+            if (!ModelComponent.IsValidComponentName(groupName) || Find(groupName) >= 0)
+                return -1;
+            var index = AddItem(new Group { Name = groupName });
+            RhinoDoc.RaiseGroupTableEvent(new GroupTableEventArgs(Document, GroupTableEventType.Added, index, null, Items[index]));
+            AddToGroup(index, objectIds);
+            return index;
+        }
+
+        public bool AddToGroup(int groupIndex, Guid objectId) => AddToGroup(groupIndex, new[] { objectId });
+
+        public bool AddToGroup(int groupIndex, IEnumerable<Guid> objectIds)
+        {
+            if (Live(groupIndex) is null)
+                return false;
+            foreach (var obj in objectIds.Select(Document.Objects.FindId).Where(x => x != null))
+            {
+                var attributes = obj.Attributes.Duplicate();
+                attributes.AddToGroup(groupIndex);
+                Document.Objects.ModifyAttributes(obj, attributes, true);
+            }
+            return true;
+        }
+
+        public int Find(string groupName) =>
+            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, groupName, StringComparison.OrdinalIgnoreCase))?.Index ?? -1;
+
+        public RhinoObject[] GroupMembers(int groupIndex) =>
+            Document.Objects.Where(x => x.Attributes.GetGroupList()?.Contains(groupIndex) == true).ToArray();
+
+        public bool ChangeGroupName(int groupIndex, string newName)
+        {
+            var group = Live(groupIndex);
+            if (group is null || !ModelComponent.IsValidComponentName(newName) || Find(newName) >= 0)
+                return false;
+            var old = new Group { Id = group.Id, Name = group.Name };
+            group.Name = newName;
+            RhinoDoc.RaiseGroupTableEvent(new GroupTableEventArgs(Document, GroupTableEventType.Modified, groupIndex, old, group));
+            return true;
+        }
+
+        // The members stay in the document; they only leave the group.
+        public bool Delete(int groupIndex)
+        {
+            var group = Live(groupIndex);
+            if (group is null)
+                return false;
+            foreach (var obj in GroupMembers(groupIndex))
+            {
+                var attributes = obj.Attributes.Duplicate();
+                attributes.RemoveFromGroup(groupIndex);
+                Document.Objects.ModifyAttributes(obj, attributes, true);
+            }
+            group.IsDeleted = true;
+            RhinoDoc.RaiseGroupTableEvent(new GroupTableEventArgs(Document, GroupTableEventType.Deleted, groupIndex, group, null));
+            return true;
+        }
+
+        public bool Delete(Group group) => Delete(group?.Index ?? -1);
+    }
+}

@@ -1,0 +1,152 @@
+// Stand-in for the CAD host's SDK: the document's block definition table.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace Rhino.DocObjects.Tables
+{
+    public class InstanceDefinitionTable : CommonComponentTable<InstanceDefinition>
+    {
+        internal InstanceDefinitionTable(RhinoDoc document) : base(document) { }
+
+        public int Add(string name, string description, Point3d basePoint, GeometryBase geometry, ObjectAttributes attributes) =>
+            Add(name, description, basePoint, new[] { geometry }, new[] { attributes });
+
+        public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry) =>
+            Add(name, description, basePoint, geometry, null);
+
+        public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes) =>
+            Add(name, description, null, null, basePoint, geometry, attributes);
+
+        // The geometry is copied and moved so that basePoint becomes the definition's origin;
+        // -1 for an invalid name, a name already used, or no geometry.
+        public int Add(string name, string description, string url, string urlTag, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+        {
+            if (!ModelComponent.IsValidComponentName(name) || Find(name) != null || geometry is null)
+                return -1;
+            var definition = new InstanceDefinition { Name = name, Description = description, Url = url, UrlDescription = urlTag };
+            if (!SetObjects(definition, basePoint, geometry, attributes))
+                return -1;
+            var index = AddItem(definition);
+            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Added, index, null, definition));
+            return index;
+        }
+
+        // Nested blocks come in as definition instances of the document (see AddInstance).
+        bool SetObjects(InstanceDefinition definition, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+        {
+            var items = geometry.Where(x => x != null).ToList();
+            if (items.Count == 0)
+                return false;
+            var attributeList = attributes?.ToList() ?? new List<ObjectAttributes>();
+            var move = Transform.Translation(Point3d.Origin - basePoint);
+            Document.Objects.RemoveDefinitionObjects(definition.Objects);
+            definition.Objects.Clear();
+            for (int i = 0; i < items.Count; i++)
+            {
+                var g = items[i].Duplicate();
+                g.Transform(move);
+                definition.Objects.Add(Document.Objects.AddDefinitionObject(g, i < attributeList.Count ? attributeList[i] : null));
+            }
+            return true;
+        }
+
+        // Places a block instance inside a definition (a nested block).
+        public bool AddInstance(int definitionIndex, int nestedDefinitionIndex, Transform xform, ObjectAttributes attributes)
+        {
+            var definition = Live(definitionIndex);
+            var nested = Live(nestedDefinitionIndex);
+            if (definition is null || nested is null || nested == definition)
+                return false;
+            definition.Objects.Add(Document.Objects.AddDefinitionInstance(nested, xform, attributes));
+            return true;
+        }
+
+        public InstanceDefinition Find(string instanceDefinitionName) =>
+            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
+
+        public bool Modify(int idefIndex, string newName, string newDescription, bool quiet) =>
+            Modify(idefIndex, newName, newDescription, Live(idefIndex)?.Url, Live(idefIndex)?.UrlDescription, quiet);
+
+        public bool Modify(InstanceDefinition idef, string newName, string newDescription, bool quiet) =>
+            Modify(idef?.Index ?? -1, newName, newDescription, quiet);
+
+        public bool Modify(int idefIndex, string newName, string newDescription, string newUrl, string newUrlTag, bool quiet)
+        {
+            var definition = Live(idefIndex);
+            if (definition is null || !ModelComponent.IsValidComponentName(newName))
+                return false;
+            var found = Find(newName);
+            if (found != null && found != definition)
+                return false;
+            var old = Snapshot(definition);
+            definition.Name = newName;
+            definition.Description = newDescription;
+            definition.Url = newUrl;
+            definition.UrlDescription = newUrlTag;
+            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Modified, idefIndex, old, definition));
+            return true;
+        }
+
+        // The new geometry replaces the old in place, so every instance shows it.
+        public bool ModifyGeometry(int idefIndex, IEnumerable<GeometryBase> newGeometry, IEnumerable<ObjectAttributes> newAttributes)
+        {
+            var definition = Live(idefIndex);
+            if (definition is null || newGeometry is null)
+                return false;
+            var old = Snapshot(definition);
+            if (!SetObjects(definition, Point3d.Origin, newGeometry, newAttributes))
+                return false;
+            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Modified, idefIndex, old, definition));
+            return true;
+        }
+
+        // With references and deleteReferences false nothing is deleted; otherwise the instances go first.
+        public bool Delete(int idefIndex, bool deleteReferences, bool quiet)
+        {
+            var definition = Live(idefIndex);
+            if (definition is null)
+                return false;
+            var references = definition.GetReferences(1);
+            if (references.Length > 0 && !deleteReferences)
+                return false;
+            foreach (var reference in references.Where(x => !x.IsInstanceDefinitionGeometry))
+                Document.Objects.Delete(reference, quiet, true);
+            foreach (var owner in Items.Where(x => !x.IsDeleted))
+                owner.Objects.RemoveAll(x => x is InstanceObject i && i.InstanceDefinition == definition);
+            definition.IsDeleted = true;
+            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Deleted, idefIndex, definition, null));
+            return true;
+        }
+
+        public bool Delete(InstanceDefinition idef) => Delete(idef?.Index ?? -1, true, true);
+
+        public bool Undelete(int idefIndex)
+        {
+            var definition = this[idefIndex];
+            if (definition is null || !definition.IsDeleted || Find(definition.Name) != null)
+                return false;
+            definition.IsDeleted = false;
+            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Undeleted, idefIndex, null, definition));
+            return true;
+        }
+
+        static InstanceDefinition Snapshot(InstanceDefinition definition)
+        {
+            var old = new InstanceDefinition
+            {
+                Id = definition.Id,
+                Name = definition.Name,
+                Description = definition.Description,
+                Url = definition.Url,
+                UrlDescription = definition.UrlDescription,
+                UpdateType = definition.UpdateType,
+                SourceArchive = definition.SourceArchive,
+                UnitSystem = definition.UnitSystem,
+            };
+            old.Objects.AddRange(definition.Objects);
+            return old;
+        }
+    }
+}
