@@ -3,7 +3,7 @@ using System;
 
 namespace Grasshopper
 {
-    public static class CentralSettings
+    public static partial class CentralSettings
     {
         static bool canvasFullNames;
 

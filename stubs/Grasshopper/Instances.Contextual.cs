@@ -21,7 +21,7 @@ namespace Grasshopper
     }
 
     /// <summary>The editor's own objects, served by component id.</summary>
-    public class GH_ComponentServer
+    public partial class GH_ComponentServer
     {
         readonly Dictionary<Guid, Bitmap> icons = new Dictionary<Guid, Bitmap>();
 

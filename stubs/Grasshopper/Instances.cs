@@ -19,7 +19,7 @@ namespace Grasshopper
     }
 
     /// <summary>Writes and reads named data trees as .ghdata bytes through a GH_IO archive.</summary>
-    public class GH_Interop
+    public partial class GH_Interop
     {
         public bool WriteData(Guid source, string[] names, GH_Structure<IGH_Goo>[] trees, out byte[] data, out string message)
         {

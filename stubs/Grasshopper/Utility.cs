@@ -4,7 +4,7 @@ using Microsoft.VisualBasic.CompilerServices;
 
 namespace Grasshopper
 {
-    public static class Utility
+    public static partial class Utility
     {
         /// <summary>Matches text against a pattern of the Like operator: * ? # [list] [!list].</summary>
         public static bool LikeOperator(string text, string pattern) => LikeOperator_Ordinal(text ?? string.Empty, pattern ?? string.Empty);

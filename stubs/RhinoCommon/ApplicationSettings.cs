@@ -4,12 +4,12 @@ using System.IO;
 
 namespace Rhino.ApplicationSettings
 {
-    public static class FileSettings
+    public static partial class FileSettings
     {
         public static string GetDataFolder(bool currentUser) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
     }
 
-    public static class AppearanceSettings
+    public static partial class AppearanceSettings
     {
         public static int LanguageIdentifier { get; set; } = 1033;
     }

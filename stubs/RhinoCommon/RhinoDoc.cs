@@ -12,7 +12,7 @@ using Rhino.Geometry;
 
 namespace Rhino
 {
-    public class DocumentEventArgs : EventArgs
+    public partial class DocumentEventArgs : EventArgs
     {
         internal DocumentEventArgs(RhinoDoc document) { Document = document; }
 
@@ -20,7 +20,7 @@ namespace Rhino
         public uint DocumentSerialNumber => Document.RuntimeSerialNumber;
     }
 
-    public sealed class RhinoDoc : IDisposable
+    public sealed partial class RhinoDoc : IDisposable
     {
         static uint serialNumbers;
         static readonly List<RhinoDoc> openDocuments = new List<RhinoDoc>();

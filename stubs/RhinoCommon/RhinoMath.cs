@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino;
 
-public static class RhinoMath
+public static partial class RhinoMath
 {
     /// <summary>The value the host uses for "not set".</summary>
     public const double UnsetValue = -1.23432101234321e+308;

@@ -66,7 +66,7 @@ namespace GH_IO.Serialization
     }
 
     /// <summary>A chunk of named items and sub-chunks, in memory.</summary>
-    public class GH_Chunk : GH_IWriter, GH_IReader
+    public partial class GH_Chunk : GH_IWriter, GH_IReader
     {
         readonly Dictionary<string, object> items = new Dictionary<string, object>();
         readonly List<GH_Chunk> chunks = new List<GH_Chunk>();
@@ -176,7 +176,7 @@ namespace GH_IO.Serialization
     }
 
     /// <summary>An archive: one root chunk, serialised to and from bytes.</summary>
-    public class GH_Archive
+    public partial class GH_Archive
     {
         public GH_Archive() { Root = new GH_Chunk("Root"); }
         public GH_Chunk Root { get; private set; }

@@ -9,7 +9,7 @@ using Grasshopper.Kernel.Special;
 
 namespace Grasshopper.GUI
 {
-    public class GH_ValueListEditor : Form
+    public partial class GH_ValueListEditor : Form
     {
         List<GH_ValueListItem> original = new List<GH_ValueListItem>();
         readonly List<GH_ValueListItem> values = new List<GH_ValueListItem>();
@@ -49,7 +49,7 @@ namespace Grasshopper.GUI
         }
     }
 
-    public static class GH_WindowsFormUtil
+    public static partial class GH_WindowsFormUtil
     {
         /// <summary>Moves the form so that it is centred on the cursor, kept on its screen when asked.</summary>
         public static void CenterFormOnCursor(Form form, bool limitToScreen)

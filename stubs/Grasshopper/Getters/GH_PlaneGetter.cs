@@ -6,14 +6,14 @@ using Rhino.Input.Custom;
 
 namespace Grasshopper.Getters
 {
-    public static class GH_PlaneGetter
+    public static partial class GH_PlaneGetter
     {
-        public class GetPlaneOrigin : GetPoint
+        public partial class GetPlaneOrigin : GetPoint
         {
             public GetPlaneOrigin() { SetCommandPrompt("Plane origin"); }
         }
 
-        public class GetPlaneXAxis : GetPoint
+        public partial class GetPlaneXAxis : GetPoint
         {
             public GetPlaneXAxis(Plane plane)
             {
@@ -23,7 +23,7 @@ namespace Grasshopper.Getters
             }
         }
 
-        public class GetPlaneYAxis : GetPoint
+        public partial class GetPlaneYAxis : GetPoint
         {
             public GetPlaneYAxis(Plane plane)
             {

@@ -25,7 +25,7 @@ namespace Grasshopper.Kernel
         void SetupTooltip(PointF canvasPoint, GH_TooltipDisplayEventArgs e);
     }
 
-    public abstract class GH_Attributes<T> : IGH_Attributes where T : class, IGH_DocumentObject
+    public abstract partial class GH_Attributes<T> : IGH_Attributes where T : class, IGH_DocumentObject
     {
         protected GH_Attributes(T owner) { Owner = owner; }
 
@@ -76,7 +76,7 @@ namespace Grasshopper.Kernel
 
 namespace Grasshopper.Kernel.Attributes
 {
-    public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
+    public partial class GH_ComponentAttributes : GH_Attributes<IGH_Component>
     {
         public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }
         protected override void Layout()
@@ -86,12 +86,12 @@ namespace Grasshopper.Kernel.Attributes
         }
     }
 
-    public class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
+    public partial class GH_FloatingParamAttributes : GH_Attributes<IGH_Param>
     {
         public GH_FloatingParamAttributes(IGH_Param owner) : base(owner) { }
     }
 
-    public class GH_LinkedParamAttributes : GH_Attributes<IGH_Param>
+    public partial class GH_LinkedParamAttributes : GH_Attributes<IGH_Param>
     {
         public GH_LinkedParamAttributes(IGH_Param owner, IGH_Attributes parent) : base(owner) { Parent = parent; }
     }
@@ -99,7 +99,7 @@ namespace Grasshopper.Kernel.Attributes
 
 namespace Grasshopper.GUI
 {
-    public class GH_CanvasMouseEvent
+    public partial class GH_CanvasMouseEvent
     {
         public GH_CanvasMouseEvent(PointF canvasLocation, System.Windows.Forms.MouseButtons button)
         {
@@ -109,7 +109,7 @@ namespace Grasshopper.GUI
         public System.Windows.Forms.MouseButtons Button { get; }
     }
 
-    public class GH_TooltipDisplayEventArgs : EventArgs
+    public partial class GH_TooltipDisplayEventArgs : EventArgs
     {
         public string Title { get; set; }
         public string Text { get; set; }
@@ -123,7 +123,7 @@ namespace Grasshopper.GUI.Canvas
     public enum GH_CanvasChannel { First, Groups, Wires, Objects, Overlay, Last }
 
     /// <summary>The editor's canvas: a plain WinForms control that paints nothing.</summary>
-    public class GH_Canvas : System.Windows.Forms.Control
+    public partial class GH_Canvas : System.Windows.Forms.Control
     {
         public GH_Canvas()
         {

@@ -27,7 +27,7 @@ namespace Grasshopper.Kernel
         void VariableParameterMaintenance();
     }
 
-    public abstract class GH_Component : GH_ActiveObject, IGH_Component, IGH_PreviewObject, IGH_BakeAwareObject
+    public abstract partial class GH_Component : GH_ActiveObject, IGH_Component, IGH_PreviewObject, IGH_BakeAwareObject
     {
         protected GH_Component(string name, string nickname, string description, string category, string subCategory)
             : base(name, nickname, description, category, subCategory)
@@ -125,7 +125,7 @@ namespace Grasshopper.Kernel
             Phase = GH_SolutionPhase.Computed;
         }
 
-        public static class SolvingComponent
+        public static partial class SolvingComponent
         {
             [ThreadStatic] static GH_Component current;
             public static GH_Component Current { get => current; internal set => current = value; }
@@ -144,7 +144,7 @@ namespace Grasshopper.Kernel
             return base.Read(reader);
         }
 
-        public abstract class GH_ParamManager
+        public abstract partial class GH_ParamManager
         {
             protected readonly GH_Component owner;
             protected GH_ParamManager(GH_Component owner) { this.owner = owner; }
@@ -190,20 +190,20 @@ namespace Grasshopper.Kernel
             public int AddGeometryParameter(string n, string k, string d, GH_ParamAccess a) => AddParameter(new Param_Geometry(), n, k, d, a);
         }
 
-        public class GH_InputParamManager : GH_ParamManager
+        public partial class GH_InputParamManager : GH_ParamManager
         {
             public GH_InputParamManager(GH_Component owner) : base(owner) { }
             protected override List<IGH_Param> List => owner.Params.Input;
         }
 
-        public class GH_OutputParamManager : GH_ParamManager
+        public partial class GH_OutputParamManager : GH_ParamManager
         {
             public GH_OutputParamManager(GH_Component owner) : base(owner) { }
             protected override List<IGH_Param> List => owner.Params.Output;
         }
     }
 
-    public class GH_ComponentParamServer : IEnumerable<IGH_Param>
+    public partial class GH_ComponentParamServer : IEnumerable<IGH_Param>
     {
         public GH_ComponentParamServer(IGH_Component owner) { Owner = owner; }
 

@@ -63,7 +63,7 @@ namespace Grasshopper.Kernel
             }
         }
 
-        sealed class ExpressionParser
+        sealed partial class ExpressionParser
         {
             readonly string text;
             readonly bool allowUnknownNames;

@@ -29,7 +29,7 @@ namespace Grasshopper.Kernel
         void AbortComponentSolution();
     }
 
-    internal class GH_DataAccess : IGH_DataAccess
+    internal partial class GH_DataAccess : IGH_DataAccess
     {
         readonly GH_Component component;
         readonly Dictionary<int, GH_Path> inputPaths = new Dictionary<int, GH_Path>();

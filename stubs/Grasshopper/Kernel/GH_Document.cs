@@ -7,13 +7,13 @@ using System.Linq;
 
 namespace Grasshopper.Kernel
 {
-    public class GH_SolutionEventArgs : EventArgs
+    public partial class GH_SolutionEventArgs : EventArgs
     {
         public GH_SolutionEventArgs(GH_Document document) { Document = document; }
         public GH_Document Document { get; }
     }
 
-    public class GH_UndoServer
+    public partial class GH_UndoServer
     {
         readonly List<string> records = new List<string>();
         public bool IsUndoing { get; internal set; }
@@ -23,7 +23,7 @@ namespace Grasshopper.Kernel
         public void MergeRecords(int count) { }
     }
 
-    public class GH_Document
+    public partial class GH_Document
     {
         public delegate void GH_ScheduleDelegate(GH_Document document);
 
@@ -115,7 +115,7 @@ namespace Grasshopper.Kernel
         }
     }
 
-    public abstract class GH_AssemblyInfo
+    public abstract partial class GH_AssemblyInfo
     {
         public virtual string Name => null;
         public virtual Bitmap Icon => null;
@@ -128,7 +128,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>Watches one file and calls back when it changes.</summary>
-    public sealed class GH_FileWatcher : IDisposable
+    public sealed partial class GH_FileWatcher : IDisposable
     {
         public delegate void FileChangedSimple(GH_FileWatcher sender, string filename, WatcherChangeTypes change);
 
@@ -163,7 +163,7 @@ namespace Grasshopper.Kernel
         }
     }
 
-    public static class GH_FilePathUtils
+    public static partial class GH_FilePathUtils
     {
         public static IEqualityComparer<string> PathComparer => StringComparer.Ordinal;
         public static bool IsFullyQualifiedPath(string path) => !string.IsNullOrEmpty(path) && System.IO.Path.IsPathRooted(path);

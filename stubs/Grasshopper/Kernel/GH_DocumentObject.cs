@@ -18,7 +18,7 @@ namespace Grasshopper.Kernel
         Guid InstanceGuid { get; }
     }
 
-    public class GH_ObjectChangedEventArgs : EventArgs
+    public partial class GH_ObjectChangedEventArgs : EventArgs
     {
         public GH_ObjectChangedEventArgs(GH_ObjectEventType type) { Type = type; }
         public GH_ObjectEventType Type { get; }
@@ -43,7 +43,7 @@ namespace Grasshopper.Kernel
         event ObjectChangedEventHandler ObjectChanged;
     }
 
-    public abstract class GH_DocumentObject : IGH_DocumentObject
+    public abstract partial class GH_DocumentObject : IGH_DocumentObject
     {
         protected IGH_Attributes m_attributes;
         internal GH_Document document;
@@ -159,7 +159,7 @@ namespace Grasshopper.Kernel
         void ComputeData();
     }
 
-    public abstract class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject
+    public abstract partial class GH_ActiveObject : GH_DocumentObject, IGH_ActiveObject
     {
         readonly List<KeyValuePair<GH_RuntimeMessageLevel, string>> messages = new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();
 

@@ -36,7 +36,7 @@ namespace Grasshopper.Kernel
         IGH_Goo ConvertToGoo(object data);
     }
 
-    public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param, IGH_PreviewObject, IGH_BakeAwareObject where T : class, IGH_Goo
+    public abstract partial class GH_Param<T> : GH_ActiveObject, IGH_Param, IGH_PreviewObject, IGH_BakeAwareObject where T : class, IGH_Goo
     {
         protected GH_Structure<T> m_data = new GH_Structure<T>();
         readonly List<IGH_Param> sources = new List<IGH_Param>();
@@ -221,7 +221,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>A parameter that holds data of its own, used when nothing is wired into it.</summary>
-    public abstract class GH_PersistentParam<T> : GH_Param<T> where T : class, IGH_Goo
+    public abstract partial class GH_PersistentParam<T> : GH_Param<T> where T : class, IGH_Goo
     {
         readonly GH_Structure<T> persistent = new GH_Structure<T>();
 
@@ -307,7 +307,7 @@ namespace Grasshopper.Kernel
 
     public enum GH_GetterResult { success, cancel, accept }
 
-    public class GH_ParamServerEventArgs : EventArgs
+    public partial class GH_ParamServerEventArgs : EventArgs
     {
         public GH_ParamServerEventArgs(IGH_Param parameter, GH_ParameterSide side, GH_ObjectChangedEventArgs original)
         {

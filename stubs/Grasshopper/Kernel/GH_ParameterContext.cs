@@ -2,7 +2,7 @@
 // document, made by the player of a definition that asks its inputs in turn.
 namespace Grasshopper.Kernel
 {
-    public class GH_ParameterContext
+    public partial class GH_ParameterContext
     {
         public GH_ParameterContext(Rhino.RhinoDoc rhinoDoc, int solveIndex)
         {

@@ -18,7 +18,7 @@ namespace Grasshopper.Kernel
     }
 
     /// <summary>The arguments the host passes to a preview: its viewport and printing pipeline.</summary>
-    public class GH_PreviewArgs : IGH_PreviewArgs
+    public partial class GH_PreviewArgs : IGH_PreviewArgs
     {
         public GH_PreviewArgs(DisplayPipeline display) { Display = display; }
         public RhinoViewport Viewport => Display.Viewport;
@@ -28,7 +28,7 @@ namespace Grasshopper.Kernel
         public int DefaultCurveThickness => 2;
     }
 
-    public class GH_PreviewWireArgs
+    public partial class GH_PreviewWireArgs
     {
         public GH_PreviewWireArgs(RhinoViewport viewport, DisplayPipeline pipeline, Color color, int thickness)
         {
@@ -58,7 +58,7 @@ namespace Grasshopper.Kernel
 
 namespace Grasshopper.Kernel
 {
-    public class GH_PreviewMeshArgs
+    public partial class GH_PreviewMeshArgs
     {
         public GH_PreviewMeshArgs(RhinoViewport viewport, DisplayPipeline pipeline)
         {

@@ -5,7 +5,7 @@ using System.Drawing;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>A colour; Color.Empty reads as no colour.</summary>
-    public struct ModelColor : IEquatable<ModelColor>
+    public partial struct ModelColor : IEquatable<ModelColor>
     {
         public ModelColor(Color color) { Color = color; }
 
@@ -13,7 +13,6 @@ namespace Grasshopper.Rhinoceros
         public bool IsEmpty => Color.IsEmpty;
 
         public static explicit operator ModelColor(Color color) => new ModelColor(color);
-        public static implicit operator Color(ModelColor color) => color.Color;
 
         public bool Equals(ModelColor other) => Color.ToArgb() == other.Color.ToArgb() && IsEmpty == other.IsEmpty;
         public override bool Equals(object obj) => obj is ModelColor other && Equals(other);

@@ -12,7 +12,7 @@ namespace Grasshopper.Rhinoceros
     /// Its settings are its Attributes; ToAttributes gives an editable copy, and the copy's
     /// ToModelData a new piece of content.
     /// </summary>
-    public abstract class ModelContent : ModelData, IGH_UserTextHolder, IGH_BakeAwareData
+    public abstract partial class ModelContent : ModelData, IGH_UserTextHolder, IGH_BakeAwareData
     {
         /// <summary>The settings every kind of content shares; the kinds add their own.</summary>
         public new abstract class Attributes : ModelData.Attributes
@@ -41,7 +41,7 @@ namespace Grasshopper.Rhinoceros
         }
 
         /// <summary>The enabler as the content kinds reach it (ModelObject.ModelContentEnabler).</summary>
-        public abstract class ModelContentEnabler : global::Grasshopper.Rhinoceros.ModelContentEnabler
+        public abstract partial class ModelContentEnabler : global::Grasshopper.Rhinoceros.ModelContentEnabler
         {
             ModelContentEnabler() { }
         }

@@ -6,7 +6,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>Ties model content to a document; also reached as ModelContent.ModelContentEnabler.</summary>
-    public abstract class ModelContentEnabler
+    public abstract partial class ModelContentEnabler
     {
         protected ModelContentEnabler() { }
 

@@ -5,7 +5,7 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>A content name; the default value is no name. Names compare ignoring case, as the document does.</summary>
-    public struct ModelContentName : IEquatable<ModelContentName>
+    public partial struct ModelContentName : IEquatable<ModelContentName>
     {
         /// <summary>Separates the names along a content path ("Parent::Child").</summary>
         public const string Separator = "::";

@@ -12,7 +12,7 @@ namespace Grasshopper.Rhinoceros
 {
     /// <summary>The name a model kind shows as its goo type name.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
-    public class TypeNameAttribute : Attribute
+    public partial class TypeNameAttribute : Attribute
     {
         public TypeNameAttribute(string name) { Name = name; }
         public string Name { get; }
@@ -20,7 +20,7 @@ namespace Grasshopper.Rhinoceros
 
     /// <summary>The description a model kind shows as its goo type description.</summary>
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
-    public class TypeDescriptionAttribute : Attribute
+    public partial class TypeDescriptionAttribute : Attribute
     {
         public TypeDescriptionAttribute(string description) { Description = description; }
         public string Description { get; }
@@ -30,7 +30,7 @@ namespace Grasshopper.Rhinoceros
     /// A model value: its settings are held as Attributes; ToAttributes gives an editable copy and the
     /// copy's ToModelData builds a new value. A model value is its own goo.
     /// </summary>
-    public abstract class ModelData : IGH_Goo
+    public abstract partial class ModelData : IGH_Goo
     {
         /// <summary>The settings of a model value, which build a new one.</summary>
         public interface Attributes
@@ -70,9 +70,6 @@ namespace Grasshopper.Rhinoceros
         protected internal virtual object ScriptVariable() => this;
         object IGH_Goo.ScriptVariable() => ScriptVariable();
 
-        /// <summary>The value of this kind built from a source; the kinds hide it with their own.</summary>
-        public static ModelData Cast(object source) => source as ModelData ?? (source as Attributes)?.ToModelData();
-
         /// <summary>Takes attributes, or a value, of this kind.</summary>
         public virtual bool CastFrom(object source) => false;
 
@@ -94,7 +91,7 @@ namespace Grasshopper.Rhinoceros
     }
 
     /// <summary>A model value that is not document content (settings, actions...).</summary>
-    public abstract class ModelValue : ModelData
+    public abstract partial class ModelValue : ModelData
     {
     }
 }

@@ -4,12 +4,9 @@ using System;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>Scopes around reading the document; the stand-in document changes only between solutions, so a scope only counts its depth.</summary>
-    public static class ModelManifest
+    public static partial class ModelManifest
     {
         [ThreadStatic] static int depth;
-
-        /// <summary>True while a synchronised scope is open.</summary>
-        public static bool IsSynchronized => depth > 0;
 
         /// <summary>A scope for reading the document; expireOnModelEvent tells whether model events should expire the caller.</summary>
         public static IDisposable SynchronizedScope(bool expireOnModelEvent) => new Scope();
@@ -17,7 +14,7 @@ namespace Grasshopper.Rhinoceros
         /// <summary>A scope for reading the document while making geometry from it.</summary>
         public static IDisposable EndAutomaticCommitScope(bool expireOnModelEvent) => new Scope();
 
-        sealed class Scope : IDisposable
+        sealed partial class Scope : IDisposable
         {
             bool disposed;
             public Scope() { depth++; }

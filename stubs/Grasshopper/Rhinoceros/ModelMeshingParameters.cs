@@ -5,7 +5,7 @@ using Grasshopper.Kernel;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>Render mesh settings: a named preset or a density from 0 (coarse) to 1 (smooth).</summary>
-    public class ModelMeshingParameters : ModelValue<ModelMeshingParameters.Attributes>
+    public partial class ModelMeshingParameters : ModelValue<ModelMeshingParameters.Attributes>
     {
         public new struct Attributes : ModelData.Attributes
         {

@@ -7,7 +7,7 @@ using System.Linq;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>A set of tags, kept in the order given, without repeats (ignoring case).</summary>
-    public class ModelTags : IEnumerable<string>
+    public partial class ModelTags : IEnumerable<string>
     {
         readonly List<string> tags = new List<string>();
 

@@ -10,9 +10,9 @@ namespace Grasshopper.Rhinoceros
     /// A unit system: fixed units (millimetres, feet...), custom units (a factor of other units),
     /// pixels, or a document's model or page units, resolved against a document when one is given.
     /// </summary>
-    public class ModelUnitSystem : ModelValue<ModelUnitSystem.Value>
+    public partial class ModelUnitSystem : ModelValue<ModelUnitSystem.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(UnitSystem unitSystem, string name) : this()
             {

@@ -16,7 +16,7 @@ namespace Grasshopper.Rhinoceros
     }
 
     /// <summary>User text: keys (unique, ignoring case) with their text values, in the order given.</summary>
-    public class ModelUserText : IEnumerable<KeyValuePair<string, string>>
+    public partial class ModelUserText : IEnumerable<KeyValuePair<string, string>>
     {
         readonly List<KeyValuePair<string, string>> items = new List<KeyValuePair<string, string>>();
 
@@ -40,7 +40,6 @@ namespace Grasshopper.Rhinoceros
         }
 
         public int Count => items.Count;
-        public IEnumerable<string> Keys => items.Select(x => x.Key);
 
         public bool TryGetValue(string key, out string value)
         {
@@ -60,13 +59,6 @@ namespace Grasshopper.Rhinoceros
             if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number)) value = number;
             else value = text;
             return true;
-        }
-
-        public NameValueCollection ToNameValueCollection()
-        {
-            var collection = new NameValueCollection();
-            foreach (var item in items) collection[item.Key] = item.Value;
-            return collection;
         }
 
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => items.GetEnumerator();

@@ -4,7 +4,7 @@ using Grasshopper.Kernel.Types;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>A model value whose settings are one struct of kind A; the value and its settings cast both ways.</summary>
-    public abstract class ModelValue<A> : ModelValue where A : struct, ModelData.Attributes
+    public abstract partial class ModelValue<A> : ModelValue where A : struct, ModelData.Attributes
     {
         protected A values;
 

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Rhino.Collections
 {
-    public class ArchivableDictionary : IEnumerable<KeyValuePair<string, object>>
+    public partial class ArchivableDictionary : IEnumerable<KeyValuePair<string, object>>
     {
         readonly Dictionary<string, object> items = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 

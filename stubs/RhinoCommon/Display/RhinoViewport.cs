@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Display
 {
-    public class RhinoViewport
+    public partial class RhinoViewport
     {
         public Guid Id { get; set; } = Guid.NewGuid();
     }

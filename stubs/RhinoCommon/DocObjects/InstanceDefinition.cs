@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects
 {
-    public class InstanceDefinition : ModelComponent
+    public partial class InstanceDefinition : ModelComponent
     {
         internal List<RhinoObject> Objects { get; } = new List<RhinoObject>();
 

@@ -4,7 +4,7 @@ using System.Drawing;
 
 namespace Rhino.DocObjects
 {
-    public class Layer : ModelComponent
+    public partial class Layer : ModelComponent
     {
         public const string PathSeparator = "::";
 

@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Rhino.DocObjects
 {
-    public class Material : ModelComponent
+    public partial class Material : ModelComponent
     {
         public Color DiffuseColor { get; set; } = Color.White;
 

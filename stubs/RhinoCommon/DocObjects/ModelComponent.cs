@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects
 {
-    public abstract class ModelComponent
+    public abstract partial class ModelComponent
     {
         public virtual Guid Id { get; set; } = Guid.Empty;
 

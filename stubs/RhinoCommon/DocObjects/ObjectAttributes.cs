@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace Rhino.DocObjects
 {
-    public class ObjectAttributes
+    public partial class ObjectAttributes
     {
         List<int> groups = new List<int>();
         NameValueCollection userStrings = new NameValueCollection();

@@ -4,7 +4,7 @@ using Rhino.Display;
 
 namespace Rhino.DocObjects
 {
-    public class ObjectEnumeratorSettings
+    public partial class ObjectEnumeratorSettings
     {
         public bool NormalObjects { get; set; } = true;
         public bool LockedObjects { get; set; } = true;

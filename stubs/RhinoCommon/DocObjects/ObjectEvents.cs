@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.DocObjects
 {
-    public class RhinoObjectEventArgs : EventArgs
+    public partial class RhinoObjectEventArgs : EventArgs
     {
         internal RhinoObjectEventArgs(RhinoObject obj) { TheObject = obj; }
 
@@ -12,7 +12,7 @@ namespace Rhino.DocObjects
         public RhinoDoc Document => TheObject.Document;
     }
 
-    public class RhinoReplaceObjectEventArgs : EventArgs
+    public partial class RhinoReplaceObjectEventArgs : EventArgs
     {
         internal RhinoReplaceObjectEventArgs(RhinoObject oldObject, RhinoObject newObject)
         {
@@ -26,7 +26,7 @@ namespace Rhino.DocObjects
         public RhinoDoc Document => NewRhinoObject.Document;
     }
 
-    public class RhinoModifyObjectAttributesEventArgs : EventArgs
+    public partial class RhinoModifyObjectAttributesEventArgs : EventArgs
     {
         internal RhinoModifyObjectAttributesEventArgs(RhinoObject obj, ObjectAttributes oldAttributes, ObjectAttributes newAttributes)
         {

@@ -5,7 +5,7 @@ using Rhino.Geometry;
 
 namespace Rhino.DocObjects
 {
-    public class RhinoObject : ModelComponent
+    public partial class RhinoObject : ModelComponent
     {
         ObjectAttributes attributes = new ObjectAttributes();
         bool selected;
@@ -78,35 +78,35 @@ namespace Rhino.DocObjects
         public override string ToString() => $"{ObjectType} {Id}";
     }
 
-    public class PointObject : RhinoObject
+    public partial class PointObject : RhinoObject
     {
         internal PointObject(GeometryBase geometry) : base(geometry) { }
 
         public Point PointGeometry => Geometry as Point;
     }
 
-    public class CurveObject : RhinoObject
+    public partial class CurveObject : RhinoObject
     {
         internal CurveObject(GeometryBase geometry) : base(geometry) { }
 
         public Curve CurveGeometry => Geometry as Curve;
     }
 
-    public class BrepObject : RhinoObject
+    public partial class BrepObject : RhinoObject
     {
         internal BrepObject(GeometryBase geometry) : base(geometry) { }
 
         public Brep BrepGeometry => Geometry as Brep;
     }
 
-    public class MeshObject : RhinoObject
+    public partial class MeshObject : RhinoObject
     {
         internal MeshObject(GeometryBase geometry) : base(geometry) { }
 
         public Mesh MeshGeometry => Geometry as Mesh;
     }
 
-    public class PointCloudObject : RhinoObject
+    public partial class PointCloudObject : RhinoObject
     {
         internal PointCloudObject(GeometryBase geometry) : base(geometry) { }
 
@@ -114,7 +114,7 @@ namespace Rhino.DocObjects
     }
 
     // A block instance: a definition placed by a transform; it has no geometry of its own.
-    public class InstanceObject : RhinoObject
+    public partial class InstanceObject : RhinoObject
     {
         internal InstanceObject(InstanceDefinition definition, Transform xform) : base(null)
         {

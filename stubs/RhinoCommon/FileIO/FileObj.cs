@@ -3,7 +3,7 @@ using Rhino.PlugIns;
 
 namespace Rhino.FileIO
 {
-    public static class FileObj
+    public static partial class FileObj
     {
         public static WriteFileResult Write(string filename, RhinoDoc doc, FileObjWriteOptions options)
         {

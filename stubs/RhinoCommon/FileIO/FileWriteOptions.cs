@@ -5,7 +5,7 @@ using Rhino.Collections;
 
 namespace Rhino.FileIO
 {
-    static class OptionsDictionary
+    static partial class OptionsDictionary
     {
         // One entry per public property, named as the property.
         public static ArchivableDictionary From(object options)
@@ -17,7 +17,7 @@ namespace Rhino.FileIO
         }
     }
 
-    public class FileWriteOptions : IDisposable
+    public partial class FileWriteOptions : IDisposable
     {
         public bool UpdateDocumentPath { get; set; }
         public bool SuppressAllInput { get; set; }
@@ -27,7 +27,7 @@ namespace Rhino.FileIO
         public void Dispose() { }
     }
 
-    public class FileObjWriteOptions
+    public partial class FileObjWriteOptions
     {
         public enum AsciiEol { Crlf, Lf, RhinoDefinedEndLine }
         public enum GeometryType { WriteMeshesAsFaces }
@@ -54,7 +54,7 @@ namespace Rhino.FileIO
         public bool SortObjGroups { get; set; }
     }
 
-    public class FileFbxWriteOptions
+    public partial class FileFbxWriteOptions
     {
         public enum FileType { FBX }
         public enum ObjectType { Mesh }
@@ -67,7 +67,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileDwgWriteOptions
+    public partial class FileDwgWriteOptions
     {
         public enum AutocadVersion { Acad2018 }
         public enum ExportLineMode { SmallLinesAsPointsOtherwiseAsLines }
@@ -92,7 +92,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileDwgReadOptions
+    public partial class FileDwgReadOptions
     {
         public UnitSystem ModelUnits { get; set; }
         public UnitSystem LayoutUnits { get; set; }
@@ -100,7 +100,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileSatWriteOptions
+    public partial class FileSatWriteOptions
     {
         public enum SatTypes { SAT1989 }
 
@@ -109,7 +109,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileIgsWriteOptions
+    public partial class FileIgsWriteOptions
     {
         public enum SolidsMode { BrepSurfSurf }
         public enum MeshesMode { BrepSurfOriginalMesher }
@@ -120,7 +120,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileStlWriteOptions
+    public partial class FileStlWriteOptions
     {
         public bool BinaryFile { get; set; }
         public bool ExportOpenObjects { get; set; }
@@ -128,7 +128,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileStpWriteOptions
+    public partial class FileStpWriteOptions
     {
         public enum StepSchema { AP203 }
 
@@ -140,7 +140,7 @@ namespace Rhino.FileIO
         public ArchivableDictionary ToDictionary() => OptionsDictionary.From(this);
     }
 
-    public class FileSkpWriteOptions
+    public partial class FileSkpWriteOptions
     {
         public enum SketchUpVersion { V2021 }
 

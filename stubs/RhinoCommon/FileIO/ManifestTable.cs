@@ -6,7 +6,7 @@ using Rhino.DocObjects;
 
 namespace Rhino.FileIO
 {
-    public class ManifestTable
+    public partial class ManifestTable
     {
         readonly RhinoDoc document;
 

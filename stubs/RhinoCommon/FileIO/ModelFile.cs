@@ -17,7 +17,7 @@ using Rhino.Geometry;
 
 namespace Rhino.FileIO
 {
-    static class ModelFile
+    static partial class ModelFile
     {
         static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
         const int CurveSamples = 32;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry;
 
-public struct Arc : IEquatable<Arc>
+public partial struct Arc : IEquatable<Arc>
 {
     public Arc(Circle circle, double angleRadians) : this(circle, new Interval(0, angleRadians)) { }
     public Arc(Circle circle, Interval angleIntervalRadians)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry;
 
-public class ArcCurve : Curve
+public partial class ArcCurve : Curve
 {
     /// <summary>The domain is the arc's angle interval in radians.</summary>
     public ArcCurve(Arc arc) : base(arc.AngleDomain) { Arc = arc; }

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public class AreaMassProperties : IDisposable
+public partial class AreaMassProperties : IDisposable
 {
     AreaMassProperties(double area, Point3d centroid) { Area = area; Centroid = centroid; }
 

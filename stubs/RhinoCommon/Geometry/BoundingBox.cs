@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public struct BoundingBox : IEquatable<BoundingBox>
+public partial struct BoundingBox : IEquatable<BoundingBox>
 {
     public BoundingBox(Point3d min, Point3d max) { Min = min; Max = max; }
     public BoundingBox(double minX, double minY, double minZ, double maxX, double maxY, double maxZ)

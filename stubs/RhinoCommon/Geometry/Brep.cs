@@ -13,7 +13,7 @@ public enum BrepLoopType
     Inner = 2,
 }
 
-public class Brep : GeometryBase
+public partial class Brep : GeometryBase
 {
     readonly List<BrepFace> faces = new List<BrepFace>();
     readonly List<BrepLoop> loops = new List<BrepLoop>();
@@ -162,7 +162,7 @@ public class Brep : GeometryBase
 }
 
 /// <summary>A planar face: its plane as surface, trimmed by its loops.</summary>
-public class BrepFace : Surface
+public partial class BrepFace : Surface
 {
     readonly List<BrepLoop> loops = new List<BrepLoop>();
     PlaneSurface surface;
@@ -212,7 +212,7 @@ public class BrepFace : Surface
     public override string ToString() => $"BrepFace {FaceIndex} ({loops.Count} loops)";
 }
 
-public class BrepLoop
+public partial class BrepLoop
 {
     internal BrepLoop(Brep brep, BrepFace face, int index, BrepLoopType type, Curve curve)
     {
@@ -235,7 +235,7 @@ public class BrepLoop
     public override string ToString() => $"BrepLoop {LoopIndex} ({LoopType})";
 }
 
-public class BrepEdge
+public partial class BrepEdge
 {
     readonly Curve curve;
 

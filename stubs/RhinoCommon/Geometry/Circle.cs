@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Circle : IEquatable<Circle>
+public partial struct Circle : IEquatable<Circle>
 {
     public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
     public Circle(double radius) : this(Plane.WorldXY, radius) { }

@@ -15,7 +15,7 @@ public enum ComponentIndexType
     PolycurveSegment = 7,
 }
 
-public struct ComponentIndex : IEquatable<ComponentIndex>
+public partial struct ComponentIndex : IEquatable<ComponentIndex>
 {
     public ComponentIndex(ComponentIndexType type, int index) { ComponentIndexType = type; Index = index; }
 

@@ -25,7 +25,7 @@ using Rhino.Geometry.Intersect;
 
 namespace Rhino.Geometry;
 
-public abstract class Curve : GeometryBase
+public abstract partial class Curve : GeometryBase
 {
     Interval domain;
 

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Ellipse : IEquatable<Ellipse>
+public partial struct Ellipse : IEquatable<Ellipse>
 {
     public Ellipse(Plane plane, double radius1, double radius2) { Plane = plane; Radius1 = radius1; Radius2 = radius2; }
 

@@ -5,7 +5,7 @@ using Rhino.DocObjects;
 
 namespace Rhino.Geometry;
 
-public abstract class GeometryBase : IDisposable
+public abstract partial class GeometryBase : IDisposable
 {
     NameValueCollection userStrings = new NameValueCollection();
 
@@ -56,7 +56,7 @@ public abstract class GeometryBase : IDisposable
 }
 
 /// <summary>A single point as a geometry object.</summary>
-public class Point : GeometryBase
+public partial class Point : GeometryBase
 {
     public Point(Point3d location) { Location = location; }
 

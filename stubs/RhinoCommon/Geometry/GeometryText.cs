@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-internal static class GeometryText
+internal static partial class GeometryText
 {
     static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 

@@ -10,7 +10,7 @@ public enum PlaneFitResult
     Failure = -1,
 }
 
-public static class Intersection
+public static partial class Intersection
 {
     /// <summary>
     /// Parameters of the closest points of the two infinite lines; false when they are parallel

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Interval : IEquatable<Interval>
+public partial struct Interval : IEquatable<Interval>
 {
     public Interval(double t0, double t1) { T0 = t0; T1 = t1; }
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public struct Line : IEquatable<Line>
+public partial struct Line : IEquatable<Line>
 {
     public Line(Point3d from, Point3d to) { From = from; To = to; }
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }

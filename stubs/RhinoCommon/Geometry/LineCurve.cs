@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry;
 
-public class LineCurve : Curve
+public partial class LineCurve : Curve
 {
     public LineCurve(Line line) : base(DefaultDomain(line)) { Line = line; }
     public LineCurve(Point3d from, Point3d to) : this(new Line(from, to)) { }

@@ -16,7 +16,7 @@ public enum MeshType
 }
 
 /// <summary>Triangle (C == D) or quad of vertex indices.</summary>
-public struct MeshFace : IEquatable<MeshFace>
+public partial struct MeshFace : IEquatable<MeshFace>
 {
     public MeshFace(int a, int b, int c) : this(a, b, c, c) { }
     public MeshFace(int a, int b, int c, int d) { A = a; B = b; C = c; D = d; }
@@ -34,20 +34,20 @@ public struct MeshFace : IEquatable<MeshFace>
     public override string ToString() => IsTriangle ? $"T({A},{B},{C})" : $"Q({A},{B},{C},{D})";
 }
 
-public class MeshVertexList : List<Point3f>
+public partial class MeshVertexList : List<Point3f>
 {
     public int Add(double x, double y, double z) { base.Add(new Point3f((float)x, (float)y, (float)z)); return Count - 1; }
     public int Add(Point3d point) => Add(point.X, point.Y, point.Z);
 }
 
-public class MeshFaceList : List<MeshFace>
+public partial class MeshFaceList : List<MeshFace>
 {
     public int AddFace(int a, int b, int c) { Add(new MeshFace(a, b, c)); return Count - 1; }
     public int AddFace(int a, int b, int c, int d) { Add(new MeshFace(a, b, c, d)); return Count - 1; }
     public int AddFace(MeshFace face) { Add(face); return Count - 1; }
 }
 
-public class Mesh : GeometryBase
+public partial class Mesh : GeometryBase
 {
     public MeshVertexList Vertices { get; private set; } = new MeshVertexList();
     public MeshFaceList Faces { get; private set; } = new MeshFaceList();

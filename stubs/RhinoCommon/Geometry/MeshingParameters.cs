@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's geometry SDK: settings for meshing surfaces (Rhino.Geometry.MeshingParameters).
 namespace Rhino.Geometry;
 
-public class MeshingParameters
+public partial class MeshingParameters
 {
     public static MeshingParameters Default => new MeshingParameters();
 

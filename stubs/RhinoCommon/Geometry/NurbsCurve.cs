@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public struct ControlPoint
+public partial struct ControlPoint
 {
     public ControlPoint(Point3d location) : this(location, 1.0) { }
     public ControlPoint(Point3d location, double weight) { Location = location; Weight = weight; }
@@ -18,7 +18,7 @@ public struct ControlPoint
     public override string ToString() => $"{Location} w={GeometryText.Num(Weight)}";
 }
 
-public class NurbsCurvePointList : IEnumerable<ControlPoint>
+public partial class NurbsCurvePointList : IEnumerable<ControlPoint>
 {
     readonly List<ControlPoint> points;
 
@@ -32,7 +32,7 @@ public class NurbsCurvePointList : IEnumerable<ControlPoint>
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
-public class NurbsCurve : Curve
+public partial class NurbsCurve : Curve
 {
     List<ControlPoint> points;
     double[] knots; // full clamped knot vector, Count + Order values

@@ -6,7 +6,7 @@ using Rhino.Geometry.Intersect;
 
 namespace Rhino.Geometry;
 
-public struct Plane : IEquatable<Plane>
+public partial struct Plane : IEquatable<Plane>
 {
     /// <summary>Plane through <paramref name="origin"/> with the given normal; the X axis is picked from the normal.</summary>
     public Plane(Point3d origin, Vector3d normal)

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Point2d : IEquatable<Point2d>
+public partial struct Point2d : IEquatable<Point2d>
 {
     public Point2d(double x, double y) { X = x; Y = y; }
 
@@ -44,7 +44,7 @@ public struct Point2d : IEquatable<Point2d>
     }
 }
 
-public struct Vector2d : IEquatable<Vector2d>
+public partial struct Vector2d : IEquatable<Vector2d>
 {
     public Vector2d(double x, double y) { X = x; Y = y; }
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.Geometry;
 
-public struct Point3d : IEquatable<Point3d>
+public partial struct Point3d : IEquatable<Point3d>
 {
     public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
     public Point3d(Point3d point) { X = point.X; Y = point.Y; Z = point.Z; }

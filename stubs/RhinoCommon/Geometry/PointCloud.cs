@@ -8,7 +8,7 @@ using Rhino.DocObjects;
 
 namespace Rhino.Geometry;
 
-public class PointCloud : GeometryBase, IEnumerable<PointCloudItem>
+public partial class PointCloud : GeometryBase, IEnumerable<PointCloudItem>
 {
     // Attribute lists are null until the first value is set; then they hold one entry per point.
     List<Point3d> points = new List<Point3d>();
@@ -145,7 +145,7 @@ public class PointCloud : GeometryBase, IEnumerable<PointCloudItem>
 }
 
 /// <summary>One point of a cloud; reading and setting go straight to the cloud.</summary>
-public class PointCloudItem
+public partial class PointCloudItem
 {
     readonly PointCloud cloud;
 

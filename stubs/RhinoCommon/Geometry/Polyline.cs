@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public class Polyline : List<Point3d>
+public partial class Polyline : List<Point3d>
 {
     public Polyline() { }
     public Polyline(int initialCapacity) : base(initialCapacity) { }

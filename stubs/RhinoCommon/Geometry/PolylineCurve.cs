@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public class PolylineCurve : Curve
+public partial class PolylineCurve : Curve
 {
     Polyline points;
 

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Point3f : IEquatable<Point3f>
+public partial struct Point3f : IEquatable<Point3f>
 {
     public Point3f(float x, float y, float z) { X = x; Y = y; Z = z; }
 
@@ -24,7 +24,7 @@ public struct Point3f : IEquatable<Point3f>
     public override string ToString() => GeometryText.Tuple(X, Y, Z);
 }
 
-public struct Vector3f : IEquatable<Vector3f>
+public partial struct Vector3f : IEquatable<Vector3f>
 {
     public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
 
@@ -45,7 +45,7 @@ public struct Vector3f : IEquatable<Vector3f>
     public override string ToString() => GeometryText.Tuple(X, Y, Z);
 }
 
-public struct Point2f : IEquatable<Point2f>
+public partial struct Point2f : IEquatable<Point2f>
 {
     public Point2f(float x, float y) { X = x; Y = y; }
 

@@ -4,7 +4,7 @@ using Rhino.DocObjects;
 
 namespace Rhino.Geometry;
 
-public abstract class Surface : GeometryBase
+public abstract partial class Surface : GeometryBase
 {
     public override ObjectType ObjectType => ObjectType.Surface;
 
@@ -21,7 +21,7 @@ public abstract class Surface : GeometryBase
 }
 
 /// <summary>A rectangle of a plane: u and v are coordinates along the plane's X and Y axes.</summary>
-public class PlaneSurface : Surface
+public partial class PlaneSurface : Surface
 {
     public PlaneSurface(Plane plane, Interval xExtents, Interval yExtents)
     {

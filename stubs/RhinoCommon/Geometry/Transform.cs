@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.Geometry;
 
-public struct Transform : IEquatable<Transform>
+public partial struct Transform : IEquatable<Transform>
 {
     /// <summary>Diagonal matrix with <paramref name="diagonalValue"/> in M00..M22 and 1 in M33.</summary>
     public Transform(double diagonalValue) : this()

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.Geometry;
 
-public struct Vector3d : IEquatable<Vector3d>
+public partial struct Vector3d : IEquatable<Vector3d>
 {
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
     public Vector3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }

@@ -5,7 +5,7 @@ namespace Rhino.Input
 {
     public enum GetResult { NoResult, Cancel, Nothing, Option, Number, Undo, Point, Object, String }
 
-    public static class RhinoGet
+    public static partial class RhinoGet
     {
         /// <summary>
         /// A valid command option name made from any text: only letters, digits and underscores are

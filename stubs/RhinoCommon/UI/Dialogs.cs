@@ -4,7 +4,7 @@ using System;
 
 namespace Rhino.UI
 {
-    public static class Dialogs
+    public static partial class Dialogs
     {
         /// <summary>
         /// An edit box holding <paramref name="defaultText"/>: an empty line keeps it, a line

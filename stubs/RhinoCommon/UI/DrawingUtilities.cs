@@ -3,7 +3,7 @@ using System.Drawing;
 
 namespace Rhino.UI
 {
-    public static class DrawingUtilities
+    public static partial class DrawingUtilities
     {
         public static Bitmap BitmapFromSvg(string svg, int width, int height, bool adjustForDarkMode) => new Bitmap(width, height);
     }

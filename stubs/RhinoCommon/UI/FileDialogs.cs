@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino.UI
 {
-    public class OpenFileDialog
+    public partial class OpenFileDialog
     {
         public string DefaultExt { get; set; }
         public string FileName { get; set; }
@@ -13,7 +13,7 @@ namespace Rhino.UI
         public bool ShowOpenDialog() => FileDialogPrompt.Ask(Title, name => FileName = name);
     }
 
-    public class SaveFileDialog
+    public partial class SaveFileDialog
     {
         public string DefaultExt { get; set; }
         public string FileName { get; set; }
@@ -23,7 +23,7 @@ namespace Rhino.UI
         public bool ShowSaveDialog() => FileDialogPrompt.Ask(Title, name => FileName = name);
     }
 
-    static class FileDialogPrompt
+    static partial class FileDialogPrompt
     {
         // Prints the title and reads one line; an empty line or end of input cancels.
         public static bool Ask(string title, Action<string> setFileName)

@@ -10,7 +10,7 @@ namespace Grasshopper.GUI.Canvas
     public enum GH_PickBox { Window, Crossing }
 
     /// <summary>The part of the canvas on screen: canvas point = (screen point / Zoom) - Translation.</summary>
-    public class GH_Viewport
+    public partial class GH_Viewport
     {
         public GH_Viewport(GH_Canvas canvas) { Canvas = canvas; }
 
@@ -30,7 +30,7 @@ namespace Grasshopper.GUI.Canvas
     }
 
     /// <summary>Draws wires between grips on the canvas's Graphics, when it has one.</summary>
-    public class GH_Painter
+    public partial class GH_Painter
     {
         public GH_Painter(GH_Canvas canvas) { Canvas = canvas; }
 
@@ -46,7 +46,7 @@ namespace Grasshopper.GUI.Canvas
         }
     }
 
-    public class GH_PaletteStyle
+    public partial class GH_PaletteStyle
     {
         public GH_PaletteStyle(Color fill, Color edge, Color text) { Fill = fill; Edge = edge; Text = text; }
 
@@ -63,7 +63,7 @@ namespace Grasshopper.GUI.Canvas
         }
     }
 
-    public static class GH_Skin
+    public static partial class GH_Skin
     {
         public static GH_PaletteStyle palette_normal_standard { get; set; } = new GH_PaletteStyle(Color.FromArgb(200, 200, 200), Color.Black, Color.Black);
         public static GH_PaletteStyle palette_normal_selected { get; set; } = new GH_PaletteStyle(Color.FromArgb(130, 210, 50), Color.FromArgb(0, 80, 0), Color.Black);
@@ -73,7 +73,7 @@ namespace Grasshopper.GUI.Canvas
         public static GH_PaletteStyle palette_locked_selected { get; set; } = new GH_PaletteStyle(Color.FromArgb(200, 230, 170), Color.Gray, Color.Gray);
     }
 
-    public static class GH_CapsuleRenderEngine
+    public static partial class GH_CapsuleRenderEngine
     {
         public static void RenderInputGrip(Graphics graphics, float zoom, PointF location, bool visible) => RenderGrip(graphics, zoom, location, visible);
         public static void RenderOutputGrip(Graphics graphics, float zoom, PointF location, bool visible) => RenderGrip(graphics, zoom, location, visible);
@@ -91,7 +91,7 @@ namespace Grasshopper.GUI.Canvas
 
 namespace Grasshopper.Kernel
 {
-    public static class GH_FontServer
+    public static partial class GH_FontServer
     {
         static readonly Graphics measure = Graphics.FromImage(new Bitmap(1, 1));
 
@@ -109,7 +109,7 @@ namespace Grasshopper.Kernel
 
 namespace Grasshopper.GUI
 {
-    public static class GH_GraphicsUtil
+    public static partial class GH_GraphicsUtil
     {
         /// <summary>
         /// Appends a circular arc from <paramref name="start"/> to <paramref name="end"/> that leaves

@@ -4,7 +4,7 @@ using Grasshopper.Kernel;
 
 namespace Grasshopper.GUI.HTML
 {
-    public class GH_HtmlFormatter
+    public partial class GH_HtmlFormatter
     {
         public GH_HtmlFormatter(IGH_InstanceDescription obj)
         {

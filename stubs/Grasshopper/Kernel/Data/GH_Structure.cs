@@ -7,7 +7,7 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Data
 {
-    public sealed class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
+    public sealed partial class GH_Path : IComparable<GH_Path>, IEquatable<GH_Path>
     {
         readonly int[] indices;
 
@@ -45,7 +45,7 @@ namespace Grasshopper.Kernel.Data
         void Clear();
     }
 
-    public class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
+    public partial class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
     {
         readonly SortedDictionary<GH_Path, List<T>> branches = new SortedDictionary<GH_Path, List<T>>();
 

@@ -8,7 +8,7 @@ namespace Grasshopper.Kernel.Expressions
 {
     public enum GH_VariantType { @null, @bool, @double, @string, @point }
 
-    public class GH_Variant
+    public partial class GH_Variant
     {
         readonly object value;
 

@@ -1,7 +1,7 @@
 // Stand-in for the node editor's value list item: a name shown and the expression it stands for.
 namespace Grasshopper.Kernel.Special
 {
-    public class GH_ValueListItem
+    public partial class GH_ValueListItem
     {
         public GH_ValueListItem(string name, string expression)
         {

@@ -5,7 +5,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>An annotation (text, dimension, leader) and the style it uses.</summary>
-    public class GH_AnnotationBase : GH_GeometricGoo<AnnotationBase>
+    public partial class GH_AnnotationBase : GH_GeometricGoo<AnnotationBase>
     {
         public GH_AnnotationBase() { }
         public GH_AnnotationBase(AnnotationBase annotation) : base(annotation) { }

@@ -14,7 +14,7 @@ namespace Grasshopper.Kernel.Types
         IGH_GeometricGoo Transform(Transform xform);
     }
 
-    public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo, IGH_PreviewData, IGH_BakeAwareData
+    public abstract partial class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo, IGH_PreviewData, IGH_BakeAwareData
     {
         protected GH_GeometricGoo() { }
         protected GH_GeometricGoo(T value) : base(value) { }
@@ -68,7 +68,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Point : GH_GeometricGoo<Point3d>
+    public partial class GH_Point : GH_GeometricGoo<Point3d>
     {
         public GH_Point() { }
         public GH_Point(Point3d value) : base(value) { }
@@ -81,7 +81,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Vector : GH_GeometricGoo<Vector3d>
+    public partial class GH_Vector : GH_GeometricGoo<Vector3d>
     {
         public GH_Vector() { }
         public GH_Vector(Vector3d value) : base(value) { }
@@ -94,7 +94,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Plane : GH_GeometricGoo<Plane>
+    public partial class GH_Plane : GH_GeometricGoo<Plane>
     {
         public GH_Plane() { }
         public GH_Plane(Plane value) : base(value) { }
@@ -107,7 +107,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Line : GH_GeometricGoo<Line>
+    public partial class GH_Line : GH_GeometricGoo<Line>
     {
         public GH_Line() { }
         public GH_Line(Line value) : base(value) { }
@@ -120,7 +120,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Circle : GH_GeometricGoo<Circle>
+    public partial class GH_Circle : GH_GeometricGoo<Circle>
     {
         public GH_Circle() { }
         public GH_Circle(Circle value) : base(value) { }
@@ -132,7 +132,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Arc : GH_GeometricGoo<Arc>
+    public partial class GH_Arc : GH_GeometricGoo<Arc>
     {
         public GH_Arc() { }
         public GH_Arc(Arc value) : base(value) { }
@@ -144,7 +144,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
     }
 
-    public class GH_Curve : GH_GeometricGoo<Curve>
+    public partial class GH_Curve : GH_GeometricGoo<Curve>
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
@@ -155,7 +155,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value?.ToString() ?? "Null Curve";
     }
 
-    public class GH_Surface : GH_GeometricGoo<Brep>
+    public partial class GH_Surface : GH_GeometricGoo<Brep>
     {
         public GH_Surface() { }
         public GH_Surface(Brep value) : base(value) { }
@@ -165,7 +165,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value?.ToString() ?? "Null Surface";
     }
 
-    public class GH_Brep : GH_GeometricGoo<Brep>
+    public partial class GH_Brep : GH_GeometricGoo<Brep>
     {
         public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
@@ -175,7 +175,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value?.ToString() ?? "Null Brep";
     }
 
-    public class GH_Mesh : GH_GeometricGoo<Mesh>
+    public partial class GH_Mesh : GH_GeometricGoo<Mesh>
     {
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
@@ -185,7 +185,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value?.ToString() ?? "Null Mesh";
     }
 
-    public class GH_Interval : GH_Goo<Interval>
+    public partial class GH_Interval : GH_Goo<Interval>
     {
         public GH_Interval() { }
         public GH_Interval(Interval value) : base(value) { }

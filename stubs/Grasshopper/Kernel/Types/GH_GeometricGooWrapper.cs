@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    public class GH_GeometricGooWrapper : GH_GeometricGoo<GeometryBase>
+    public partial class GH_GeometricGooWrapper : GH_GeometricGoo<GeometryBase>
     {
         public GH_GeometricGooWrapper() { }
 

@@ -19,7 +19,7 @@ namespace Grasshopper.Kernel.Types
         string ToString();
     }
 
-    public abstract class GH_Goo<T> : IGH_Goo
+    public abstract partial class GH_Goo<T> : IGH_Goo
     {
         public T m_value;
 
@@ -57,7 +57,7 @@ namespace Grasshopper.Kernel.Types
         public virtual bool Read(GH_IReader reader) => CastFrom(reader.GetString("text"));
     }
 
-    public class GH_String : GH_Goo<string>
+    public partial class GH_String : GH_Goo<string>
     {
         public GH_String() { }
         public GH_String(string value) : base(value) { }
@@ -74,7 +74,7 @@ namespace Grasshopper.Kernel.Types
         }
     }
 
-    public class GH_Number : GH_Goo<double>
+    public partial class GH_Number : GH_Goo<double>
     {
         public GH_Number() { }
         public GH_Number(double value) : base(value) { }
@@ -86,7 +86,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
 
-    public class GH_Integer : GH_Goo<int>
+    public partial class GH_Integer : GH_Goo<int>
     {
         public GH_Integer() { }
         public GH_Integer(int value) : base(value) { }
@@ -97,7 +97,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
 
-    public class GH_Boolean : GH_Goo<bool>
+    public partial class GH_Boolean : GH_Goo<bool>
     {
         public GH_Boolean() { }
         public GH_Boolean(bool value) : base(value) { }
@@ -109,7 +109,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
 
-    public class GH_Colour : GH_Goo<Color>
+    public partial class GH_Colour : GH_Goo<Color>
     {
         public GH_Colour() { }
         public GH_Colour(Color value) : base(value) { }
@@ -121,7 +121,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
 
-    public class GH_Guid : GH_Goo<Guid>
+    public partial class GH_Guid : GH_Goo<Guid>
     {
         public GH_Guid() { }
         public GH_Guid(Guid value) : base(value) { }
@@ -132,7 +132,7 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
 
-    public class GH_Time : GH_Goo<DateTime>
+    public partial class GH_Time : GH_Goo<DateTime>
     {
         public GH_Time() { }
         public GH_Time(DateTime value) : base(value) { }
@@ -145,7 +145,7 @@ namespace Grasshopper.Kernel.Types
     }
 
     /// <summary>Holds any object the other kinds do not take.</summary>
-    public class GH_ObjectWrapper : GH_Goo<object>
+    public partial class GH_ObjectWrapper : GH_Goo<object>
     {
         public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }

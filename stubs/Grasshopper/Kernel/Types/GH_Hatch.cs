@@ -6,7 +6,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>A hatch: its geometry, its pattern, whether its boundary shows, and its background colour.</summary>
-    public class GH_Hatch : GH_GeometricGoo<Hatch>
+    public partial class GH_Hatch : GH_GeometricGoo<Hatch>
     {
         public GH_Hatch() { }
         public GH_Hatch(Hatch hatch) : base(hatch) { }

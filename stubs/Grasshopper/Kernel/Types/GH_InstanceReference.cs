@@ -7,7 +7,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>A block instance: its value is the transform that places the definition.</summary>
-    public class GH_InstanceReference : GH_GeometricGoo<Transform>
+    public partial class GH_InstanceReference : GH_GeometricGoo<Transform>
     {
         public GH_InstanceReference() : base(Rhino.Geometry.Transform.Identity) { }
         public GH_InstanceReference(Transform xform) : base(xform) { }

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    public struct Complex
+    public partial struct Complex
     {
         public Complex(double real, double imaginary) { Real = real; Imaginary = imaginary; }
         public double Real { get; }
@@ -11,7 +11,7 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => $"{Real}{(Imaginary < 0 ? "-" : "+")}{System.Math.Abs(Imaginary)}i";
     }
 
-    public struct UVInterval
+    public partial struct UVInterval
     {
         public UVInterval(Interval u, Interval v) { U = u; V = v; }
         public Interval U { get; }

@@ -2,7 +2,7 @@
 namespace Grasshopper.Rhinoceros.Annotations
 {
     /// <summary>An annotation style, by name.</summary>
-    public class ModelAnnotationStyle : ModelContent
+    public partial class ModelAnnotationStyle : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -2,7 +2,7 @@
 namespace Grasshopper.Rhinoceros.Display
 {
     /// <summary>A display mode (Wireframe, Shaded, Rendered...), by name.</summary>
-    public class ModelDisplayMode : ModelContent
+    public partial class ModelDisplayMode : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -2,13 +2,13 @@
 namespace Grasshopper.Rhinoceros.Display
 {
     /// <summary>A viewport of a document, by name.</summary>
-    public abstract class ModelViewport : ModelContent
+    public abstract partial class ModelViewport : ModelContent
     {
         protected ModelViewport(ModelContent.Attributes attributes) : base(attributes) { }
     }
 
     /// <summary>A model viewport (Top, Front, Perspective...).</summary>
-    public class ModelStandardViewport : ModelViewport
+    public partial class ModelStandardViewport : ModelViewport
     {
         public new class Attributes : ModelContent.Attributes
         {
@@ -25,7 +25,7 @@ namespace Grasshopper.Rhinoceros.Display
     }
 
     /// <summary>A page viewport (a layout).</summary>
-    public class ModelPageViewport : ModelViewport
+    public partial class ModelPageViewport : ModelViewport
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Grasshopper.Rhinoceros.Display
 {
     /// <summary>An object's display colour, display mode and isocurve density; unset fields are null.</summary>
-    public class ObjectDisplay : ModelValue<ObjectDisplay.Attributes>
+    public partial class ObjectDisplay : ModelValue<ObjectDisplay.Attributes>
     {
         public new struct Attributes : ModelData.Attributes
         {

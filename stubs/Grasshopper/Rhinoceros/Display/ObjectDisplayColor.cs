@@ -5,9 +5,9 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Display
 {
     /// <summary>The source of an object's display colour and, for a custom colour, the colour.</summary>
-    public class ObjectDisplayColor : ModelValue<ObjectDisplayColor.Value>
+    public partial class ObjectDisplayColor : ModelValue<ObjectDisplayColor.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(ObjectColorSource source, Color color) { Source = source; Color = color; }
             public ObjectColorSource Source { get; set; }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Grasshopper.Rhinoceros.Display
 {
     /// <summary>Whether an object is hidden or locked, and the page viewport it is drawn in; unset fields are null.</summary>
-    public class ObjectVisibility : ModelValue<ObjectVisibility.Attributes>
+    public partial class ObjectVisibility : ModelValue<ObjectVisibility.Attributes>
     {
         public new struct Attributes : ModelData.Attributes
         {

@@ -2,7 +2,7 @@
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>A hatch pattern, by name.</summary>
-    public class ModelHatchPattern : ModelContent
+    public partial class ModelHatchPattern : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -6,7 +6,7 @@ using Grasshopper.Kernel.Types;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>A print line width in millimetres; 0 is the thinnest line the device draws.</summary>
-    public class ModelLineWidth : ModelValue
+    public partial class ModelLineWidth : ModelValue
     {
         public ModelLineWidth() { }
         public ModelLineWidth(double value) { Value = value; }

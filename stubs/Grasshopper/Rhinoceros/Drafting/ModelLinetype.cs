@@ -6,7 +6,7 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>A linetype, by name; Continuous is the document's built-in solid line.</summary>
-    public class ModelLinetype : ModelContent
+    public partial class ModelLinetype : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>An object's linetype, linetype scale, print colour, print width and draw order; unset fields are null.</summary>
-    public class ObjectDrafting : ModelValue<ObjectDrafting.Attributes>
+    public partial class ObjectDrafting : ModelValue<ObjectDrafting.Attributes>
     {
         public new struct Attributes : ModelData.Attributes
         {

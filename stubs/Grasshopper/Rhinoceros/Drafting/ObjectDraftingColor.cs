@@ -5,9 +5,9 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>The source of an object's print colour and, for a custom colour, the colour.</summary>
-    public class ObjectDraftingColor : ModelValue<ObjectDraftingColor.Value>
+    public partial class ObjectDraftingColor : ModelValue<ObjectDraftingColor.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(ObjectPlotColorSource source, Color color) { Source = source; Color = color; }
             public ObjectPlotColorSource Source { get; set; }

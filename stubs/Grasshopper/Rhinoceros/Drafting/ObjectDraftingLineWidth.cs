@@ -5,9 +5,9 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>The source of an object's print width and, for a custom width, the width.</summary>
-    public class ObjectDraftingLineWidth : ModelValue<ObjectDraftingLineWidth.Value>
+    public partial class ObjectDraftingLineWidth : ModelValue<ObjectDraftingLineWidth.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(ObjectPlotWeightSource source, double width) { Source = source; Width = width; }
             public ObjectPlotWeightSource Source { get; set; }

@@ -4,9 +4,9 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Drafting
 {
     /// <summary>The source of an object's linetype and, for its own linetype, the linetype.</summary>
-    public class ObjectDraftingLinetype : ModelValue<ObjectDraftingLinetype.Value>
+    public partial class ObjectDraftingLinetype : ModelValue<ObjectDraftingLinetype.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(ObjectLinetypeSource source, ModelLinetype linetype) { Source = source; Linetype = linetype; }
             public ObjectLinetypeSource Source { get; set; }

@@ -7,7 +7,7 @@ namespace Grasshopper.Rhinoceros.Model
 {
     /// <summary>A model's location: the model compass (anchor plane), latitude and longitude in degrees, elevation in metres and what it is measured from.</summary>
     [TypeName("Model Earth Location")]
-    public class ModelEarthAnchorPoint : ModelContent
+    public partial class ModelEarthAnchorPoint : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

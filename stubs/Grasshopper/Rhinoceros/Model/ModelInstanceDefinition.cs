@@ -10,7 +10,7 @@ namespace Grasshopper.Rhinoceros.Model
 {
     /// <summary>A block definition: its objects, units, name, notes, URL, and where it is linked from.</summary>
     [TypeName("Model Block Definition")]
-    public class ModelInstanceDefinition : ModelContent
+    public partial class ModelInstanceDefinition : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {
@@ -125,6 +125,7 @@ namespace Grasshopper.Rhinoceros.Model
                 if (nestedIndex >= 0) doc.InstanceDefinitions.AddInstance(index, nestedIndex, xform * reference.ModelTransform, item.ToObjectAttributes(doc, null));
             }
             var definition = doc.InstanceDefinitions[index];
+            definition.UnitSystem = doc.ModelUnitSystem;
             if (UpdateType is InstanceDefinitionUpdateType update) definition.UpdateType = update;
             if (FilePath != null) definition.SourceArchive = FilePath;
             if (UserText != null) foreach (var item in UserText) definition.SetUserString(item.Key, item.Value);

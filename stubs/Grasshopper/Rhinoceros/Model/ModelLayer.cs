@@ -11,7 +11,7 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Model
 {
     /// <summary>A layer, known by its full path ("Parent::Child"); unset settings are null.</summary>
-    public class ModelLayer : ModelContent
+    public partial class ModelLayer : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {
@@ -100,9 +100,14 @@ namespace Grasshopper.Rhinoceros.Model
         public int ToLayerIndex(RhinoDoc doc)
         {
             if (Path is null || !IsValid) return -1;
-            var parentId = Guid.Empty;
             var index = -1;
+            var parentId = Guid.Empty;
             var names = Path.Split(new[] { ModelContentName.Separator }, StringSplitOptions.None);
+            if (Parent is ModelLayer parent && parent.ToLayerIndex(doc) is int parentIndex && parentIndex >= 0)
+            {
+                parentId = doc.Layers[parentIndex].Id;
+                names = new[] { doc.Layers[parentIndex].FullPath, names[names.Length - 1] };
+            }
             for (int i = 0; i < names.Length; i++)
             {
                 var path = string.Join(ModelContentName.Separator, names.Take(i + 1));

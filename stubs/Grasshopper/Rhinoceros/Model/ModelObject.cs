@@ -14,7 +14,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Rhinoceros.Model
 {
     /// <summary>An object: its geometry, name, layer and visibility, display, drafting and render attributes.</summary>
-    public class ModelObject : ModelContent, IGH_PreviewData
+    public partial class ModelObject : ModelContent, IGH_PreviewData
     {
         public new class Attributes : ModelContent.Attributes
         {

@@ -11,7 +11,7 @@ using Grasshopper.Kernel.Types;
 namespace Grasshopper.Rhinoceros.Params
 {
     /// <summary>Text patterns; the parameter's method (chosen from its menu) decides how a text matches one.</summary>
-    public class Param_MatchText : GH_StandardParam<GH_String>
+    public partial class Param_MatchText : GH_StandardParam<GH_String>
     {
         public enum MatchMethod { Equals, Contains, StartsWith, EndsWith, Wildcard, Regex }
 

@@ -6,7 +6,7 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Render
 {
     /// <summary>A render material, by name; Default is the document's default material.</summary>
-    public class ModelRenderMaterial : ModelContent
+    public partial class ModelRenderMaterial : ModelContent
     {
         public new class Attributes : ModelContent.Attributes
         {

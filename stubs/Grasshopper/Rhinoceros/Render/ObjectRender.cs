@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Grasshopper.Rhinoceros.Render
 {
     /// <summary>An object's render material, shadows and meshing settings; unset fields are null.</summary>
-    public class ObjectRender : ModelValue<ObjectRender.Attributes>
+    public partial class ObjectRender : ModelValue<ObjectRender.Attributes>
     {
         public new struct Attributes : ModelData.Attributes
         {

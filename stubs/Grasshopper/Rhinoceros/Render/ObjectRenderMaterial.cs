@@ -4,9 +4,9 @@ using Rhino.DocObjects;
 namespace Grasshopper.Rhinoceros.Render
 {
     /// <summary>The source of an object's render material and, for its own material, the material.</summary>
-    public class ObjectRenderMaterial : ModelValue<ObjectRenderMaterial.Value>
+    public partial class ObjectRenderMaterial : ModelValue<ObjectRenderMaterial.Value>
     {
-        public struct Value : ModelData.Attributes
+        public partial struct Value : ModelData.Attributes
         {
             public Value(ObjectMaterialSource source, ModelRenderMaterial material) { Source = source; Material = material; }
             public ObjectMaterialSource Source { get; set; }

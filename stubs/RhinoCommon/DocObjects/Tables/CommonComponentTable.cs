@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects.Tables
 {
-    public abstract class CommonComponentTable<T> : IEnumerable<T> where T : ModelComponent
+    public abstract partial class CommonComponentTable<T> : IEnumerable<T> where T : ModelComponent
     {
         internal readonly List<T> Items = new List<T>();
 

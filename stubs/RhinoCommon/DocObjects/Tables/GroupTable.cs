@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class GroupTable : CommonComponentTable<Group>
+    public partial class GroupTable : CommonComponentTable<Group>
     {
         internal GroupTable(RhinoDoc document) : base(document) { }
 

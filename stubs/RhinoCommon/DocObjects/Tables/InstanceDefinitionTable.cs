@@ -6,7 +6,7 @@ using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class InstanceDefinitionTable : CommonComponentTable<InstanceDefinition>
+    public partial class InstanceDefinitionTable : CommonComponentTable<InstanceDefinition>
     {
         internal InstanceDefinitionTable(RhinoDoc document) : base(document) { }
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class LayerTable : CommonComponentTable<Layer>
+    public partial class LayerTable : CommonComponentTable<Layer>
     {
         internal LayerTable(RhinoDoc document) : base(document) { }
 

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class LinetypeTable : CommonComponentTable<Linetype>
+    public partial class LinetypeTable : CommonComponentTable<Linetype>
     {
         internal LinetypeTable(RhinoDoc document) : base(document) { }
 

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class MaterialTable : CommonComponentTable<Material>
+    public partial class MaterialTable : CommonComponentTable<Material>
     {
         internal MaterialTable(RhinoDoc document) : base(document) { }
 

@@ -7,7 +7,7 @@ using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
 {
-    public class ObjectTable : IEnumerable<RhinoObject>
+    public partial class ObjectTable : IEnumerable<RhinoObject>
     {
         static uint serialNumbers;
         readonly List<RhinoObject> objects = new List<RhinoObject>();

@@ -13,7 +13,7 @@ namespace Rhino.DocObjects.Tables
 
     public enum MaterialTableEventType { Added, Deleted, Undeleted, Modified, Sorted, Current }
 
-    public class LayerTableEventArgs : EventArgs
+    public partial class LayerTableEventArgs : EventArgs
     {
         internal LayerTableEventArgs(RhinoDoc document, LayerTableEventType type, int index, Layer oldState, Layer newState)
         {
@@ -27,7 +27,7 @@ namespace Rhino.DocObjects.Tables
         public Layer NewState { get; }
     }
 
-    public class LinetypeTableEventArgs : EventArgs
+    public partial class LinetypeTableEventArgs : EventArgs
     {
         internal LinetypeTableEventArgs(RhinoDoc document, LinetypeTableEventType type, int index, Linetype oldState, Linetype newState)
         {
@@ -41,7 +41,7 @@ namespace Rhino.DocObjects.Tables
         public Linetype NewState { get; }
     }
 
-    public class GroupTableEventArgs : EventArgs
+    public partial class GroupTableEventArgs : EventArgs
     {
         internal GroupTableEventArgs(RhinoDoc document, GroupTableEventType type, int index, Group oldState, Group newState)
         {
@@ -55,7 +55,7 @@ namespace Rhino.DocObjects.Tables
         public Group NewState { get; }
     }
 
-    public class InstanceDefinitionTableEventArgs : EventArgs
+    public partial class InstanceDefinitionTableEventArgs : EventArgs
     {
         internal InstanceDefinitionTableEventArgs(RhinoDoc document, InstanceDefinitionTableEventType type, int index, InstanceDefinition oldState, InstanceDefinition newState)
         {
@@ -69,7 +69,7 @@ namespace Rhino.DocObjects.Tables
         public InstanceDefinition NewState { get; }
     }
 
-    public class MaterialTableEventArgs : EventArgs
+    public partial class MaterialTableEventArgs : EventArgs
     {
         internal MaterialTableEventArgs(RhinoDoc document, MaterialTableEventType type, int index, Material oldState)
         {

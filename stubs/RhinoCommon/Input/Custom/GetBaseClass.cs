@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Rhino.Input.Custom
 {
-    public class CommandLineOption
+    public partial class CommandLineOption
     {
         internal CommandLineOption(int index, string englishName, string currentValue, bool hidden)
         {
@@ -25,7 +25,7 @@ namespace Rhino.Input.Custom
         public override string ToString() => CurrentValue is null ? EnglishName : EnglishName + "=" + CurrentValue;
     }
 
-    public abstract class GetBaseClass : IDisposable
+    public abstract partial class GetBaseClass : IDisposable
     {
         readonly List<CommandLineOption> options = new List<CommandLineOption>();
         string prompt = string.Empty;
@@ -125,7 +125,7 @@ namespace Rhino.Input.Custom
     }
 
     /// <summary>The command line itself: prompts go to standard output, typed lines come from standard input.</summary>
-    internal static class CommandLine
+    internal static partial class CommandLine
     {
         public static string ReadLine(string prompt)
         {

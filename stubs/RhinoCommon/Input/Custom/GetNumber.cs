@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Rhino.Input.Custom
 {
-    public class GetNumber : GetBaseClass
+    public partial class GetNumber : GetBaseClass
     {
         double? lower, upper;
         bool lowerStrict, upperStrict;
@@ -52,7 +52,7 @@ namespace Rhino.Input.Custom
         });
     }
 
-    public class GetInteger : GetBaseClass
+    public partial class GetInteger : GetBaseClass
     {
         int? lower, upper;
         bool lowerStrict, upperStrict;

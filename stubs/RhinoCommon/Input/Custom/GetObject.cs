@@ -11,7 +11,7 @@ namespace Rhino.Input.Custom
 {
     public delegate bool GetObjectGeometryFilter(RhinoObject rhObject, GeometryBase geometry, ComponentIndex componentIndex);
 
-    public class GetObject : GetBaseClass
+    public partial class GetObject : GetBaseClass
     {
         readonly List<ObjRef> picked = new List<ObjRef>();
         GetObjectGeometryFilter customFilter;

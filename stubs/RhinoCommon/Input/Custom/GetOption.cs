@@ -1,7 +1,7 @@
 // Stand-in for the CAD host's command line (Rhino.Input.Custom.GetOption): a get that takes only options.
 namespace Rhino.Input.Custom
 {
-    public class GetOption : GetBaseClass
+    public partial class GetOption : GetBaseClass
     {
         public GetResult Get() => Ask(text =>
         {

@@ -9,20 +9,20 @@ using Rhino.Geometry;
 
 namespace Rhino.Input.Custom
 {
-    public class GetPointMouseEventArgs : EventArgs
+    public partial class GetPointMouseEventArgs : EventArgs
     {
         internal GetPointMouseEventArgs(Point3d point) { Point = point; }
         public Point3d Point { get; }
     }
 
-    public class GetPointDrawEventArgs : EventArgs
+    public partial class GetPointDrawEventArgs : EventArgs
     {
         internal GetPointDrawEventArgs(DisplayPipeline display, Point3d currentPoint) { Display = display; CurrentPoint = currentPoint; }
         public DisplayPipeline Display { get; }
         public Point3d CurrentPoint { get; }
     }
 
-    public class GetPoint : GetBaseClass
+    public partial class GetPoint : GetBaseClass
     {
         readonly List<Point3d> snapPoints = new List<Point3d>();
         Point3d point = Point3d.Unset;

@@ -2,7 +2,7 @@
 // line that is exactly an option's name chooses the option.
 namespace Rhino.Input.Custom
 {
-    public class GetString : GetBaseClass
+    public partial class GetString : GetBaseClass
     {
         string defaultString;
         string text;

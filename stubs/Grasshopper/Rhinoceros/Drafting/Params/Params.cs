@@ -3,37 +3,37 @@ using Grasshopper.Kernel.Parameters;
 
 namespace Grasshopper.Rhinoceros.Drafting.Params
 {
-    public class Param_ObjectDrafting : GH_StandardParam<ObjectDrafting>
+    public partial class Param_ObjectDrafting : GH_StandardParam<ObjectDrafting>
     {
         public Param_ObjectDrafting() : base("Drafting Attributes", "Drafting", "Contains a collection of object drafting attributes") { }
     }
 
-    public class Param_ObjectDraftingLinetype : GH_StandardParam<ObjectDraftingLinetype>
+    public partial class Param_ObjectDraftingLinetype : GH_StandardParam<ObjectDraftingLinetype>
     {
         public Param_ObjectDraftingLinetype() : base("Object Linetype", "Linetype", "Contains a collection of object linetypes") { }
     }
 
-    public class Param_ObjectDraftingColor : GH_StandardParam<ObjectDraftingColor>
+    public partial class Param_ObjectDraftingColor : GH_StandardParam<ObjectDraftingColor>
     {
         public Param_ObjectDraftingColor() : base("Print Colour", "Print Colour", "Contains a collection of object print colours") { }
     }
 
-    public class Param_ObjectDraftingLineWidth : GH_StandardParam<ObjectDraftingLineWidth>
+    public partial class Param_ObjectDraftingLineWidth : GH_StandardParam<ObjectDraftingLineWidth>
     {
         public Param_ObjectDraftingLineWidth() : base("Print Width", "Print Width", "Contains a collection of object print widths") { }
     }
 
-    public class Param_ModelLineWidth : GH_StandardParam<ModelLineWidth>
+    public partial class Param_ModelLineWidth : GH_StandardParam<ModelLineWidth>
     {
         public Param_ModelLineWidth() : base("Line Width", "Width", "Contains a collection of print line widths") { }
     }
 
-    public class Param_ModelLinetype : GH_StandardParam<ModelLinetype>
+    public partial class Param_ModelLinetype : GH_StandardParam<ModelLinetype>
     {
         public Param_ModelLinetype() : base("Model Linetype", "Linetype", "Contains a collection of model linetypes") { }
     }
 
-    public class Param_ModelHatchPattern : GH_StandardParam<ModelHatchPattern>
+    public partial class Param_ModelHatchPattern : GH_StandardParam<ModelHatchPattern>
     {
         public Param_ModelHatchPattern() : base("Model Hatch Pattern", "Hatch Pattern", "Contains a collection of model hatch patterns") { }
     }

@@ -3,17 +3,17 @@ using Grasshopper.Kernel.Parameters;
 
 namespace Grasshopper.Rhinoceros.Render.Params
 {
-    public class Param_ObjectRender : GH_StandardParam<ObjectRender>
+    public partial class Param_ObjectRender : GH_StandardParam<ObjectRender>
     {
         public Param_ObjectRender() : base("Render Attributes", "Render", "Contains a collection of object render attributes") { }
     }
 
-    public class Param_ObjectRenderMaterial : GH_StandardParam<ObjectRenderMaterial>
+    public partial class Param_ObjectRenderMaterial : GH_StandardParam<ObjectRenderMaterial>
     {
         public Param_ObjectRenderMaterial() : base("Object Material", "Material", "Contains a collection of object render materials") { }
     }
 
-    public class Param_ModelRenderMaterial : GH_StandardParam<ModelRenderMaterial>
+    public partial class Param_ModelRenderMaterial : GH_StandardParam<ModelRenderMaterial>
     {
         public Param_ModelRenderMaterial() : base("Model Material", "Material", "Contains a collection of model render materials") { }
     }
