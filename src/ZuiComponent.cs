@@ -83,6 +83,8 @@ namespace IOComponents
 
     protected T Input<T>(string name) where T : class, IGH_Param => Params.Input.FirstOrDefault(x => x.Name == name) as T;
     protected T Output<T>(string name) where T : class, IGH_Param => Params.Output.FirstOrDefault(x => x.Name == name) as T;
+    protected static T Input<T>(GH_ComponentParamServer server, string name) where T : class, IGH_Param => server.Input.FirstOrDefault(x => x.Name == name) as T;
+    protected static T Output<T>(GH_ComponentParamServer server, string name) where T : class, IGH_Param => server.Output.FirstOrDefault(x => x.Name == name) as T;
 
     #region Data
     protected static bool AnyHasValue(params object[] values) => values.Any(x => x != null);
@@ -99,8 +101,8 @@ namespace IOComponents
       var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
       object result = null;
       if (type.IsInstanceOfType(goo.ScriptVariable())) result = goo.ScriptVariable();
-      else if (type.IsEnum) { if (goo.CastTo(out int number)) result = Enum.ToObject(type, number); }
       else if (CastTo(goo, type, out var cast)) result = cast;
+      else if (type.IsEnum) { if (goo.CastTo(out int number)) result = Enum.ToObject(type, number); }
       else if (typeof(IGH_Goo).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && type.GetConstructor(Type.EmptyTypes) != null)
       {
         var target = (IGH_Goo)Activator.CreateInstance(type);
@@ -146,7 +148,7 @@ namespace IOComponents
     /// False means the solution should stop: a required input without data, or data that does not
     /// convert. An input that is not shown, or optional and empty, gives true and no value.
     /// </summary>
-    protected bool TryGetData<T>(IGH_DataAccess DA, string name, out T value) => TryGetValue(DA, name, out value, out _);
+    protected bool TryGetData<T>(IGH_DataAccess DA, string name, out T value) where T : class => TryGetValue(DA, name, out value, out _);
 
     protected bool TryGetData<T>(IGH_DataAccess DA, string name, out T? value) where T : struct
     {

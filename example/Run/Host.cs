@@ -26,6 +26,7 @@ namespace Run
         public Host(TextWriter output)
         {
             this.output = output;
+            EtoPlatform.CommandLinePlatform.Initialize();
             RhinoDocument = Rhino.RhinoDoc.Create(null);
             Document = new GH_Document { RhinoDocument = RhinoDocument };
         }
@@ -86,6 +87,7 @@ namespace Run
                 if (option.StartsWith("!menu=")) ClickMenu(obj, option.Substring(6));
                 else if (option == "!button") ClickButton(obj);
                 else if (option == "!preview") { Preview(obj); continue; }
+                else if (option == "!contextual") { Contextual(obj); continue; }
                 else if (option == "!bake") { Bake(obj); continue; }
                 else throw new ArgumentException($"Unknown option {option}");
                 Solve(obj);
@@ -118,7 +120,7 @@ namespace Run
         /// <summary>Wires a text panel holding the values, or the outputs of earlier steps, into an input.</summary>
         void Wire(IGH_DocumentObject obj, string name, List<string> values)
         {
-            var input = Find(Inputs(obj), name) ?? InsertInput(obj, name);
+            var input = Find(Inputs(obj), name) ?? InsertInput(obj, name) ?? ShowInput(obj, name);
             if (input == null)
                 throw new ArgumentException($"{obj.NickName} has no input '{name}'; inputs: {string.Join(", ", Inputs(obj).Select(p => $"{p.Name} ({p.NickName})"))}");
             input.RemoveAllSources();
@@ -154,6 +156,17 @@ namespace Run
                 return param;
             }
             return null;
+        }
+
+        /// <summary>Shows an input through the component's Inputs menu, as a user would pick it there.</summary>
+        static IGH_Param ShowInput(IGH_DocumentObject obj, string name)
+        {
+            var menu = new ToolStripDropDown();
+            obj.AppendMenuItems(menu);
+            var inputs = Items(menu.Items).OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == "Inputs");
+            var item = inputs == null ? null : Items(inputs.DropDownItems).OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == name && !i.Checked);
+            item?.PerformClick();
+            return item == null ? null : Find(Inputs(obj), name);
         }
 
         void ClickMenu(IGH_DocumentObject obj, string text)
@@ -199,6 +212,8 @@ namespace Run
         {
             output.WriteLine("-- preview");
             if (!(obj is IGH_PreviewObject preview)) { output.WriteLine($"  {obj.NickName} has no preview"); return; }
+            // The object is selected first, as a user clicks it to look at its preview.
+            obj.Attributes.Selected = true;
             var args = new GH_PreviewArgs(new Rhino.Display.DisplayPipeline(new Rhino.Display.RhinoViewport(), output));
             preview.DrawViewportMeshes(args);
             preview.DrawViewportWires(args);

@@ -179,7 +179,7 @@ namespace IOComponents.Contextual
                             // Enter accepts the default if there is one; it ends the prompt only
                             // once AtLeast values exist, and otherwise asks again.
                             if (defaultValue.HasValue) trues.Add(defaultValue.Value);
-                            if (trues.Count >= AtLeast) return true;
+                            if (trues.Count >= AtLeast) { AssignContextualData(trues); return true; }
                             break;
 
                         case GetResult.Option:

@@ -365,12 +365,7 @@ namespace IOComponents.Contextual
                   // Option indices start at 1, so option 1 maps to preset 0.
                   if (int.TryParse(this.Presets[cmdOption.Index - 1].Name, out int optionValue))
                   {
-                    // A preset whose value equals the Undo option index is skipped rather than
-                    // added.
-                    if (optionValue != undoIndex)
-                    {
-                      values.Add(optionValue);
-                    }
+                    values.Add(optionValue);
                   }
                   else
                   {

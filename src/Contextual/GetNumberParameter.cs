@@ -339,11 +339,10 @@ namespace IOComponents.Contextual
           GetResult result = gn.Get();
 
           #region Escpae
-          // Cancel keeps the values collected so far, unlike the integer version which discards
-          // them.
+          // Cancel discards the values collected so far, as in the integer version.
           if (result is GetResult.Cancel)
           {
-            break;
+            return false;
           }
           #endregion
 

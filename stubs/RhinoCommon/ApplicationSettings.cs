@@ -6,7 +6,8 @@ namespace Rhino.ApplicationSettings
 {
     public static partial class FileSettings
     {
-        public static string GetDataFolder(bool currentUser) => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HostData");
+        // Beside this assembly, which is where the program (or a test runner without app domains) loaded it from.
+        public static string GetDataFolder(bool currentUser) => Path.Combine(Path.GetDirectoryName(typeof(FileSettings).Assembly.Location), "HostData");
     }
 
     public static partial class AppearanceSettings

@@ -41,7 +41,9 @@ namespace Rhino
             Linetypes = new LinetypeTable(this);
             Groups = new GroupTable(this);
             Manifest = new ManifestTable(this);
+            CreateViewTables();
             Layers.AddItem(new Layer { Name = "Default" });
+            AddDraftingDefaults();
             openDocuments.Add(this);
         }
 
@@ -171,11 +173,7 @@ namespace Rhino
         public double PageAngleToleranceRadians { get; set; } = Math.PI / 180.0;
         public int PageDistanceDisplayPrecision { get; set; } = 3;
 
-        public double ModelSpaceHatchScale { get; set; } = 1.0;
-        public bool ModelSpaceHatchScalingEnabled { get; set; }
         public double ModelSpaceTextScale { get; set; } = 1.0;
-        public bool ModelSpaceAnnotationScalingEnabled { get; set; } = true;
-        public bool LayoutSpaceAnnotationScalingEnabled { get; set; } = true;
         #endregion
 
         #region user strings

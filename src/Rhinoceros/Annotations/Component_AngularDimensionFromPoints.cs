@@ -287,7 +287,7 @@ namespace IOComponents.Rhinoceros.Annotations
       nickname: "DimAngle-P",
       description: "Angle Dimension",
       category: ModuleOptions.ComponentsCategory,
-      subcategory: "Annotations"
+      subCategory: "Annotations"
     )
     { }
 

@@ -3,7 +3,6 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Rhinoceros.Annotations;
 using Grasshopper.Rhinoceros.Annotations.Params;
-using Grasshopper.Rhinoceros.ModelData;
 using Rhino.DocObjects;
 using System;
 using System.Drawing;

@@ -4,7 +4,6 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Rhinoceros.ModelData;
 using Grasshopper.Rhinoceros.Params;
 using Grasshopper.Rhinoceros;
 using Grasshopper.Rhinoceros.Annotations;
@@ -143,9 +142,8 @@ namespace IOComponents.Rhinoceros.Annotations
                     return;
                 }
 
-                // The range check allows 3, but the mapping below only handles 1 and 2. Any other
-                // value in range, including 0, takes the branch that turns the mask off.
-                if (maskColorSource.HasValue && maskColorSource is < 0 or > 3)
+                // Only the offered values 0 to 2 pass; 0 takes the branch that turns the mask off.
+                if (maskColorSource.HasValue && maskColorSource is < 0 or > 2)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"'{maskColorSource}' is not a valid mask colour source value");
                     return;

@@ -200,6 +200,7 @@ namespace IOComponents.Rhinoceros.Annotations
                 if (toleranceHeightScale.HasValue)
                     attributes.ToleranceHeightScale = toleranceHeightScale;
 
+                tolSettings = attributes.ToModelData() as AnnotationToleranceSettings;
             }
 
             // Outputs are written only when settings are present. With no settings connected,

@@ -101,15 +101,15 @@ namespace IOComponents.Rhinoceros.Annotations
                         {
                             if (oriented.HasValue)
                             {
-                                // True maps to InPlane and false to Horizontal; with no input, the
-                                // output reports whether the current style is InPlane.
-                                style_.TextOrientation = oriented.Value ? TextOrientation.InPlane : TextOrientation.Horizontal;
+                                // True maps to InView and false to InPlane; with no input, the
+                                // output reports whether the current style is InView.
+                                style_.TextOrientation = oriented.Value ? TextOrientation.InView : TextOrientation.InPlane;
                                 // Without marking the field as overridden, the changed orientation
                                 // would not be kept as an override on the annotation.
                                 style_.SetFieldOverride(DimensionStyle.Field.TextOrientation);
                                 te.SetOverrideDimStyle(style_);
                             }
-                            else oriented = style_.TextOrientation == TextOrientation.InPlane;
+                            else oriented = style_.TextOrientation == TextOrientation.InView;
                         }
 
                         if (textWrap.HasValue) te.TextIsWrapped = textWrap.Value;
@@ -135,11 +135,11 @@ namespace IOComponents.Rhinoceros.Annotations
                         {
                             if (oriented.HasValue)
                             {
-                                style_.LeaderTextOrientation = oriented.Value ? TextOrientation.InPlane : TextOrientation.Horizontal;
+                                style_.LeaderTextOrientation = oriented.Value ? TextOrientation.InView : TextOrientation.InPlane;
                                 style_.SetFieldOverride(DimensionStyle.Field.LeaderTextOrientation);
                                 le.SetOverrideDimStyle(style_);
                             }
-                            else oriented = style_.LeaderTextOrientation == TextOrientation.InPlane;
+                            else oriented = style_.LeaderTextOrientation == TextOrientation.InView;
                         }
 
                         if (textWrap.HasValue) le.TextIsWrapped = textWrap.Value;
@@ -168,11 +168,11 @@ namespace IOComponents.Rhinoceros.Annotations
                         {
                             if (oriented.HasValue)
                             {
-                                style_.DimTextOrientation = oriented.Value ? TextOrientation.InPlane : TextOrientation.Horizontal;
+                                style_.DimTextOrientation = oriented.Value ? TextOrientation.InView : TextOrientation.InPlane;
                                 style_.SetFieldOverride(DimensionStyle.Field.DimTextOrientation);
                                 de.SetOverrideDimStyle(style_);
                             }
-                            else oriented = style_.DimTextOrientation == TextOrientation.InPlane;
+                            else oriented = style_.DimTextOrientation == TextOrientation.InView;
                         }
 
                         if (textWrap.HasValue)

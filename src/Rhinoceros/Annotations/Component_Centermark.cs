@@ -206,7 +206,7 @@ namespace IOComponents.Rhinoceros.Annotations
                         {
                             var pen = new DisplayPen
                             {
-                                Color = ApplicationSettings.AppearanceSettings.LockedObjectColor,
+                                Color = Rhino.ApplicationSettings.AppearanceSettings.LockedObjectColor,
                                 Thickness = args.DefaultCurveThickness * args.Display.DpiScale,
                                 PatternBySegment = false,
                                 PatternLengthInWorldUnits = false

@@ -8,7 +8,6 @@ using Grasshopper.Kernel.Parameters;
 using Rhino.Geometry;
 
 using Grasshopper.Rhinoceros;
-using Grasshopper.Rhinoceros.Convert;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Params;
 using Rhino.DocObjects.Custom;

@@ -98,7 +98,7 @@ namespace IOComponents.Rhinoceros.Annotations
           Name = "Text Override",
           NickName = "T",
           Description = "Dimension text." +
-            "{OS.NewLine}" +
+            Environment.NewLine +
             "If left empty the radius or diameter measure will be used.",
           Optional = true
         },

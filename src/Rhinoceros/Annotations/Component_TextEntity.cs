@@ -56,9 +56,8 @@ namespace IOComponents.Rhinoceros.Annotations
             var dimOverrides = textEntity?.GetOverrides();
             textSettings?.GetDimensionStyle(ref dimOverrides);
 
-            // Only a plane, text or text settings input triggers a rebuild; a style alone does
-            // not, so an incoming entity with only a new style passes through unchanged.
-            if (plane.HasValue || text is object || textSettings is object)
+            // A plane, text, style or text settings input triggers a rebuild.
+            if (plane.HasValue || text is object || textSettings is object || annotationStyle is object)
             {
                 // Edits go to a shallow duplicate so the upstream entity is not modified.
                 var txt = textEntity?.Value?.DuplicateShallow() as TextEntity;

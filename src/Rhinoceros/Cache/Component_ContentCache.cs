@@ -133,6 +133,8 @@ namespace IOComponents.Rhinoceros.Cache
     /// <inheritdoc/>
     public sealed override Guid ComponentGuid => new Guid("{1FAE4C7A-D84A-4F04-8400-179E13193381}");
 
+    public Component_ContentCache() : base("Content Cache", "Cache", "Cache any Rhino model content into a persistent input.", ModuleOptions.ComponentsCategory, ModuleOptions.ContentSubcategory) { }
+
     /// <inheritdoc/>
     protected sealed override System.Drawing.Bitmap Icon
     {
@@ -894,7 +896,7 @@ namespace IOComponents.Rhinoceros.Cache
                       // branch with fewer cached items than inputs, get Guid.Empty and create new
                       // content.
                       var contentId    = (slot == ContentType.Geometry || slot == ContentType.RenderContent) && cacheValue < cacheContent.Count ?
-                                         ((RhinoObject) cacheContent[cacheValue].Stream).Id : Guid.Empty;
+                                         (cacheContent[cacheValue].Stream switch { RhinoObject cachedObject => cachedObject.Id, RenderContent cachedRender => cachedRender.Id, _ => Guid.Empty }) : Guid.Empty;
 
                       // A cached Id that belongs to another input in the same list is dropped so
                       // two inputs never write to the same model object.
@@ -1695,7 +1697,7 @@ namespace IOComponents.Rhinoceros.Cache
             if (!item.IsInstanceDefinitionGeometry)
             {
               ObjectAttributes itemAttributes = item.Attributes;
-              foreach (var userKey in itemAttributes.GetUserStrings().Keys)
+              foreach (var userKey in itemAttributes.GetUserStrings().AllKeys)
               {
                 // User strings whose key matches "Cache(*)" are removed so baked objects are no
                 // longer cache members.

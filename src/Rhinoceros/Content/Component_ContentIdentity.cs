@@ -102,7 +102,7 @@ namespace IOComponents.Rhinoceros.Content
         {
             if (document is null)
                 return null;
-            var obj = document.Manifest.FindId(id);
+            object obj = document.Manifest.FindId(id);
             if (obj is null)
                 obj = RenderContent.FromId(document, id);
             if (obj is null)

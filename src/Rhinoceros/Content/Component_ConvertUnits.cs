@@ -76,10 +76,10 @@ namespace IOComponents.Rhinoceros.Content
           if (!TryParseUnit(i[1].Trim(), out var targetUnit)) break;
 
           tModel.PersistentData.Clear();
-          tModel.SetPersistentData(sourceUnit is ModelUnitSystem.Value a0 ? a0 : null);
+          tModel.SetPersistentData(targetUnit is ModelUnitSystem.Value a0 ? a0 : null);
 
           sModel.PersistentData.Clear();
-          sModel.SetPersistentData(targetUnit is ModelUnitSystem.Value a1 ? a1 : null);
+          sModel.SetPersistentData(sourceUnit is ModelUnitSystem.Value a1 ? a1 : null);
           break;
       }
     }

@@ -2,7 +2,6 @@ using Eto.Forms;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Geometry;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Rhinoceros.Drafting;
 using Grasshopper.Rhinoceros.Drafting.Params;

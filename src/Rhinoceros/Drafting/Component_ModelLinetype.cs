@@ -232,6 +232,7 @@ or use the 'Linetype' input to modify an existing one.");
       // Taper outputs split each point: Y holds the width and X holds the normalized position.
       TrySetDataList(DA, outputs[index++].Param.Name, () => element?.TaperPoints?.Select(x => x.Y));
       TrySetDataList(DA, outputs[index++].Param.Name, () => element?.TaperPoints?.Select(x => x.X));
+      TrySetData(DA, outputs[index++].Param.Name, () => element?.ScalingStyle);
     }
   }
 }

@@ -49,7 +49,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }, ParamRelevance.Primary),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{2ec65d2f-c274-4ea9-a2a3-cb20e77b533f}");
     protected override Bitmap Icon => Resources.FilterRules_Equality_24x24;
 

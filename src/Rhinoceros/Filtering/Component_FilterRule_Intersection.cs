@@ -33,7 +33,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }, ParamRelevance.Primary),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{4f4fc2ac-98ac-485a-b88b-f23965e16de8}");
     protected override Bitmap Icon => Resources.FilterRules_Intersection_24x24;
 

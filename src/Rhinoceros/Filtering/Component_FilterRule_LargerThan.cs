@@ -49,7 +49,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }, ParamRelevance.Primary),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{54241147-44f9-4019-a0a1-27a66871a867}");
     protected override Bitmap Icon => Resources.FilterRules_LargerThan_24x24;
 

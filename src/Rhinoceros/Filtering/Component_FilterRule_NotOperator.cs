@@ -32,7 +32,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{D7F090C3-F5C5-42FF-801B-19A4C2CD9274}");
     protected override Bitmap Icon => Resources.FilterRules_NotOperator_24x24;
 

@@ -39,7 +39,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }, ParamRelevance.Binding),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{488c5ae8-f802-4994-b1d1-31a467a77399}");
     protected override Bitmap Icon => Resources.FilterRules_OrOperator_24x24;
 

@@ -49,7 +49,7 @@ namespace IOComponents.Rhinoceros.Filtering
       }, ParamRelevance.Primary),
     };
 
-    public override GH_Exposure Exposure => GH_Exposure.quarter | GH_Exposure.hidden;
+    public override GH_Exposure Exposure => GH_Exposure.quarternary | GH_Exposure.hidden;
     public override Guid ComponentGuid => new Guid("{335e597f-cf4e-40f6-8734-17896ea42a9f}");
     protected override Bitmap Icon => Resources.FilterRules_SmallerThan_24x24;
 

@@ -105,7 +105,7 @@ namespace IOComponents.Rhinoceros.Filtering
                                 object? v = null;
                                 if (x != null)
                                 {
-                                    if (!x.TryGetPropertyValue(items.Value, out v))
+                                    if (!ReflectionExtensions.TryGetPropertyValue(items.Value, x, out v, false))
                                     {
                                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"'{items.Value}' is not defined on '{x}'");
                                     }

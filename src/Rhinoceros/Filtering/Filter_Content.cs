@@ -135,7 +135,7 @@ namespace IOComponents.Rhinoceros.Filtering
       ),
       new ParamDefinition
       (
-        new Param_Predicate(){ Name = "Filter B", NickName = "A", Description = "The second filter"},
+        new Param_Predicate(){ Name = "Filter B", NickName = "B", Description = "The second filter"},
         ParamRelevance.Binding
       )
     };

@@ -158,7 +158,7 @@ public class Component_ExportInstanceDefinition : ZuiComponent
         }
 
         // Remove default dimension style when there are other dimension styles
-        if (doc.DimStyles.Count > 1 && doc.DimStyles.CurrentIndex is not 0)
+        if (doc.DimStyles.Count > 1 && doc.DimStyles.CurrentIndex is 0)
         {
           // The replacement style must be a live, non-reference style other than index 0, or
           // deleting style 0 would leave no usable current style.

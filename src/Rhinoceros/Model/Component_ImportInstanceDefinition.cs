@@ -49,7 +49,7 @@ namespace IOComponents.Rhinoceros.Model
           "Geometry OFF (*.off)|*.off|" +
           "glTF binary file (*.glb)|*.glb|" +
           "glTF text file (*.gltf)|*.gltf|" +
-          "GTS *.gts)|*.gts|" +
+          "GTS (*.gts)|*.gts|" +
           "IGES (*.igs)|*.igs|" +
           "Lightwave (*.lwo)|*.lwo|" +
           "MicroStation (*.dgn)|*.dgn|" +
@@ -72,7 +72,7 @@ namespace IOComponents.Rhinoceros.Model
           "STL (*.stl)|*.stl|" +
           "VDA (*.vda)|*.vda|" +
           "VRML (*.vrml)|*.vrml|" +
-          "WAMIT (*.gdf)|*.gdf|";
+          "WAMIT (*.gdf)|*.gdf";
 
         static readonly ParamDefinition[] inputs = new ParamDefinition[]
         {
@@ -312,11 +312,8 @@ namespace IOComponents.Rhinoceros.Model
                                 Block = a
                             };
 
-                            // The key is lower-cased here while lookups use the raw path, so two
-                            // imports of one file in a solve rely on PathComparer matching
-                            // case-insensitively to hit this entry instead of throwing on a
-                            // duplicate Add.
-                            _currentBlocks.Add(attributes.FilePath.ToLowerInvariant(), r);
+                            // The key is the path as given, as every lookup uses it.
+                            _currentBlocks.Add(attributes.FilePath, r);
                             attributes.CopyContent(r.Block);
                         }
                         // Returns true even though the document was disposed, because the content

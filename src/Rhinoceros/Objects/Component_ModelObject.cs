@@ -9,8 +9,6 @@ using Grasshopper.Rhinoceros.Drafting;
 using Grasshopper.Rhinoceros.Drafting.Params;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Model.Params;
-using Grasshopper.Rhinoceros.ModelContent;
-using Grasshopper.Rhinoceros.ModelData;
 using Grasshopper.Rhinoceros.Render;
 using Grasshopper.Rhinoceros.Render.Params;
 

@@ -240,7 +240,7 @@ namespace IOComponents.Rhinoceros.Query
         IdefObjects = false,
         IncludeLights = false,
         IncludeGrips = false,
-        IncludePhantoms = false,
+        IncludePhantoms = (ObjectTypeFilter & ObjectType.Phantom) != ObjectType.None,
         ViewportFilter = viewport
       };
 

@@ -18,8 +18,7 @@ using Rhino.Render;
 using Grasshopper.Rhinoceros.Render;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Render.Params;
-using Grasshopper.Rhinoceros.Render.Parameters;
-using Grasshopper.Rhinoceros.Parameters;
+using Grasshopper.Rhinoceros;
 
 using Net = System.Windows.Forms;
 using BackgroundProjections = Rhino.DocObjects.Environment.BackgroundProjections;
@@ -89,8 +88,8 @@ namespace IOComponents.Rhinoceros.Render
       TryGetData(DA, inputs[i++].Param.Name, out Color? color);
       TryGetData(DA, inputs[i++].Param.Name, out BackgroundProjections? projection);
 
-      // Records whether an environment came in; only then is the built environment output.
-      bool valid = !(environment == default);
+      // Records whether an environment or a name came in; only then is the built environment output.
+      bool valid = environment != default || nametext != default;
 
       // With no name, colour or projection given, the input environment passes through unchanged.
       if (AnyHasValue(nametext,color,projection))
@@ -136,8 +135,8 @@ namespace IOComponents.Rhinoceros.Render
 
       i = 0;
 
-      // Without an input environment this is null even though a new one was built; the other
-      // outputs still read from the built one.
+      // Without an input environment or a name this is null even though a new one was built; the
+      // other outputs still read from the built one.
       TrySetData(DA, outputs[i++].Param.Name, () => valid ? environment : default);
       TrySetData(DA, outputs[i++].Param.Name, () => (ModelContentName?)environment?.Name);
       TrySetData(DA, outputs[i++].Param.Name, () => (Color?)environment?.GetFieldValue<Color4f>("background-color")?.AsSystemColor());

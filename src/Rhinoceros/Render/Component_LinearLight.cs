@@ -159,7 +159,7 @@ public class Component_LinearLight : ZuiComponent
         // A new light is built on every solve, so the incoming light object is not written to.
         // Every property follows the same precedence: explicit input first, then the source light,
         // then a fixed default.
-        var m_light = new GH_Light(new Light()) { Value = { LightStyle = LightStyle.RhinoLinear } };
+        var m_light = new GH_Light(new Light()) { Value = { LightStyle = LightStyle.WorldLinear } };
         m_light.Value.Location = input_line?.From ?? m_input_light?.Value?.Location ?? Point3d.Origin;
         m_light.Value.Direction = input_line?.Direction ?? m_input_light?.Value?.Direction ?? Vector3d.XAxis * 10;
         m_light.Value.Length = input_line?.Direction ?? m_input_light?.Value?.Length ?? Vector3d.XAxis * 10;

@@ -88,7 +88,7 @@ namespace IOComponents.Rhinoceros.Render
             bool valid = element != null || name != null;
             if (AnyHasValue(name, shader))
             {
-                if (!valid) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Assign a 'Name' to create a new material,{Environment.NewLine}or use the 'Material' input to modify an existing one.");
+                if (!valid) AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Assign a 'Name' to create a new material,{System.Environment.NewLine}or use the 'Material' input to modify an existing one.");
                 // An invalid name stops the solve with an error before any material data is built.
                 if (name != null && !ModelComponent.IsValidComponentName(name))
                 {

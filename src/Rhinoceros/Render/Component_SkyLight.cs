@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
 
-using Grasshopper.Rhinoceros.ModelData;
 using Grasshopper.Rhinoceros.Params;
 using Grasshopper.Rhinoceros.Render;
 using Grasshopper.Rhinoceros.Render.Params;

@@ -247,10 +247,10 @@ namespace IOComponents.Rhinoceros.Render
 			GH_Light spotlight = new GH_Light(new Rhino.Geometry.Light());
 			spotlight.Value.LightStyle = LightStyle.WorldSpot;
 			spotlight.Value.Location = location ?? light?.Value?.Location ?? Point3d.Origin;
-			// A direction is computed only when both points are known. Otherwise the given light's
+			// A direction is computed whenever a target is known. Otherwise the given light's
 			// direction is kept, or a straight-down vector of length 10 is used.
-			if (location.HasValue && target.HasValue)
-				spotlight.Value.Direction = target.Value - location.Value;
+			if (target.HasValue)
+				spotlight.Value.Direction = target.Value - spotlight.Value.Location;
 			else if (light?.Value != null)
 				spotlight.Value.Direction = light.Value.Direction;
 			else

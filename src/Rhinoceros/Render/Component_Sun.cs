@@ -216,7 +216,9 @@ namespace IOComponents.Rhinoceros.Render
         && daylightSavingEnabled == null
         && daylightSavingMinutes == null
         && latitude == null
-        && longitude == null)
+        && longitude == null
+        && timeZone == null
+        && north == null)
       { }
       else
       {

@@ -224,7 +224,7 @@ namespace IOComponents.Rhinoceros.Render
 
             if (Moon)
             {
-                if (!att.Manual ?? false)
+                if (!(att.Manual ?? false))
                 {
                     var time = att.UtcDateTime.Value;
 

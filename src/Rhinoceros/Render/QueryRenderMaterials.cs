@@ -1,7 +1,6 @@
 using Grasshopper.Kernel;
 using Grasshopper.Rhinoceros;
 using Grasshopper.Rhinoceros.Render;
-using Grasshopper.Rhinoceros.Runtime;
 using Rhino;
 using Rhino.Render;
 using System;
@@ -69,7 +68,7 @@ namespace IOComponents.Rhinoceros.Render
         // Each table entry is expanded into its child content, and only render materials that pass
         // the name filter are kept.
         IEnumerable<ModelRenderMaterial> llProperties =
-          doc.RenderMaterials.SelectMany(x => GetContent(x))
+          doc.RenderMaterials.SelectMany(x => GetContent(x, null))
              .OfType<RenderMaterial>()
              .Where(x => PassFilter(x, name, param)).Select(x => (ModelRenderMaterial)x);
 

@@ -66,10 +66,10 @@ namespace IOComponents.Rhinoceros.Render
             {
                 // Textures are gathered from three sources in order: those nested in materials,
                 // then in environments, then the document's own texture table. Each is passed to
-                // GetContent with false, and only RenderTexture results are kept.
-                var res = doc.RenderMaterials.SelectMany(x => GetContent(x, false))
-                    .OfType<RenderTexture>().Concat(doc.RenderEnvironments.SelectMany(x => GetContent(x, false))
-                    .OfType<RenderTexture>().Concat(doc.RenderTextures.SelectMany(x => GetContent(x, false))
+                // GetContent with null, which walks its children, and only RenderTexture results are kept.
+                var res = doc.RenderMaterials.SelectMany(x => GetContent(x, null))
+                    .OfType<RenderTexture>().Concat(doc.RenderEnvironments.SelectMany(x => GetContent(x, null))
+                    .OfType<RenderTexture>().Concat(doc.RenderTextures.SelectMany(x => GetContent(x, null))
                     .OfType<RenderTexture>()))
                     .Where(x => PassFilter(x, name, param))
                     .Select(x => (ModelRenderTexture)x)

@@ -18,9 +18,6 @@ using Grasshopper.Rhinoceros;
 using Grasshopper.Rhinoceros.Display;
 using Grasshopper.Rhinoceros.Display.Params;
 using Grasshopper.Rhinoceros.Model;
-using Grasshopper.Rhinoceros.ModelContent.Params;
-using Grasshopper.Rhinoceros.Commands;
-using Grasshopper.Rhinoceros.Geometry.Params;
 
 namespace IOComponents.Rhinoceros.Viewports
 {

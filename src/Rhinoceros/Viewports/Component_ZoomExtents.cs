@@ -18,7 +18,6 @@ using Rhino.Collections;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Display;
 using Grasshopper.Rhinoceros.Display.Params;
-using Grasshopper.Rhinoceros.Display.Special;
 
 namespace IOComponents.Rhinoceros.Viewports
 {
@@ -78,7 +77,7 @@ namespace IOComponents.Rhinoceros.Viewports
       // world axes.
       var xform = viewport.GetXform(CoordinateSystem.World, CoordinateSystem.Camera);
 
-      foreach (var item in extents)
+      foreach (var item in extents ?? Array.Empty<IGH_GeometricGoo>())
       {
         // Null items in the list are skipped instead of stopping the solve.
         if (item is null) continue;

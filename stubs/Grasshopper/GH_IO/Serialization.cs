@@ -63,6 +63,7 @@ namespace GH_IO.Serialization
         GH_IReader FindChunk(string name, int index);
         int ChunkCount { get; }
         GH_IReader[] Chunks { get; }
+        void AddMessage(string message, GH_Message_Type type);
     }
 
     /// <summary>A chunk of named items and sub-chunks, in memory.</summary>

@@ -9,7 +9,7 @@ namespace Grasshopper.Kernel
     public enum GH_DataMapping { None, Flatten, Graft }
     public enum GH_SolutionPhase { Blank, Collecting, Collected, Computing, Computed, Failed, None }
     public enum GH_SolutionMode { Default, Silent, CommandLine }
-    public enum GH_SolutionState { Idle, Process }
+    public enum GH_ProcessStep { Idle, Process }
     public enum GH_LibraryLicense { unset, opensource, free, commercial, developer }
     public enum GH_ObjectEventType { Custom, NickName, NickNameAccepted, Icon, IconDisplayMode, Sources, Layout, PersistentData, Selected, Enabled, Preview, DataMatching }
     public enum GH_DocumentContext { None, Loaded, Unloaded, Open, Close, Lock, Unlock }

@@ -114,12 +114,15 @@ namespace Grasshopper.Kernel
 
             var access = new GH_DataAccess(this);
             BeforeSolveInstance();
+            var outer = SolvingComponent.Current;
+            SolvingComponent.Current = this;
             foreach (var _ in access.Iterations())
             {
                 try { SolveInstance(access); }
                 catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message); }
                 RunCount++;
             }
+            SolvingComponent.Current = outer;
             AfterSolveInstance();
             foreach (var p in Params.Output) p.Phase = GH_SolutionPhase.Computed;
             Phase = GH_SolutionPhase.Computed;

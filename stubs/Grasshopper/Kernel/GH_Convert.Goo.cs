@@ -35,6 +35,7 @@ namespace Grasshopper.Kernel
             {
                 case IGH_GeometricGoo goo: return goo;
                 case IGH_Goo goo: return ToGeometricGoo(goo.ScriptVariable());
+                case string text: return TryConvert(text, out Point3d point) ? new GH_Point(point) : TryConvert(text, out Curve curve) ? new GH_Curve(curve) : null;
                 case Point3d p: return new GH_Point(p);
                 case Vector3d v: return new GH_Vector(v);
                 case Plane p: return new GH_Plane(p);
@@ -46,6 +47,8 @@ namespace Grasshopper.Kernel
                 case Curve c: return new GH_Curve(c);
                 case Brep b: return new GH_Brep(b);
                 case Mesh m: return new GH_Mesh(m);
+                case Light l: return new GH_Light(l);
+                case BoundingBox b: return new GH_Box(b);
                 default: return null;
             }
         }

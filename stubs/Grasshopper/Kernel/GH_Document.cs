@@ -38,7 +38,7 @@ namespace Grasshopper.Kernel
         public IList<IGH_DocumentObject> Objects => objects.AsReadOnly();
         public int ObjectCount => objects.Count;
         public GH_UndoServer UndoServer { get; } = new GH_UndoServer();
-        public GH_SolutionState SolutionState { get; private set; }
+        public GH_ProcessStep SolutionState { get; private set; }
         public Rhino.RhinoDoc RhinoDocument { get; set; }
 
         public event EventHandler<GH_SolutionEventArgs> SolutionStart;
@@ -84,7 +84,7 @@ namespace Grasshopper.Kernel
             {
                 pending = false;
                 solving = true;
-                SolutionState = GH_SolutionState.Process;
+                SolutionState = GH_ProcessStep.Process;
                 try
                 {
                     SolutionStart?.Invoke(this, new GH_SolutionEventArgs(this));
@@ -94,7 +94,7 @@ namespace Grasshopper.Kernel
                 finally
                 {
                     solving = false;
-                    SolutionState = GH_SolutionState.Idle;
+                    SolutionState = GH_ProcessStep.Idle;
                 }
                 SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this));
                 var due = scheduled.ToList();

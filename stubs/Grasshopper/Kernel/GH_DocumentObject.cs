@@ -26,7 +26,7 @@ namespace Grasshopper.Kernel
 
     public delegate void ObjectChangedEventHandler(IGH_DocumentObject sender, GH_ObjectChangedEventArgs e);
 
-    public interface IGH_DocumentObject : IGH_InstanceDescription, GH_ISerializable
+    public partial interface IGH_DocumentObject : IGH_InstanceDescription, GH_ISerializable
     {
         Guid ComponentGuid { get; }
         GH_Exposure Exposure { get; }

@@ -12,7 +12,7 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel
 {
-    public interface IGH_Param : IGH_ActiveObject
+    public partial interface IGH_Param : IGH_ActiveObject
     {
         Type Type { get; }
         string TypeName { get; }
@@ -163,6 +163,15 @@ namespace Grasshopper.Kernel
         {
             CollectData();
             Phase = GH_SolutionPhase.Computed;
+        }
+
+        /// <summary>A component's parameter expires its component; a free parameter expires itself.</summary>
+        public override void ExpireSolution(bool recompute)
+        {
+            var top = Attributes?.GetTopLevel?.DocObject;
+            if (top == null || top == (IGH_DocumentObject)this) { base.ExpireSolution(recompute); return; }
+            ClearData();
+            top.ExpireSolution(recompute);
         }
 
         protected override void ExpireDownStreamObjects()

@@ -8,7 +8,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel
 {
-    public interface IGH_PreviewArgs
+    public partial interface IGH_PreviewArgs
     {
         RhinoViewport Viewport { get; }
         DisplayPipeline Display { get; }

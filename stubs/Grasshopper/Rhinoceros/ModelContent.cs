@@ -15,11 +15,13 @@ namespace Grasshopper.Rhinoceros
     public abstract partial class ModelContent : ModelData, IGH_UserTextHolder, IGH_BakeAwareData
     {
         /// <summary>The settings every kind of content shares; the kinds add their own.</summary>
-        public new abstract class Attributes : ModelData.Attributes
+        public new abstract partial class Attributes : ModelData.Attributes
         {
             public Guid? Id { get; set; }
             public ModelContentName Name { get; set; }
-            public ModelContent Parent { get; set; }
+            ModelContent parent;
+            /// <summary>Setting a parent drops the path set, so that the path follows the parent.</summary>
+            public ModelContent Parent { get => parent; set { parent = value; Path = null; } }
             /// <summary>The full path; when unset, the parent's path and the name.</summary>
             public string Path { get; set; }
             public string Notes { get; set; }
@@ -56,8 +58,10 @@ namespace Grasshopper.Rhinoceros
         public override ModelData.Attributes Attribs => values;
 
         public Guid? Id => values.Id;
-        public ModelContentName Name => values.Name;
-        public ModelContent Parent => values.Parent;
+        /// <summary>The name set, else the last part of the path set.</summary>
+        public ModelContentName Name => !values.Name.IsEmpty || values.Path is null ? values.Name : values.Path.Substring(values.Path.LastIndexOf(ModelContentName.Separator, StringComparison.Ordinal) is int i && i >= 0 ? i + ModelContentName.Separator.Length : 0);
+        /// <summary>The parent's path; empty for content at the root.</summary>
+        public ModelContentName Parent => values.Parent?.Path;
         /// <summary>The full path: the one set (its last part renamed to the name), else the parent's path and the name.</summary>
         public string Path
         {
@@ -72,7 +76,7 @@ namespace Grasshopper.Rhinoceros
                     return at < 0 ? Name.ToString() : path.Substring(0, at + ModelContentName.Separator.Length) + Name;
                 }
                 if (Name.IsEmpty) return null;
-                return Parent?.Path is string parent ? parent + ModelContentName.Separator + Name : Name.ToString();
+                return values.Parent?.Path is string parent ? parent + ModelContentName.Separator + Name : Name.ToString();
             }
         }
         public string Notes => values.Notes;

@@ -10,7 +10,7 @@ using Rhino;
 namespace Grasshopper.Rhinoceros
 {
     /// <summary>Content that holds user text.</summary>
-    public interface IGH_UserTextHolder
+    public partial interface IGH_UserTextHolder
     {
         ModelUserText UserText { get; }
     }

@@ -193,6 +193,7 @@ namespace Rhino.FileIO
             ReadUserStrings(model, doc.SetUserString);
 
             doc.Layers.Items.Clear();
+            doc.Linetypes.Items.Clear();
             ReadComponents(model, "layers", "layer", doc.Layers, () => new Layer());
             ReadComponents(model, "linetypes", "linetype", doc.Linetypes, () => new Linetype());
             ReadComponents(model, "materials", "material", doc.Materials, () => new Material());

@@ -26,13 +26,14 @@ namespace Grasshopper.Kernel.Parameters
     public partial class Param_Arc : GH_StandardParam<GH_Arc> { public Param_Arc() : base("Arc", "Arc", "Contains a collection of arcs") { } }
     public partial class Param_Surface : GH_StandardParam<GH_Surface> { public Param_Surface() : base("Surface", "Srf", "Contains a collection of surfaces") { } }
     public partial class Param_Brep : GH_StandardParam<GH_Brep> { public Param_Brep() : base("Brep", "Brep", "Contains a collection of breps") { } }
+    public partial class Param_Transform : GH_StandardParam<GH_Transform> { public Param_Transform() : base("Transform", "X", "Contains a collection of transformations") { } }
     public partial class Param_Mesh : GH_StandardParam<GH_Mesh> { public Param_Mesh() : base("Mesh", "Mesh", "Contains a collection of meshes") { } }
 
     public partial class Param_Curve : GH_StandardParam<GH_Curve>
     {
         public Param_Curve() : base("Curve", "Crv", "Contains a collection of curves") { }
         /// <summary>Curves are reparameterised to the domain 0 to 1 as they are collected.</summary>
-        public bool Reparameterize { get; set; }
+        public bool? Reparameterize { get; set; }
     }
 
     public partial class Param_Number : GH_StandardParam<GH_Number>

@@ -196,4 +196,21 @@ namespace Grasshopper.Kernel.Types
         public override string ToString() => m_value.ToString();
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
+
+    public partial class GH_Transform : GH_Goo<Transform>
+    {
+        public GH_Transform() { m_value = Rhino.Geometry.Transform.Identity; }
+        public GH_Transform(Transform value) : base(value) { }
+        public override bool IsValid => m_value.IsValid;
+        public override string TypeName => "Transform";
+        public override string TypeDescription => "A transformation matrix";
+        public override IGH_Goo Duplicate() => new GH_Transform(m_value);
+        public override string ToString() => m_value.ToString();
+        public override bool CastFrom(object source)
+        {
+            if (source is IGH_Goo goo) source = goo.ScriptVariable();
+            if (source is string text) return Rhino.Geometry.Transform.TryParse(text, out m_value);
+            return base.CastFrom(source);
+        }
+    }
 }

@@ -4,7 +4,7 @@ namespace Grasshopper.Rhinoceros.Annotations
     /// <summary>An annotation style, by name.</summary>
     public partial class ModelAnnotationStyle : ModelContent
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelAnnotationStyle((Attributes)Copy());
         }

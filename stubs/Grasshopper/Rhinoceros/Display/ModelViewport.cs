@@ -10,7 +10,7 @@ namespace Grasshopper.Rhinoceros.Display
     /// <summary>A model viewport (Top, Front, Perspective...).</summary>
     public partial class ModelStandardViewport : ModelViewport
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelStandardViewport((Attributes)Copy());
         }
@@ -27,7 +27,7 @@ namespace Grasshopper.Rhinoceros.Display
     /// <summary>A page viewport (a layout).</summary>
     public partial class ModelPageViewport : ModelViewport
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelPageViewport((Attributes)Copy());
         }

@@ -4,7 +4,7 @@ namespace Grasshopper.Rhinoceros.Drafting
     /// <summary>A hatch pattern, by name.</summary>
     public partial class ModelHatchPattern : ModelContent
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelHatchPattern((Attributes)Copy());
         }

@@ -8,7 +8,7 @@ namespace Grasshopper.Rhinoceros.Drafting
     /// <summary>A linetype, by name; Continuous is the document's built-in solid line.</summary>
     public partial class ModelLinetype : ModelContent
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelLinetype((Attributes)Copy());
         }

@@ -103,7 +103,7 @@ namespace Grasshopper.Rhinoceros.Model
             var index = -1;
             var parentId = Guid.Empty;
             var names = Path.Split(new[] { ModelContentName.Separator }, StringSplitOptions.None);
-            if (Parent is ModelLayer parent && parent.ToLayerIndex(doc) is int parentIndex && parentIndex >= 0)
+            if (Content.Parent is ModelLayer parent && parent.ToLayerIndex(doc) is int parentIndex && parentIndex >= 0)
             {
                 parentId = doc.Layers[parentIndex].Id;
                 names = new[] { doc.Layers[parentIndex].FullPath, names[names.Length - 1] };

@@ -20,10 +20,16 @@ namespace Grasshopper.Rhinoceros.Params
         /// <summary>Wildcards (* any text, ? one character, # one digit, [abc] one of) by default.</summary>
         public MatchMethod Method { get; set; } = MatchMethod.Wildcard;
 
-        /// <summary>True where text matches the pattern by this parameter's method; a null text never matches.</summary>
+        /// <summary>True where text matches the pattern by this parameter's method; reversed when Negate is set; a null pattern matches all.</summary>
         public bool MatchText(string text, string pattern, bool ignoreCase, CultureInfo culture)
         {
-            if (text is null || pattern is null) return false;
+            if (pattern is null) return true;
+            if (text is null) return Negate;
+            return Match(text, pattern, ignoreCase, culture) != Negate;
+        }
+
+        bool Match(string text, string pattern, bool ignoreCase, CultureInfo culture)
+        {
             culture = culture ?? CultureInfo.InvariantCulture;
             var compare = ignoreCase ? CompareOptions.IgnoreCase : CompareOptions.None;
             switch (Method)

@@ -8,7 +8,7 @@ namespace Grasshopper.Rhinoceros.Render
     /// <summary>A render material, by name; Default is the document's default material.</summary>
     public partial class ModelRenderMaterial : ModelContent
     {
-        public new class Attributes : ModelContent.Attributes
+        public new partial class Attributes : ModelContent.Attributes
         {
             public override ModelData ToModelData() => new ModelRenderMaterial((Attributes)Copy());
         }
@@ -49,7 +49,7 @@ namespace Grasshopper.Rhinoceros.Render
         {
             if (IsDefault) return -1;
             var index = doc.Materials.Find(Name.ToString(), true);
-            return index >= 0 ? index : doc.Materials.Add(new Material { Name = Name.ToString() });
+            return index >= 0 ? index : doc.Materials.Add(new Material { Name = Name.ToString(), RenderMaterial = RenderMaterial });
         }
 
         public override bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)

@@ -9,8 +9,6 @@ namespace Rhino.DocObjects.Tables
     {
         internal LinetypeTable(RhinoDoc document) : base(document) { }
 
-        public double LinetypeScale { get; set; } = 1.0;
-
         // -1 for an invalid name or one the table already holds.
         public int Add(Linetype linetype)
         {

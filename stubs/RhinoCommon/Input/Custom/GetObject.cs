@@ -1,6 +1,7 @@
 // Stand-in for the CAD host's command line (Rhino.Input.Custom.GetObject): objects of the active
-// document picked by typing their ids (one or more on a line); objects already selected are taken
-// at once when preselection is on. An object the filters refuse is named and skipped.
+// document picked by typing their ids, or "#N" for the Nth object of the document (one or more on
+// a line); objects already selected are taken at once when preselection is on. An object the
+// filters refuse is named and skipped.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,7 +59,8 @@ namespace Rhino.Input.Custom
             {
                 foreach (var word in text.Split(new[] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    var obj = Guid.TryParse(word, out var id) ? document?.Objects.FindId(id) : null;
+                    var obj = Guid.TryParse(word, out var id) ? document?.Objects.FindId(id)
+                        : word.StartsWith("#") && int.TryParse(word.Substring(1), out var n) && n >= 1 ? document?.Objects.Skip(n - 1).FirstOrDefault() : null;
                     if (obj is null) CommandLine.Message($"No object \"{word}\" in the document.");
                     else if (picked.Any(r => r.ObjectId == obj.Id)) CommandLine.Message($"{obj} is already picked.");
                     else if (!Accepts(obj)) CommandLine.Message($"{obj} cannot be picked here.");
