@@ -28,6 +28,7 @@ namespace Run
             this.output = output;
             EtoPlatform.CommandLinePlatform.Initialize();
             RhinoDocument = Rhino.RhinoDoc.Create(null);
+            Rhino.RhinoDoc.ActiveDoc = RhinoDocument;
             Document = new GH_Document { RhinoDocument = RhinoDocument };
         }
 
@@ -214,7 +215,8 @@ namespace Run
             if (!(obj is IGH_PreviewObject preview)) { output.WriteLine($"  {obj.NickName} has no preview"); return; }
             // The object is selected first, as a user clicks it to look at its preview.
             obj.Attributes.Selected = true;
-            var args = new GH_PreviewArgs(new Rhino.Display.DisplayPipeline(new Rhino.Display.RhinoViewport(), output));
+            var viewport = RhinoDocument.Views?.ActiveView?.MainViewport ?? new Rhino.Display.RhinoViewport();
+            var args = new GH_PreviewArgs(new Rhino.Display.DisplayPipeline(viewport, output));
             preview.DrawViewportMeshes(args);
             preview.DrawViewportWires(args);
         }

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace IOComponents.Tests
 {
+  [Collection("Console")]
   public class DataIOTests
   {
     [Fact]

@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
 
+// The host's document events and the console are shared by every test: run them one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IOComponents.Tests
 {
   /// <summary>The start program's host, loaded with the plug-in, as each test's program.</summary>

@@ -73,7 +73,7 @@ namespace Grasshopper.Rhinoceros
             return (ModelContent)attributes.ToModelData();
         }
 
-        /// <summary>The model content of a document object or table entry, referring to it; model content itself is kept.</summary>
+        /// <summary>The model content of a document object, table entry, render content or named view, referring to it; model content itself is kept.</summary>
         public static ModelContent Cast(object value)
         {
             ModelContent content;
@@ -84,12 +84,17 @@ namespace Grasshopper.Rhinoceros
                 case Layer layer: content = (ModelLayer)layer; break;
                 case InstanceDefinition definition: content = (ModelInstanceDefinition)definition; break;
                 case Linetype linetype: content = (ModelLinetype)linetype; break;
+                case HatchPattern pattern: content = (ModelHatchPattern)pattern; break;
                 case Material material: content = (ModelRenderMaterial)material; break;
+                case Rhino.Render.RenderMaterial material: content = (ModelRenderMaterial)material; break;
+                case Rhino.Render.RenderEnvironment environment: content = (ModelRenderEnvironment)environment; break;
+                case Rhino.Render.RenderTexture texture: content = (ModelRenderTexture)texture; break;
+                case ViewInfo view: return Display.ModelNamedView.Cast(view);
                 default: return null;
             }
-            var component = (ModelComponent)value;
-            if (component.Document != null) content.values.RuntimeId = new ModelContentId(component.Document, component.Id);
-            content.ReferenceID = component.Id;
+            var (doc, id) = value is Rhino.Render.RenderContent render ? (render.DocumentOwner, render.Id) : (((ModelComponent)value).Document, ((ModelComponent)value).Id);
+            if (doc != null) content.values.RuntimeId = new ModelContentId(doc, id);
+            content.ReferenceID = id;
             return content;
         }
 
@@ -185,7 +190,8 @@ namespace Grasshopper.Rhinoceros
         /// <summary>The content of a document id as it is now; where it is gone, a copy of this marked deleted.</summary>
         public IGH_ModelContent PullContent(ModelContentId id)
         {
-            if (Cast(id.Document?.Manifest.FindId(id.ContentId)) is ModelContent content) return content;
+            var doc = id.Document;
+            if (Cast((object)doc?.Manifest.FindId(id.ContentId) ?? Rhino.Render.RenderContent.FromId(doc, id.ContentId)) is ModelContent content) return content;
             var gone = Content.Copy();
             gone.Deleted = true;
             gone.RuntimeId = id;

@@ -20,10 +20,12 @@ namespace Grasshopper.Rhinoceros
             public Guid? Id { get; set; }
             public ModelContentName Name { get; set; }
             ModelContent parent;
-            /// <summary>Setting a parent drops the path set, so that the path follows the parent.</summary>
-            public ModelContent Parent { get => parent; set { parent = value; Path = null; } }
-            /// <summary>The full path; when unset, the parent's path and the name.</summary>
-            public string Path { get; set; }
+            string path;
+            /// <summary>Setting a parent drops the path set (the name stays), so that the path follows the parent.</summary>
+            public ModelContent Parent { get => parent; set { if (Name.IsEmpty && path != null) Name = LastPart(path); parent = value; path = null; } }
+            /// <summary>The full path; when unset, the parent's path and the name. Setting a path names the content by its last part.</summary>
+            public string Path { get => path; set { path = value; if (value != null) Name = LastPart(value); } }
+            static string LastPart(string path) => path.Substring(path.LastIndexOf(ModelContentName.Separator, StringComparison.Ordinal) is int i && i >= 0 ? i + ModelContentName.Separator.Length : 0);
             public string Notes { get; set; }
             public ModelTags Tags { get; set; }
             public ModelUserText UserText { get; set; }
@@ -58,8 +60,7 @@ namespace Grasshopper.Rhinoceros
         public override ModelData.Attributes Attribs => values;
 
         public Guid? Id => values.Id;
-        /// <summary>The name set, else the last part of the path set.</summary>
-        public ModelContentName Name => !values.Name.IsEmpty || values.Path is null ? values.Name : values.Path.Substring(values.Path.LastIndexOf(ModelContentName.Separator, StringComparison.Ordinal) is int i && i >= 0 ? i + ModelContentName.Separator.Length : 0);
+        public ModelContentName Name => values.Name;
         /// <summary>The parent's path; empty for content at the root.</summary>
         public ModelContentName Parent => values.Parent?.Path;
         /// <summary>The full path: the one set (its last part renamed to the name), else the parent's path and the name.</summary>

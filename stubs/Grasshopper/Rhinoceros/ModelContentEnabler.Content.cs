@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Grasshopper.Rhinoceros.Drafting;
 using Grasshopper.Rhinoceros.Model;
 using Grasshopper.Rhinoceros.Render;
+using Rhino.Display;
 using Rhino.DocObjects;
 
 namespace Grasshopper.Rhinoceros
@@ -60,23 +61,32 @@ namespace Grasshopper.Rhinoceros
         {
             switch (content)
             {
+                case LightObject _: return ContentType.Light;
                 case RhinoObject _: case ModelObject _: return ContentType.Object;
                 case InstanceDefinition _: case ModelInstanceDefinition _: return ContentType.Block;
                 case Layer _: case ModelLayer _: return ContentType.Layer;
                 case Linetype _: case ModelLinetype _: return ContentType.Linetype;
                 case Material _: case ModelRenderMaterial _: return ContentType.Material;
-                case ModelHatchPattern _: return ContentType.Hatching;
-                case Annotations.ModelAnnotationStyle _: return ContentType.DimStyle;
+                case HatchPattern _: case ModelHatchPattern _: return ContentType.Hatching;
+                case DimensionStyle _: case Annotations.ModelAnnotationStyle _: return ContentType.DimStyle;
+                case Rhino.Render.RenderMaterial _: return ContentType.RenderMaterial;
+                case Rhino.Render.RenderTexture _: case ModelRenderTexture _: return ContentType.RenderTexture;
+                case Rhino.Render.RenderEnvironment _: case ModelRenderEnvironment _: return ContentType.RenderEnvironment;
+                case RhinoPageView _: return ContentType.PageView;
+                case RhinoView _: return ContentType.View;
+                case ViewInfo _: case Display.ModelNamedView _: return ContentType.ViewFinder;
                 default: return ContentType.None;
             }
         }
 
-        /// <summary>The id that tracks a document content; empty for anything else.</summary>
+        /// <summary>The id that tracks a document content (a view's is its main viewport's); empty for anything else.</summary>
         static Guid IdOf(object content)
         {
             switch (content)
             {
                 case ModelComponent component: return component.Id;
+                case Rhino.Render.RenderContent render: return render.Id;
+                case RhinoView view: return view.MainViewport.Id;
                 default: return Guid.Empty;
             }
         }
