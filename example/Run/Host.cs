@@ -159,15 +159,28 @@ namespace Run
             return null;
         }
 
-        /// <summary>Shows an input through the component's Inputs menu, as a user would pick it there.</summary>
+        /// <summary>
+        /// Shows an input through the component's Inputs menu, as a user picks it there: by its name,
+        /// or by trying each hidden one until the input with that nickname shows.
+        /// </summary>
         static IGH_Param ShowInput(IGH_DocumentObject obj, string name)
+        {
+            var hidden = InputItems(obj).Where(i => !i.Checked).Select(i => i.Text).ToList();
+            foreach (var text in hidden.Contains(name) ? new List<string> { name } : hidden)
+            {
+                InputItems(obj).First(i => i.Text == text).PerformClick();
+                if (Find(Inputs(obj), name) is IGH_Param shown) return shown;
+                InputItems(obj).First(i => i.Text == text).PerformClick();
+            }
+            return null;
+        }
+
+        static List<ToolStripMenuItem> InputItems(IGH_DocumentObject obj)
         {
             var menu = new ToolStripDropDown();
             obj.AppendMenuItems(menu);
             var inputs = Items(menu.Items).OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == "Inputs");
-            var item = inputs == null ? null : Items(inputs.DropDownItems).OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Text == name && !i.Checked);
-            item?.PerformClick();
-            return item == null ? null : Find(Inputs(obj), name);
+            return inputs == null ? new List<ToolStripMenuItem>() : inputs.DropDownItems.OfType<ToolStripMenuItem>().ToList();
         }
 
         void ClickMenu(IGH_DocumentObject obj, string text)

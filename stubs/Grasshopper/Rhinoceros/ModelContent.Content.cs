@@ -98,13 +98,17 @@ namespace Grasshopper.Rhinoceros
             return content;
         }
 
+        /// <summary>The document's table entry or object, render content, or view (by its main viewport) of an id; null for none.</summary>
+        static object FromId(RhinoDoc doc, Guid id)
+            => doc is null ? null : (object)doc.Manifest.FindId(id) ?? (object)Rhino.Render.RenderContent.FromId(doc, id) ?? doc.Views.Find(id);
+
         /// <summary>The id of the document content this stands for: the one it refers to, its own id, or a table entry of its name.</summary>
         public Guid? RuntimeId(RhinoDoc doc)
         {
             if (doc is null || values.Deleted) return null;
             if (values.RuntimeId is ModelContentId runtime && runtime.Document == doc)
-                return doc.Manifest.FindId(runtime.ContentId) != null ? runtime.ContentId : (Guid?)null;
-            if (Id is Guid id && doc.Manifest.FindId(id) != null) return id;
+                return FromId(doc, runtime.ContentId) != null ? runtime.ContentId : (Guid?)null;
+            if (Id is Guid id && FromId(doc, id) != null) return id;
             var name = Name.ToString();
             switch (this)
             {
@@ -165,7 +169,7 @@ namespace Grasshopper.Rhinoceros
             var track = context.TrackInfo;
             if (!track.IsEmpty)
             {
-                var found = doc.Manifest.FindId(id);
+                var found = FromId(doc, id);
                 ModelContentEnabler.Of(found).TrackContent(found, track);
                 foreach (var added in doc.Manifest.ComponentEnumerable().Where(x => !before.Contains(x.Id) && x.Id != id && !(x is RhinoObject)))
                     ModelContentEnabler.Of(added).TrackContent(added, track.With(null, null, null, 1, null));
@@ -190,8 +194,7 @@ namespace Grasshopper.Rhinoceros
         /// <summary>The content of a document id as it is now; where it is gone, a copy of this marked deleted.</summary>
         public IGH_ModelContent PullContent(ModelContentId id)
         {
-            var doc = id.Document;
-            if (Cast((object)doc?.Manifest.FindId(id.ContentId) ?? Rhino.Render.RenderContent.FromId(doc, id.ContentId)) is ModelContent content) return content;
+            if (Cast(FromId(id.Document, id.ContentId)) is ModelContent content) return content;
             var gone = Content.Copy();
             gone.Deleted = true;
             gone.RuntimeId = id;
