@@ -342,7 +342,7 @@ namespace IOComponents
       var end = index < shown.Count ? IndexOf(definitions, shown[index].Name) : definitions.Length;
       if (start < 0 || end < 0) return null;
       for (int i = start; i < end; i++)
-        if (definitions[i].Relevance != ParamRelevance.Binding && !shown.Any(x => x.Name == definitions[i].Param.Name))
+        if (!shown.Any(x => x.Name == definitions[i].Param.Name))
           return definitions[i];
       return null;
     }

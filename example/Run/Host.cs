@@ -40,7 +40,8 @@ namespace Run
         /// <summary>Loads a plug-in assembly: its library info, and every public component and parameter type.</summary>
         public void Load(Assembly assembly)
         {
-            var types = assembly.GetExportedTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && t.GetConstructor(Type.EmptyTypes) != null).ToList();
+            // As the editor does, every type with a public parameterless constructor counts, hidden and internal ones too.
+            var types = assembly.GetTypes().Where(t => !t.IsAbstract && !t.IsGenericTypeDefinition && !t.IsNested && t.GetConstructor(Type.EmptyTypes) != null).ToList();
             var infoType = types.FirstOrDefault(t => typeof(GH_AssemblyInfo).IsAssignableFrom(t));
             if (infoType != null)
             {
@@ -79,12 +80,22 @@ namespace Run
             if (init != null && obj is IGH_InitCodeAware aware) aware.SetInitCode(init.Substring(6));
             Document.AddObject(obj, false);
 
-            foreach (var group in options.Where(o => !o.StartsWith("!")).Select(Split).GroupBy(p => p.Key))
-                Wire(obj, group.Key, group.Select(p => p.Value).ToList());
-
-            Solve(obj);
-            foreach (var option in options.Where(o => o.StartsWith("!") && !o.StartsWith("!init=")))
+            // Tokens are done in order: the inputs given before an option are wired and solved
+            // before it is done, and those given after it are wired and solved at the end.
+            var pending = new List<KeyValuePair<string, string>>();
+            var solved = false;
+            foreach (var option in options.Where(o => !o.StartsWith("!init=")).Concat(new[] { "!end" }))
             {
+                if (!option.StartsWith("!")) { pending.Add(Split(option)); continue; }
+                if (pending.Count > 0 || !solved)
+                {
+                    foreach (var group in pending.GroupBy(p => p.Key))
+                        Wire(obj, group.Key, group.Select(p => p.Value).ToList());
+                    pending.Clear();
+                    Solve(obj);
+                    solved = true;
+                }
+                if (option == "!end") break;
                 if (option.StartsWith("!menu=")) ClickMenu(obj, option.Substring(6));
                 else if (option == "!button") ClickButton(obj);
                 else if (option == "!preview") { Preview(obj); continue; }
@@ -187,7 +198,12 @@ namespace Run
         {
             var menu = new ToolStripDropDown();
             obj.AppendMenuItems(menu);
-            var item = Items(menu.Items).FirstOrDefault(i => Matches(i.Text, text));
+            // "Parent>Item" picks an item of a submenu, where several submenus hold one name.
+            var path = text.Split('>');
+            IEnumerable<ToolStripItem> scope = Items(menu.Items);
+            foreach (var parent in path.Take(path.Length - 1))
+                scope = scope.OfType<ToolStripDropDownItem>().Where(i => Matches(i.Text, parent)).SelectMany(i => Items(i.DropDownItems)).ToList();
+            var item = scope.FirstOrDefault(i => Matches(i.Text, path.Last()));
             if (item == null)
                 throw new ArgumentException($"{obj.NickName} has no menu item '{text}'; items: {string.Join(", ", Items(menu.Items).Select(i => i.Text).Where(t => !string.IsNullOrEmpty(t)))}");
             output.WriteLine($"-- menu: {item.Text}");

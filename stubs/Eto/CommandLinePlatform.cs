@@ -1,4 +1,4 @@
-// Stand-in for the GUI toolkit's platform: Eto.Forms with one handler, the open-file dialog, answered on standard input.
+// Stand-in for the GUI toolkit's platform: Eto.Forms with the open-file dialog, answered on standard input, and the message box.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,10 +7,14 @@ using Eto.Forms;
 
 namespace EtoPlatform
 {
-    /// <summary>An Eto platform that knows only the open-file dialog.</summary>
+    /// <summary>An Eto platform that knows only the open-file dialog and the message box.</summary>
     public class CommandLinePlatform : Eto.Platform
     {
-        public CommandLinePlatform() => Add<OpenFileDialog.IHandler>(() => new OpenFileDialogHandler());
+        public CommandLinePlatform()
+        {
+            Add<OpenFileDialog.IHandler>(() => new OpenFileDialogHandler());
+            MessageBoxHandlers.Add(this);
+        }
 
         public override string ID => "CommandLine";
         public override bool IsDesktop => true;

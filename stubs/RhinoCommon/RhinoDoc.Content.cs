@@ -5,10 +5,7 @@ namespace Rhino
 {
     public sealed partial class RhinoDoc
     {
-        MeshingParameters meshingParameters;
-
-        /// <summary>The settings render meshes are made with; the default settings until others are set.</summary>
-        public MeshingParameters GetCurrentMeshingParameters() => (meshingParameters ?? MeshingParameters.Default).Duplicate();
-        public void SetCurrentMeshingParameters(MeshingParameters parameters) => meshingParameters = parameters?.Duplicate();
+        /// <summary>The settings render meshes are made with: the default ones, as no command changes them here.</summary>
+        public MeshingParameters GetCurrentMeshingParameters() => MeshingParameters.Default;
     }
 }

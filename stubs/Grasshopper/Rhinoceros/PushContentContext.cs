@@ -44,7 +44,7 @@ namespace Grasshopper.Rhinoceros
 
     /// <summary>
     /// Where and how content is pushed: the target document, the permissions, the tracking to give
-    /// the pushed content, the group its objects join, the attributes an object starts from (its id
+    /// the pushed content, the group its objects join (the pushing component is not kept), the attributes an object starts from (its id
     /// picks the object to update), and the content already pushed in this solution.
     /// </summary>
     public partial class PushContentContext
@@ -57,7 +57,6 @@ namespace Grasshopper.Rhinoceros
 
         public PushContentPermissions Permissions { get; }
         public IDictionary<(string, IGH_ModelContent), string> ObjectMap { get; private set; }
-        public IGH_DocumentObject Component { get; private set; }
         public ModelContentEnabler.TrackInfo TrackInfo { get; private set; } = ModelContentEnabler.TrackInfo.Empty;
         public string GroupName { get; private set; }
         public RhinoDoc Target { get; private set; }
@@ -73,7 +72,6 @@ namespace Grasshopper.Rhinoceros
             ModelContentEnabler.TrackInfo trackInfo, string groupName, RhinoDoc target, ObjectAttributes attributes)
         {
             ObjectMap = objectMap;
-            Component = component;
             TrackInfo = trackInfo ?? ModelContentEnabler.TrackInfo.Empty;
             GroupName = groupName;
             Target = target;

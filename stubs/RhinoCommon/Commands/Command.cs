@@ -1,16 +1,12 @@
-// Stand-in for the CAD host's SDK: commands, which never run here, and the undo events of the document.
+// Stand-in for the CAD host's SDK: commands, which never run here, so no command's undo record ends either.
 using System;
 
 namespace Rhino.Commands
 {
     public partial class UndoRedoEventArgs : EventArgs
     {
-        public UndoRedoEventArgs(uint undoSerialNumber, bool isBeforeEndRecording, bool isEndRecording)
-        {
-            UndoSerialNumber = undoSerialNumber; IsBeforeEndRecording = isBeforeEndRecording; IsEndRecording = isEndRecording;
-        }
+        internal UndoRedoEventArgs(bool isBeforeEndRecording, bool isEndRecording) { IsBeforeEndRecording = isBeforeEndRecording; IsEndRecording = isEndRecording; }
 
-        public uint UndoSerialNumber { get; }
         public bool IsBeforeEndRecording { get; }
         public bool IsEndRecording { get; }
     }
@@ -18,13 +14,11 @@ namespace Rhino.Commands
     public abstract partial class Command
     {
         public virtual Guid Id => GetType().GUID;
-        public abstract string EnglishName { get; }
 
         /// <summary>The ids of the commands running, innermost last; null when none runs, as always here.</summary>
         public static Guid[] GetCommandStack() => null;
 
+        /// <summary>Raised around the end of a command's undo record; no command runs here.</summary>
         public static event EventHandler<UndoRedoEventArgs> UndoRedo;
-
-        internal static void OnUndoRedo(RhinoDoc doc, UndoRedoEventArgs e) => UndoRedo?.Invoke(doc, e);
     }
 }

@@ -7,10 +7,8 @@ namespace Rhino.Display
     {
         public DisplayMaterial() { }
         public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
-        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
 
         public Color Diffuse { get; set; } = Color.White;
-        public double Transparency { get; set; }
         public override string ToString() => $"material {Diffuse.R},{Diffuse.G},{Diffuse.B}";
     }
 }

@@ -12,6 +12,5 @@ namespace Rhino.DocObjects
             if (linetype != null) LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
         }
 
-        public void RemoveCustomLinetype() => CustomLinetype = null;
     }
 }

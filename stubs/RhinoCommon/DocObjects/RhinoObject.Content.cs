@@ -21,8 +21,6 @@ namespace Rhino.DocObjects
 
         public int MeshCount(MeshType meshType, MeshingParameters parameters) => meshes.TryGetValue(meshType, out var list) ? list.Length : 0;
 
-        public Mesh[] GetMeshes(MeshType meshType) => meshes.TryGetValue(meshType, out var list) ? list : new Mesh[0];
-
         /// <summary>Meshes each face of the object on a 4 by 4 grid of its surface's domain; the count of meshes made.</summary>
         public int CreateMeshes(MeshType meshType, MeshingParameters parameters, bool ignoreCustomParameters)
         {
