@@ -1,7 +1,6 @@
 // Stand-in for the CAD host's SDK: the document, held in memory, with its tables, settings, undo records and events.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using Rhino.Collections;
@@ -20,11 +19,10 @@ namespace Rhino
         public uint DocumentSerialNumber => Document.RuntimeSerialNumber;
     }
 
-    public sealed partial class RhinoDoc : IDisposable
+    public sealed partial class RhinoDoc : Rhino.Runtime.UserStringHolder, IDisposable
     {
         static uint serialNumbers;
         static readonly List<RhinoDoc> openDocuments = new List<RhinoDoc>();
-        readonly NameValueCollection userStrings = new NameValueCollection();
         readonly List<uint> openUndoRecords = new List<uint>();
         uint undoSerialNumbers;
         UnitSystem modelUnitSystem = UnitSystem.Millimeters;
@@ -177,29 +175,11 @@ namespace Rhino
         #endregion
 
         #region user strings
-        public int UserStringCount => userStrings.Count;
-
-        // A null value removes the key.
-        public bool SetUserString(string key, string value)
-        {
-            if (string.IsNullOrEmpty(key))
-                return false;
-            if (value is null)
-                userStrings.Remove(key);
-            else
-                userStrings[key] = value;
-            return true;
-        }
-
         public void SetUserStrings(IEnumerable<KeyValuePair<string, string>> strings)
         {
             foreach (var item in strings ?? Enumerable.Empty<KeyValuePair<string, string>>())
                 SetUserString(item.Key, item.Value);
         }
-
-        public string GetUserString(string key) => key is null ? null : userStrings[key];
-
-        public NameValueCollection GetUserStrings() => new NameValueCollection(userStrings);
         #endregion
 
         #region undo

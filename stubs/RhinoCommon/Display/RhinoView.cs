@@ -78,12 +78,7 @@ namespace Rhino.Display
         public double PageHeight { get; set; }
         public string PaperName { get; set; } = string.Empty;
 
-        public bool SetUserString(string key, string value)
-        {
-            if (string.IsNullOrEmpty(key)) return false;
-            if (value is null) userStrings.Remove(key); else userStrings[key] = value;
-            return true;
-        }
+        public bool SetUserString(string key, string value) => Rhino.Runtime.UserStringHolder.Set(userStrings, key, value);
         public string GetUserString(string key) => key is null ? null : userStrings[key];
     }
 }

@@ -88,52 +88,24 @@ namespace Rhino.DocObjects
         }
 
         /// <summary>The patterns of a .pat file; null when it cannot be read or a line is not a pattern line.</summary>
-        public static HatchPattern[] ReadFromFile(string filename, bool quiet)
-        {
-            try
-            {
-                using (var reader = new StreamReader(filename))
-                    return Read(reader);
-            }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
-            {
-                return null;
-            }
-        }
+        public static HatchPattern[] ReadFromFile(string filename, bool quiet) => PatternFile.ReadFile(filename, Read);
 
         // "*Name, description" starts a pattern; each following line is
-        // "angle, base x, base y, shift, offset[, dash...]" with the angle in degrees; ";" starts a comment line.
-        static HatchPattern[] Read(TextReader reader)
+        // "angle, base x, base y, shift, offset[, dash...]" with the angle in degrees.
+        static HatchPattern[] Read(TextReader reader) => PatternFile.Read(reader, (name, description) => new HatchPattern { Name = name, Description = description }, (pattern, text) =>
         {
-            var patterns = new List<HatchPattern>();
-            string line;
-            while ((line = reader.ReadLine()) != null)
+            var fields = PatternFile.Numbers(text.Split(','));
+            if (fields is null || fields.Length < 5) return false;
+            var hatchLine = new HatchLine
             {
-                var text = line.Trim();
-                if (text.Length == 0 || text[0] == ';') continue;
-                if (text[0] == '*')
-                {
-                    var comma = text.IndexOf(',');
-                    patterns.Add(new HatchPattern
-                    {
-                        Name = (comma < 0 ? text.Substring(1) : text.Substring(1, comma - 1)).Trim(),
-                        Description = comma < 0 ? string.Empty : text.Substring(comma + 1).Trim(),
-                    });
-                    continue;
-                }
-                var fields = text.Split(',').Select(x => double.TryParse(x.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : double.NaN).ToArray();
-                if (patterns.Count == 0 || fields.Length < 5 || fields.Any(double.IsNaN)) return null;
-                var hatchLine = new HatchLine
-                {
-                    Angle = RhinoMath.ToRadians(fields[0]),
-                    BasePoint = new Point2d(fields[1], fields[2]),
-                    Offset = new Vector2d(fields[3], fields[4]),
-                };
-                hatchLine.SetDashes(fields.Skip(5));
-                patterns[patterns.Count - 1].lines.Add(hatchLine);
-            }
-            return patterns.ToArray();
-        }
+                Angle = RhinoMath.ToRadians(fields[0]),
+                BasePoint = new Point2d(fields[1], fields[2]),
+                Offset = new Vector2d(fields[3], fields[4]),
+            };
+            hatchLine.SetDashes(fields.Skip(5));
+            pattern.lines.Add(hatchLine);
+            return true;
+        });
 
         /// <summary>Writes the patterns in .pat form; false when the file cannot be written.</summary>
         public static bool WriteToFile(string filename, IEnumerable<HatchPattern> patterns)

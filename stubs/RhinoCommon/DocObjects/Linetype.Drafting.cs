@@ -1,7 +1,6 @@
 // Stand-in for the CAD host's SDK: a linetype's pattern, ends, joins, width and taper, the standard linetypes and the .lin file format.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Rhino.Geometry;
@@ -58,41 +57,17 @@ A, 0, -1
         }
 
         /// <summary>The linetypes of a .lin file; null when it cannot be read or a line is not a pattern line.</summary>
-        public static Linetype[] ReadFromFile(string path)
-        {
-            try
-            {
-                using (var reader = new StreamReader(path))
-                    return Read(reader);
-            }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
-            {
-                return null;
-            }
-        }
+        public static Linetype[] ReadFromFile(string path) => PatternFile.ReadFile(path, Read);
 
-        // "*Name[, description]" starts a linetype; the next line "A, length, ..." holds its pattern; ";" starts a comment line.
-        static Linetype[] Read(TextReader reader)
+        // "*Name[, description]" starts a linetype; the next line "A, length, ..." holds its pattern.
+        static Linetype[] Read(TextReader reader) => PatternFile.Read(reader, (name, description) => new Linetype { Name = name }, (linetype, text) =>
         {
-            var linetypes = new List<Linetype>();
-            string line;
-            while ((line = reader.ReadLine()) != null)
-            {
-                var text = line.Trim();
-                if (text.Length == 0 || text[0] == ';') continue;
-                if (text[0] == '*')
-                {
-                    var comma = text.IndexOf(',');
-                    linetypes.Add(new Linetype { Name = (comma < 0 ? text.Substring(1) : text.Substring(1, comma - 1)).Trim() });
-                    continue;
-                }
-                var fields = text.Split(',').Select(x => x.Trim()).ToList();
-                if (fields[0].Equals("A", StringComparison.OrdinalIgnoreCase)) fields.RemoveAt(0);
-                var lengths = fields.Select(x => double.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : double.NaN).ToArray();
-                if (linetypes.Count == 0 || lengths.Any(double.IsNaN)) return null;
-                linetypes[linetypes.Count - 1].SetSegments(lengths);
-            }
-            return linetypes.ToArray();
-        }
+            var fields = text.Split(',').Select(x => x.Trim()).ToList();
+            if (fields[0].Equals("A", StringComparison.OrdinalIgnoreCase)) fields.RemoveAt(0);
+            var lengths = PatternFile.Numbers(fields);
+            if (lengths is null) return false;
+            linetype.SetSegments(lengths);
+            return true;
+        });
     }
 }

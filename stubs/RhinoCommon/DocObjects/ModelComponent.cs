@@ -1,11 +1,10 @@
 // Stand-in for the CAD host's SDK: the base of every document table entry (id, name, index, state).
 using System;
-using System.Collections.Specialized;
 using System.Linq;
 
 namespace Rhino.DocObjects
 {
-    public abstract partial class ModelComponent
+    public abstract partial class ModelComponent : Rhino.Runtime.UserStringHolder
     {
         public virtual Guid Id { get; set; } = Guid.Empty;
 
@@ -22,35 +21,10 @@ namespace Rhino.DocObjects
 
         public RhinoDoc Document { get; internal set; }
 
-        NameValueCollection userStrings = new NameValueCollection();
-
-        public int UserStringCount => userStrings.Count;
-
-        // A null value removes the key.
-        public bool SetUserString(string key, string value)
-        {
-            if (string.IsNullOrEmpty(key))
-                return false;
-            if (value is null)
-                userStrings.Remove(key);
-            else
-                userStrings[key] = value;
-            return true;
-        }
-
-        public string GetUserString(string key) => key is null ? null : userStrings[key];
-
-        public NameValueCollection GetUserStrings() => new NameValueCollection(userStrings);
-
-        public bool DeleteUserString(string key) => SetUserString(key, null);
-
-        public void DeleteAllUserStrings() => userStrings.Clear();
-
         // A shallow copy with its own user strings, outside any document.
         protected T DuplicateComponent<T>() where T : ModelComponent
         {
-            var copy = (T)MemberwiseClone();
-            copy.userStrings = new NameValueCollection(userStrings);
+            var copy = CloneWithUserStrings<T>();
             copy.Index = -1;
             copy.Document = null;
             copy.IsDeleted = false;

@@ -1,15 +1,13 @@
 // Stand-in for the CAD host's SDK: the attributes of a document object (name, layer, colours, groups, user text).
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Drawing;
 
 namespace Rhino.DocObjects
 {
-    public partial class ObjectAttributes
+    public partial class ObjectAttributes : Rhino.Runtime.UserStringHolder
     {
         List<int> groups = new List<int>();
-        NameValueCollection userStrings = new NameValueCollection();
 
         public Guid ObjectId { get; set; }
         public string Name { get; set; }
@@ -41,9 +39,8 @@ namespace Rhino.DocObjects
 
         public ObjectAttributes Duplicate()
         {
-            var copy = (ObjectAttributes)MemberwiseClone();
+            var copy = CloneWithUserStrings<ObjectAttributes>();
             copy.groups = new List<int>(groups);
-            copy.userStrings = new NameValueCollection(userStrings);
             return copy;
         }
 
@@ -62,30 +59,6 @@ namespace Rhino.DocObjects
         public void RemoveFromGroup(int groupIndex) => groups.Remove(groupIndex);
 
         public void RemoveFromAllGroups() => groups.Clear();
-        #endregion
-
-        #region user strings
-        public int UserStringCount => userStrings.Count;
-
-        // A null value removes the key.
-        public bool SetUserString(string key, string value)
-        {
-            if (string.IsNullOrEmpty(key))
-                return false;
-            if (value is null)
-                userStrings.Remove(key);
-            else
-                userStrings[key] = value;
-            return true;
-        }
-
-        public string GetUserString(string key) => key is null ? null : userStrings[key];
-
-        public NameValueCollection GetUserStrings() => new NameValueCollection(userStrings);
-
-        public bool DeleteUserString(string key) => SetUserString(key, null);
-
-        public void DeleteAllUserStrings() => userStrings.Clear();
         #endregion
     }
 }

@@ -1,14 +1,11 @@
 // Stand-in for the CAD host's geometry SDK: the base of all geometry objects (Rhino.Geometry.GeometryBase) and the point object (Rhino.Geometry.Point).
 using System;
-using System.Collections.Specialized;
 using Rhino.DocObjects;
 
 namespace Rhino.Geometry;
 
-public abstract partial class GeometryBase : IDisposable
+public abstract partial class GeometryBase : Rhino.Runtime.UserStringHolder, IDisposable
 {
-    NameValueCollection userStrings = new NameValueCollection();
-
     public abstract ObjectType ObjectType { get; }
     public virtual bool IsValid => true;
 
@@ -29,28 +26,9 @@ public abstract partial class GeometryBase : IDisposable
     }
 
     /// <summary>A copy that shares nothing mutable with this one; kinds holding reference data override it.</summary>
-    public virtual GeometryBase Duplicate()
-    {
-        var copy = (GeometryBase)MemberwiseClone();
-        copy.userStrings = new NameValueCollection(userStrings);
-        return copy;
-    }
+    public virtual GeometryBase Duplicate() => CloneWithUserStrings<GeometryBase>();
 
     public virtual GeometryBase DuplicateShallow() => Duplicate();
-
-    public bool SetUserString(string key, string value)
-    {
-        if (string.IsNullOrEmpty(key)) return false;
-        if (value is null) userStrings.Remove(key);
-        else userStrings[key] = value;
-        return true;
-    }
-
-    public string GetUserString(string key) => key is null ? null : userStrings[key];
-    public NameValueCollection GetUserStrings() => new NameValueCollection(userStrings);
-    public int UserStringCount => userStrings.Count;
-    public bool DeleteUserString(string key) => SetUserString(key, null);
-    public void DeleteAllUserStrings() => userStrings.Clear();
 
     public void Dispose() { }
 }

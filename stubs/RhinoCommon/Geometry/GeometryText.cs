@@ -78,6 +78,21 @@ internal static partial class GeometryText
         return true;
     }
 
+    /// <summary>The principal axes of the points about their centroid: eigenvalues of their scatter matrix ascending, axes to match.</summary>
+    public static Point3d PrincipalAxes(List<Point3d> points, out double[] values, out Vector3d[] vectors)
+    {
+        var center = Point3d.Centroid(points);
+        var m = new double[3, 3];
+        foreach (var p in points)
+        {
+            var d = new[] { p.X - center.X, p.Y - center.Y, p.Z - center.Z };
+            for (int i = 0; i < 3; i++)
+                for (int j = 0; j < 3; j++) m[i, j] += d[i] * d[j];
+        }
+        SymmetricEigen(m, out values, out vectors);
+        return center;
+    }
+
     /// <summary>Eigen decomposition of a symmetric 3x3 matrix (Jacobi); eigenvalues ascending, vectors as columns.</summary>
     public static void SymmetricEigen(double[,] matrix, out double[] values, out Vector3d[] vectors)
     {

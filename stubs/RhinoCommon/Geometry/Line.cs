@@ -74,15 +74,7 @@ public partial struct Line : IEquatable<Line>
         fitLine = Unset;
         var list = points?.Where(p => p.IsValid).ToList();
         if (list is null || list.Count < 2) return false;
-        var center = Point3d.Centroid(list);
-        var m = new double[3, 3];
-        foreach (var p in list)
-        {
-            var d = new[] { p.X - center.X, p.Y - center.Y, p.Z - center.Z };
-            for (int i = 0; i < 3; i++)
-                for (int j = 0; j < 3; j++) m[i, j] += d[i] * d[j];
-        }
-        GeometryText.SymmetricEigen(m, out var values, out var vectors);
+        var center = GeometryText.PrincipalAxes(list, out var values, out var vectors);
         if (values[2] <= 0) return false;
         var direction = vectors[2];
         if ((list[list.Count - 1] - list[0]) * direction < 0) direction = -direction;

@@ -120,15 +120,7 @@ public partial struct Plane : IEquatable<Plane>
         var list = points?.Where(p => p.IsValid).ToList() ?? new List<Point3d>();
         if (list.Count < 2) return PlaneFitResult.Failure;
 
-        var center = Point3d.Centroid(list);
-        var m = new double[3, 3];
-        foreach (var p in list)
-        {
-            var d = new[] { p.X - center.X, p.Y - center.Y, p.Z - center.Z };
-            for (int i = 0; i < 3; i++)
-                for (int j = 0; j < 3; j++) m[i, j] += d[i] * d[j];
-        }
-        GeometryText.SymmetricEigen(m, out var values, out var vectors);
+        var center = GeometryText.PrincipalAxes(list, out var values, out var vectors);
         double scale = Math.Max(values[2], 0);
         if (scale <= 0) return PlaneFitResult.Failure;
 

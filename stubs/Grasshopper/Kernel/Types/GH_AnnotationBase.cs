@@ -83,22 +83,27 @@ namespace Grasshopper.Kernel.Types
             m_value is null ? "<null>" : $"{TypeName} \"{m_value.PlainText.Replace("\n", "\\n")}\" {m_value.Plane.Origin}{(Style is null ? "" : $" ({Style.Name})")}";
     }
 
-    public partial class GH_LinearDimension : GH_AnnotationBase
+    /// <summary>A kind of annotation: takes only annotations of type T.</summary>
+    public abstract class GH_AnnotationBase<T> : GH_AnnotationBase where T : AnnotationBase
+    {
+        protected GH_AnnotationBase() { }
+        protected GH_AnnotationBase(T value, ModelAnnotationStyle style) : base(value, style) { }
+        public new T Value { get => m_value as T; set => m_value = value; }
+        protected override bool Accepts(AnnotationBase annotation) => annotation is T;
+    }
+
+    public partial class GH_LinearDimension : GH_AnnotationBase<LinearDimension>
     {
         public GH_LinearDimension() { }
         public GH_LinearDimension(LinearDimension value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new LinearDimension Value { get => m_value as LinearDimension; set => m_value = value; }
         public override string TypeName => "Linear Dimension";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is LinearDimension;
     }
 
-    public partial class GH_AngularDimension : GH_AnnotationBase
+    public partial class GH_AngularDimension : GH_AnnotationBase<AngularDimension>
     {
         public GH_AngularDimension() { }
         public GH_AngularDimension(AngularDimension value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new AngularDimension Value { get => m_value as AngularDimension; set => m_value = value; }
         public override string TypeName => "Angular Dimension";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is AngularDimension;
 
         Point3d At(Point2d p) => Value.Plane.PointAt(p.X, p.Y);
 
@@ -120,49 +125,39 @@ namespace Grasshopper.Kernel.Types
         public Point3d DimlinePoint => At(Value.DimlinePoint);
     }
 
-    public partial class GH_RadialDimension : GH_AnnotationBase
+    public partial class GH_RadialDimension : GH_AnnotationBase<RadialDimension>
     {
         public GH_RadialDimension() { }
         public GH_RadialDimension(RadialDimension value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new RadialDimension Value { get => m_value as RadialDimension; set => m_value = value; }
         public override string TypeName => "Radial Dimension";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is RadialDimension;
     }
 
-    public partial class GH_OrdinateDimension : GH_AnnotationBase
+    public partial class GH_OrdinateDimension : GH_AnnotationBase<OrdinateDimension>
     {
         public GH_OrdinateDimension() { }
         public GH_OrdinateDimension(OrdinateDimension value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new OrdinateDimension Value { get => m_value as OrdinateDimension; set => m_value = value; }
         public override string TypeName => "Ordinate Dimension";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is OrdinateDimension;
     }
 
-    public partial class GH_Centermark : GH_AnnotationBase
+    public partial class GH_Centermark : GH_AnnotationBase<Centermark>
     {
         public GH_Centermark() { }
         public GH_Centermark(Centermark value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new Centermark Value { get => m_value as Centermark; set => m_value = value; }
         public override string TypeName => "Centermark";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is Centermark;
     }
 
-    public partial class GH_Leader : GH_AnnotationBase
+    public partial class GH_Leader : GH_AnnotationBase<Leader>
     {
         public GH_Leader() { }
         public GH_Leader(Leader value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new Leader Value { get => m_value as Leader; set => m_value = value; }
         public override string TypeName => "Leader";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is Leader;
     }
 
-    public partial class GH_TextEntity : GH_AnnotationBase
+    public partial class GH_TextEntity : GH_AnnotationBase<TextEntity>
     {
         public GH_TextEntity() { }
         public GH_TextEntity(TextEntity value, ModelAnnotationStyle style = null) : base(value, style) { }
-        public new TextEntity Value { get => m_value as TextEntity; set => m_value = value; }
         public override string TypeName => "Text";
-        protected override bool Accepts(AnnotationBase annotation) => annotation is TextEntity;
     }
 
     public partial class GH_TextDot : GH_GeometricGoo<TextDot>

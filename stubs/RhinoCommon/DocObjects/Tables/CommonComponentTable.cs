@@ -44,6 +44,34 @@ namespace Rhino.DocObjects.Tables
             return item is null || item.IsDeleted ? null : item;
         }
 
+        // The live entry of that name (case does not count), or null.
+        internal T Named(string name) => Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        // Takes a copy (with the item's id) of an item whose name is valid and not in the table yet; -1 otherwise.
+        internal int AddNamedCopy(T item, Func<T, T> duplicate)
+        {
+            if (item is null || !ModelComponent.IsValidComponentName(item.Name) || Named(item.Name) != null)
+                return -1;
+            var copy = duplicate(item);
+            copy.Id = item.Id;
+            return AddItem(copy);
+        }
+
+        // Puts a copy of newSettings (its name valid and no other entry's) in place of the live entry at index,
+        // which it returns; null when it cannot.
+        internal T ReplaceNamed(int index, T newSettings, Func<T, T> duplicate)
+        {
+            var item = Live(index);
+            var found = Named(newSettings?.Name);
+            if (item is null || !ModelComponent.IsValidComponentName(newSettings?.Name) || (found != null && found != item))
+                return null;
+            Items[index] = duplicate(newSettings);
+            Items[index].Id = item.Id;
+            Items[index].Index = index;
+            Items[index].Document = Document;
+            return item;
+        }
+
         public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -36,31 +36,23 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public int Find(string name) =>
-            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))?.Index ?? -1;
+        public int Find(string name) => Named(name)?.Index ?? -1;
 
         public DimensionStyle FindName(string name) => this[Find(name)];
 
         // -1 for an invalid name or one the table already holds.
         public int Add(DimensionStyle style)
         {
-            if (style is null || !ModelComponent.IsValidComponentName(style.Name) || Find(style.Name) >= 0) return -1;
-            var copy = style.Duplicate();
-            copy.Id = style.Id;
-            var index = AddItem(copy);
-            RhinoDoc.RaiseDimensionStyleTableEvent(new DimStyleTableEventArgs(Document, DimStyleTableEventType.Added, index, null, copy));
+            var index = AddNamedCopy(style, x => x.Duplicate());
+            if (index >= 0)
+                RhinoDoc.RaiseDimensionStyleTableEvent(new DimStyleTableEventArgs(Document, DimStyleTableEventType.Added, index, null, Items[index]));
             return index;
         }
 
         public bool Modify(DimensionStyle newSettings, int index, bool quiet)
         {
-            var style = Live(index);
-            var found = Find(newSettings?.Name);
-            if (style is null || !ModelComponent.IsValidComponentName(newSettings?.Name) || (found >= 0 && found != index)) return false;
-            Items[index] = newSettings.Duplicate();
-            Items[index].Id = style.Id;
-            Items[index].Index = index;
-            Items[index].Document = Document;
+            var style = ReplaceNamed(index, newSettings, x => x.Duplicate());
+            if (style is null) return false;
             RhinoDoc.RaiseDimensionStyleTableEvent(new DimStyleTableEventArgs(Document, DimStyleTableEventType.Modified, index, style, Items[index]));
             return true;
         }

@@ -44,8 +44,7 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public int Find(string groupName) =>
-            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, groupName, StringComparison.OrdinalIgnoreCase))?.Index ?? -1;
+        public int Find(string groupName) => Named(groupName)?.Index ?? -1;
 
         public RhinoObject[] GroupMembers(int groupIndex) =>
             Document.Objects.Where(x => x.Attributes.GetGroupList()?.Contains(groupIndex) == true).ToArray();

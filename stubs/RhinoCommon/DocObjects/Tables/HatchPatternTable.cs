@@ -27,17 +27,13 @@ namespace Rhino.DocObjects.Tables
         // -1 for an invalid name or one the table already holds.
         public int Add(HatchPattern pattern)
         {
-            if (pattern is null || !ModelComponent.IsValidComponentName(pattern.Name) || FindName(pattern.Name) != null)
-                return -1;
-            var copy = pattern.Duplicate();
-            copy.Id = pattern.Id;
-            var index = AddItem(copy);
-            RhinoDoc.RaiseHatchPatternTableEvent(new HatchPatternTableEventArgs(Document, HatchPatternTableEventType.Added, index, null, copy));
+            var index = AddNamedCopy(pattern, x => x.Duplicate());
+            if (index >= 0)
+                RhinoDoc.RaiseHatchPatternTableEvent(new HatchPatternTableEventArgs(Document, HatchPatternTableEventType.Added, index, null, Items[index]));
             return index;
         }
 
-        public HatchPattern FindName(string name) =>
-            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));
+        public HatchPattern FindName(string name) => Named(name);
 
         // A pattern still used by a live hatch is kept.
         public bool Delete(int index, bool quiet)

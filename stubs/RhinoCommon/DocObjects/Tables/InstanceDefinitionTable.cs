@@ -63,8 +63,7 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public InstanceDefinition Find(string instanceDefinitionName) =>
-            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
+        public InstanceDefinition Find(string instanceDefinitionName) => Named(instanceDefinitionName);
 
         public bool Modify(int idefIndex, string newName, string newDescription, bool quiet) =>
             Modify(idefIndex, newName, newDescription, Live(idefIndex)?.Url, Live(idefIndex)?.UrlDescription, quiet);

@@ -45,7 +45,7 @@ namespace Rhino.DocObjects.Tables
 
         public int Add(string layerName, Color layerColor) => Add(new Layer { Name = layerName, Color = layerColor });
 
-        public Layer FindName(string layerName) => Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, layerName, StringComparison.OrdinalIgnoreCase));
+        public Layer FindName(string layerName) => Named(layerName);
 
         public int FindByFullPath(string layerPath, int notFoundReturnValue) =>
             Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase))?.Index ?? notFoundReturnValue;

@@ -12,34 +12,23 @@ namespace Rhino.DocObjects.Tables
         // -1 for an invalid name or one the table already holds.
         public int Add(Linetype linetype)
         {
-            if (linetype is null || !ModelComponent.IsValidComponentName(linetype.Name) || Find(linetype.Name) >= 0)
-                return -1;
-            var copy = linetype.Duplicate();
-            copy.Id = linetype.Id;
-            var index = AddItem(copy);
-            RhinoDoc.RaiseLinetypeTableEvent(new LinetypeTableEventArgs(Document, LinetypeTableEventType.Added, index, null, copy));
+            var index = AddNamedCopy(linetype, x => x.Duplicate());
+            if (index >= 0)
+                RhinoDoc.RaiseLinetypeTableEvent(new LinetypeTableEventArgs(Document, LinetypeTableEventType.Added, index, null, Items[index]));
             return index;
         }
 
-        public int Find(string name) =>
-            Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))?.Index ?? -1;
+        public int Find(string name) => Named(name)?.Index ?? -1;
 
         public Linetype FindName(string name) => this[Find(name)];
 
         public bool Modify(Linetype newSettings, int index, bool quiet)
         {
-            var linetype = Live(index);
-            if (linetype is null || newSettings is null || !ModelComponent.IsValidComponentName(newSettings.Name))
-                return false;
-            var found = Find(newSettings.Name);
-            if (found >= 0 && found != index)
+            var linetype = ReplaceNamed(index, newSettings, x => x.Duplicate());
+            if (linetype is null)
                 return false;
             var old = linetype.Duplicate();
             old.Id = linetype.Id;
-            Items[index] = newSettings.Duplicate();
-            Items[index].Id = linetype.Id;
-            Items[index].Index = index;
-            Items[index].Document = Document;
             RhinoDoc.RaiseLinetypeTableEvent(new LinetypeTableEventArgs(Document, LinetypeTableEventType.Modified, index, old, Items[index]));
             return true;
         }

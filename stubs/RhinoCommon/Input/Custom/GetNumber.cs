@@ -1,102 +1,91 @@
 // Stand-in for the CAD host's command line (Rhino.Input.Custom.GetNumber, GetInteger): typed numbers
 // within optional limits; a number out of range is refused and asked again.
+using System;
 using System.Globalization;
 
 namespace Rhino.Input.Custom
 {
-    public partial class GetNumber : GetBaseClass
+    /// <summary>The getters of typed numbers: limits, a default that Enter gives, and the number typed.</summary>
+    public abstract class GetNumberBase<T> : GetBaseClass where T : struct, IConvertible
     {
-        double? lower, upper;
+        readonly string kind;
+        T? lower, upper;
         bool lowerStrict, upperStrict;
-        double? defaultNumber;
-        double number;
+        T? defaultValue;
+        T number;
 
-        public void SetLowerLimit(double lowerLimit, bool strictlyGreaterThan) { lower = lowerLimit; lowerStrict = strictlyGreaterThan; }
-        public void SetUpperLimit(double upperLimit, bool strictlyLessThan) { upper = upperLimit; upperStrict = strictlyLessThan; }
+        // kind names what is typed in the messages ("number", "integer").
+        protected GetNumberBase(string kind) { this.kind = kind; }
 
-        /// <summary>The number Enter gives.</summary>
-        public void SetDefaultNumber(double defaultNumber)
+        public void SetLowerLimit(T lowerLimit, bool strictlyGreaterThan) { lower = lowerLimit; lowerStrict = strictlyGreaterThan; }
+        public void SetUpperLimit(T upperLimit, bool strictlyLessThan) { upper = upperLimit; upperStrict = strictlyLessThan; }
+
+        protected void SetDefault(T value, string text)
         {
-            this.defaultNumber = defaultNumber;
-            SetCommandPromptDefault(Text(defaultNumber));
+            defaultValue = value;
+            SetCommandPromptDefault(text);
         }
 
-        public override void ClearDefault() { base.ClearDefault(); defaultNumber = null; }
+        public override void ClearDefault() { base.ClearDefault(); defaultValue = null; }
 
-        public double Number() => number;
+        public T Number() => number;
+
+        protected abstract bool TryParse(string text, out T value);
+
+        // How a limit is written in the message that refuses a number.
+        protected abstract string LimitText(T limit);
+
+        static double Value(T value) => value.ToDouble(CultureInfo.InvariantCulture);
 
         public GetResult Get() => Ask(text =>
         {
-            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
+            if (!TryParse(text, out var value))
             {
-                CommandLine.Message($"Unknown command option or number \"{text}\".");
+                CommandLine.Message($"Unknown command option or {kind} \"{text}\".");
                 return null;
             }
-            if (lower.HasValue && (lowerStrict ? value <= lower : value < lower))
+            var kindName = char.ToUpperInvariant(kind[0]) + kind.Substring(1);
+            if (lower.HasValue && (lowerStrict ? Value(value) <= Value(lower.Value) : Value(value) < Value(lower.Value)))
             {
-                CommandLine.Message($"Number must be {(lowerStrict ? "greater than" : "at least")} {Text(lower.Value)}.");
+                CommandLine.Message($"{kindName} must be {(lowerStrict ? "greater than" : "at least")} {LimitText(lower.Value)}.");
                 return null;
             }
-            if (upper.HasValue && (upperStrict ? value >= upper : value > upper))
+            if (upper.HasValue && (upperStrict ? Value(value) >= Value(upper.Value) : Value(value) > Value(upper.Value)))
             {
-                CommandLine.Message($"Number must be {(upperStrict ? "less than" : "at most")} {Text(upper.Value)}.");
+                CommandLine.Message($"{kindName} must be {(upperStrict ? "less than" : "at most")} {LimitText(upper.Value)}.");
                 return null;
             }
             number = value;
             return GetResult.Number;
         }, () =>
         {
-            if (!defaultNumber.HasValue) return Enter();
-            number = defaultNumber.Value;
+            if (!defaultValue.HasValue) return Enter();
+            number = defaultValue.Value;
             return GetResult.Number;
         });
     }
 
-    public partial class GetInteger : GetBaseClass
+    public partial class GetNumber : GetNumberBase<double>
     {
-        int? lower, upper;
-        bool lowerStrict, upperStrict;
-        int? defaultInteger;
-        int number;
+        public GetNumber() : base("number") { }
 
-        public void SetLowerLimit(int lowerLimit, bool strictlyGreaterThan) { lower = lowerLimit; lowerStrict = strictlyGreaterThan; }
-        public void SetUpperLimit(int upperLimit, bool strictlyLessThan) { upper = upperLimit; upperStrict = strictlyLessThan; }
+        /// <summary>The number Enter gives.</summary>
+        public void SetDefaultNumber(double defaultNumber) => SetDefault(defaultNumber, Text(defaultNumber));
+
+        protected override bool TryParse(string text, out double value) => double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+
+        protected override string LimitText(double limit) => Text(limit);
+    }
+
+    public partial class GetInteger : GetNumberBase<int>
+    {
+        public GetInteger() : base("integer") { }
 
         /// <summary>The integer Enter gives.</summary>
-        public void SetDefaultInteger(int defaultValue)
-        {
-            defaultInteger = defaultValue;
-            SetCommandPromptDefault(defaultValue.ToString(CultureInfo.InvariantCulture));
-        }
+        public void SetDefaultInteger(int defaultValue) => SetDefault(defaultValue, defaultValue.ToString(CultureInfo.InvariantCulture));
 
-        public override void ClearDefault() { base.ClearDefault(); defaultInteger = null; }
+        protected override bool TryParse(string text, out int value) => int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value);
 
-        public int Number() => number;
-
-        public GetResult Get() => Ask(text =>
-        {
-            if (!int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out var value))
-            {
-                CommandLine.Message($"Unknown command option or integer \"{text}\".");
-                return null;
-            }
-            if (lower.HasValue && (lowerStrict ? value <= lower : value < lower))
-            {
-                CommandLine.Message($"Integer must be {(lowerStrict ? "greater than" : "at least")} {lower}.");
-                return null;
-            }
-            if (upper.HasValue && (upperStrict ? value >= upper : value > upper))
-            {
-                CommandLine.Message($"Integer must be {(upperStrict ? "less than" : "at most")} {upper}.");
-                return null;
-            }
-            number = value;
-            return GetResult.Number;
-        }, () =>
-        {
-            if (!defaultInteger.HasValue) return Enter();
-            number = defaultInteger.Value;
-            return GetResult.Number;
-        });
+        protected override string LimitText(int limit) => limit.ToString();
     }
 }
