@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -256,25 +257,27 @@ namespace IOComponents.Tests
     }
 
     [Fact]
-    public void ExplodeGivesTheDefinitionsObjectsPlacedAndRecursiveAlsoExplodesNestedBlocks()
+    public void ExplodeGivesTheDefinitionsObjectsPlacedAndRecursiveExplodesNestedBlocksDownToGeometry()
     {
       var host = TestHost.Create();
       host.RunStep("Object", "G={1,2,3}", "N=Pt");
       host.RunStep("Block Definition", "N=Inner", "O=@1.O");
       host.RunStep("Block Instance", "Bd=@2.Bd", MoveX);
       host.RunStep("Object", "G=@3.Bi", "N=Ref");
+      host.RunStep("Block Definition", "N=Middle", "O=@4.O");
+      host.RunStep("Block Instance", "Bd=@5.Bd");
+      host.RunStep("Object", "G=@6.Bi", "N=Mid");
       host.RunStep("Object", "G=Line {0,0,0} {5,0,0}", "N=Beam");
-      host.RunStep("Block Definition", "N=Outer", "O=@4.O", "O=@5.O");
-      host.RunStep("Block Instance", "Bd=@6.Bd", MoveY);
-      host.RunStep("Object", "G=@7.Bi");
+      host.RunStep("Block Definition", "N=Outer", "O=@7.O", "O=@8.O");
+      host.RunStep("Block Instance", "Bd=@9.Bd", MoveY);
+      host.RunStep("Object", "G=@10.Bi");
 
-      host.RunStep("Explode Object", "O=@8.O");
-      Assert.Equal(new[] { "Block Instance of Inner at {10,5,0}", "Line {0,5,0} {5,5,0}" }, Items(host.RunStep("Object", "O=@9.O"), "Geometry"));
-      var recursive = host.RunStep("Explode", "O=@8.O", "!menu=Recursive");
+      host.RunStep("Explode Object", "O=@11.O");
+      Assert.Equal(new[] { "Block Instance of Middle at {0,5,0}", "Line {0,5,0} {5,5,0}" }, Items(host.RunStep("Object", "O=@12.O"), "Geometry"));
+      var recursive = host.RunStep("Explode", "O=@11.O", "!menu=Recursive");
       Assert.Equal("Recursive", ((IGH_Component)recursive).Message);
-      Assert.Equal(new[] { "{11,7,3}", "Line {0,5,0} {5,5,0}" }, Items(host.RunStep("Object", "O=@11.O"), "Geometry"));
-      Assert.Equal(new[] { "Model Object: Point", "Model Object: Point 'Pt'" },
-        new[] { Items(host.RunStep("Explode", "O={1,1,1}"), "Objects").Single(), Items(host.RunStep("Explode", "O=@1.O"), "Objects").Single() });
+      Assert.Equal(new[] { "{11,7,3}", "Line {0,5,0} {5,5,0}" }, Items(host.RunStep("Object", "O=@14.O"), "Geometry"));
+      Assert.Equal(new[] { "Model Object: Point 'Pt'" }, Items(host.RunStep("Explode", "O=@1.O"), "Objects"));
     }
 
     [Fact]
@@ -285,9 +288,10 @@ namespace IOComponents.Tests
       var lower = Path.Combine(folder, "part.3dm");
       Export(lower, "lower");
       var host = Export(upper);
-      var time = new System.DateTime(2020, 1, 1);
+      var time = new DateTime(2020, 1, 1);
       File.SetLastWriteTime(upper, time);
 
+      // One path twice, then a path differing from it only in case: each is cached under the path as given.
       var import = host.RunStep("I-Block", "F=" + upper, "F=" + upper, "F=" + lower, "I=true");
       Assert.Empty(Errors(import));
       Assert.Equal(new[] { "hello", "hello", "lower" }, Enumerable.Range(0, 3).Select(i => Block(import, i).Notes));

@@ -89,7 +89,8 @@ namespace Grasshopper.Rhinoceros
         /// <summary>Takes content or attributes of this kind, or what CastFromSource reads.</summary>
         public override bool CastFrom(object source)
         {
-            if (source is IGH_Goo goo && !(source is ModelData)) source = goo.ScriptVariable();
+            // Geometry goo is kept whole: a block instance's value alone would lose its definition.
+            if (source is IGH_Goo goo && !(source is ModelData) && !(source is IGH_GeometricGoo)) source = goo.ScriptVariable();
             if (source is null) return false;
             if (source.GetType() == GetType()) { values = ((ModelContent)source).values; return true; }
             if (source is Attributes attributes && attributes.ToModelData() is ModelContent content && content.GetType() == GetType())

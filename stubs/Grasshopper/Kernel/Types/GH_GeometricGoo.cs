@@ -209,7 +209,10 @@ namespace Grasshopper.Kernel.Types
         public override bool CastFrom(object source)
         {
             if (source is IGH_Goo goo) source = goo.ScriptVariable();
-            if (source is string text) return Rhino.Geometry.Transform.TryParse(text, out m_value);
+            if (source is string text && Rhino.Geometry.Transform.TryParse(text, out m_value)) return true;
+            // A point moves the origin to it; a plane maps the world XY plane onto it.
+            if (GH_Convert.TryConvert(source, out Point3d point)) { m_value = Rhino.Geometry.Transform.Translation(point - Point3d.Origin); return true; }
+            if (GH_Convert.TryConvert(source, out Plane plane)) { m_value = Rhino.Geometry.Transform.PlaneToPlane(Plane.WorldXY, plane); return true; }
             return base.CastFrom(source);
         }
     }
