@@ -38,7 +38,7 @@ namespace IOComponents.Rhinoceros.Display
     #region Base/Overrides
     /// <inheritdoc/>
     public Component_CustomCurveDisplay()
-    : base("Custom Curve Preview", nickname: "Curve Preview", description: "Custom Curve Preview", category: "Display", subCategory: "Preview")
+    : base("Custom Curve Preview", nickname: "Curve Preview", description: "Custom Curve Preview", category: "Display", subcategory: "Preview")
     { }
 
 

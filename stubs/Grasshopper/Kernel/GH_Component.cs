@@ -29,8 +29,8 @@ namespace Grasshopper.Kernel
 
     public abstract partial class GH_Component : GH_ActiveObject, IGH_Component, IGH_PreviewObject, IGH_BakeAwareObject
     {
-        protected GH_Component(string name, string nickname, string description, string category, string subCategory)
-            : base(name, nickname, description, category, subCategory)
+        protected GH_Component(string name, string nickname, string description, string category, string subcategory)
+            : base(name, nickname, description, category, subcategory)
         {
             Params = new GH_ComponentParamServer(this);
             RegisterInputParams(new GH_InputParamManager(this));
