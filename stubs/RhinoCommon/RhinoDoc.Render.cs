@@ -17,7 +17,7 @@ namespace Rhino
         public RenderMaterialTable RenderMaterials => renderMaterials ??= new RenderMaterialTable(this);
         public RenderEnvironmentTable RenderEnvironments => renderEnvironments ??= new RenderEnvironmentTable(this);
         public RenderTextureTable RenderTextures => renderTextures ??= new RenderTextureTable(this);
-        /// <summary>The sun, skylight and environments; a new model's sun is off, in Seattle, at the time the settings are first read.</summary>
+        /// <summary>The sun, skylight and environments; a new model's sun is off, at latitude and longitude 0, at the time the settings are first read.</summary>
         public RenderSettings RenderSettings => renderSettings ??= new RenderSettings(this);
 
         public static event EventHandler<LightTableEventArgs> LightTableEvent;

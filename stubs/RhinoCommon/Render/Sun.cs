@@ -42,12 +42,12 @@ namespace Rhino.Render
 
     public partial class Sun : DocumentRenderProperties
     {
-        /// <summary>A new model's sun: off, at the document's creation time, in Seattle.</summary>
+        /// <summary>A new model's sun: off, at the document's creation time, at latitude and longitude 0, north along +Y.</summary>
         internal Sun(RhinoDoc document) : base(document)
         {
             var now = DateTime.Now;
             DateTime = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, 0);
-            TimeZone = -8; DaylightSavingMinutes = 60; Latitude = 47.6; Longitude = -122.33; North = 90; Intensity = 1; Altitude = 45;
+            TimeZone = 0; DaylightSavingMinutes = 60; Latitude = 0; Longitude = 0; North = 90; Intensity = 1; Altitude = 45;
             Live = true;
         }
 
