@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using GH_IO.Serialization;
 using Grasshopper.GUI;
@@ -10,7 +9,6 @@ using Grasshopper.GUI.Canvas;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Types;
 
 namespace IOComponents
@@ -59,30 +57,11 @@ namespace IOComponents
       foreach (var definition in Outputs.Where(ShownByDefault)) manager.AddParameter(CreateTwin(definition.Param));
     }
 
-    /// <summary>
-    /// A new parameter like the given one: the same kind, names, access, flags, default data and
-    /// the kind's own settings, since the definitions are shared by every instance.
-    /// </summary>
-    protected static IGH_Param CreateTwin(IGH_Param param)
-    {
-      var twin = (IGH_Param)Activator.CreateInstance(param.GetType());
-      foreach (var property in param.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-      {
-        if (!property.CanRead || !property.CanWrite || property.GetIndexParameters().Length > 0) continue;
-        if (property.Name == nameof(IGH_Param.Attributes) || property.GetSetMethod() == null) continue;
-        property.SetValue(twin, property.GetValue(param));
-      }
-      if (param is Param_Integer integer)
-        foreach (var named in integer.NamedValues) ((Param_Integer)twin).AddNamedValue(named.Key, named.Value);
-      var persistent = param.GetType().GetProperty("PersistentData");
-      if (persistent != null) ((dynamic)twin).SetPersistentData((dynamic)persistent.GetValue(param));
-      return twin;
-    }
+    /// <summary>A new parameter like the given one, since the definitions are shared by every instance.</summary>
+    protected static IGH_Param CreateTwin(IGH_Param param) => param.CreateTwin();
 
     protected static int IndexOf(ParamDefinition[] definitions, string name) => Array.FindIndex(definitions, x => x.Param.Name == name);
 
-    protected T Input<T>(string name) where T : class, IGH_Param => Params.Input.FirstOrDefault(x => x.Name == name) as T;
-    protected T Output<T>(string name) where T : class, IGH_Param => Params.Output.FirstOrDefault(x => x.Name == name) as T;
     protected static T Input<T>(GH_ComponentParamServer server, string name) where T : class, IGH_Param => server.Input.FirstOrDefault(x => x.Name == name) as T;
     protected static T Output<T>(GH_ComponentParamServer server, string name) where T : class, IGH_Param => server.Output.FirstOrDefault(x => x.Name == name) as T;
 
@@ -470,15 +449,11 @@ namespace IOComponents
   {
     public ZuiAttributes(IGH_Component owner) : base(owner) { }
 
-    public int ProgressTotal { get; private set; }
     public int ProgressValue { get; private set; }
-    public string ProgressText { get; private set; }
 
     public void StartProgressMeter(int total, string text)
     {
-      ProgressTotal = total;
       ProgressValue = 0;
-      ProgressText = text;
     }
 
     /// <summary>Advances the meter; false once the user aborted the solution.</summary>
@@ -490,9 +465,7 @@ namespace IOComponents
 
     public void StopProgressMeter()
     {
-      ProgressTotal = 0;
       ProgressValue = 0;
-      ProgressText = null;
     }
   }
 }

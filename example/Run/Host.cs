@@ -157,13 +157,16 @@ namespace Run
         static IGH_Param InsertInput(IGH_DocumentObject obj, string name)
         {
             if (!(obj is IGH_Component component) || !(obj is IGH_VariableParameterComponent variable)) return null;
-            for (int i = 0; i <= component.Params.Input.Count; i++)
+            // The last position first, so a new input lands after those shown; its name may come
+            // only from the maintenance, so it is compared once registered.
+            for (int i = component.Params.Input.Count; i >= 0; i--)
             {
                 if (!variable.CanInsertParameter(GH_ParameterSide.Input, i)) continue;
                 var param = variable.CreateParameter(GH_ParameterSide.Input, i);
-                if (param == null || (param.Name != name && param.NickName != name)) continue;
+                if (param == null) continue;
                 component.Params.RegisterInputParam(param, i);
                 variable.VariableParameterMaintenance();
+                if (param.Name != name && param.NickName != name) { component.Params.UnregisterInputParameter(param); variable.VariableParameterMaintenance(); continue; }
                 component.Params.OnParametersChanged();
                 return param;
             }
@@ -207,6 +210,9 @@ namespace Run
             if (item == null)
                 throw new ArgumentException($"{obj.NickName} has no menu item '{text}'; items: {string.Join(", ", Items(menu.Items).Select(i => i.Text).Where(t => !string.IsNullOrEmpty(t)))}");
             output.WriteLine($"-- menu: {item.Text}");
+            // A real click presses the left button on the item before it clicks.
+            typeof(ToolStripItem).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(item, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
             item.PerformClick();
         }
 
@@ -228,8 +234,7 @@ namespace Run
         {
             var attributes = obj.Attributes;
             attributes.PerformLayout();
-            var bounds = attributes.GetType().GetProperty("ButtonBounds", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(attributes);
-            var rect = bounds is Rectangle r ? (RectangleF)r : bounds is RectangleF rf ? rf : attributes.Bounds;
+            var rect = attributes is IOComponents.ZuiComponent.ExpireButtonAttributes button ? button.ButtonBounds : attributes.Bounds;
             var point = new PointF(rect.X + rect.Width / 2, rect.Y + rect.Height / 2);
             output.WriteLine("-- button");
             var e = new GH_CanvasMouseEvent(point, MouseButtons.Left);

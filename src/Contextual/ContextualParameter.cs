@@ -46,9 +46,6 @@ namespace IOComponents.Contextual
     /// <summary>The most values to accept; int.MaxValue for no limit.</summary>
     public int AtMost { get; set; } = 1;
 
-    /// <summary>Whether a remote request gives this input as a data tree.</summary>
-    public bool TreeAccess { get; set; }
-
     /// <summary>Whether the values are assigned and solved one at a time as they are given.</summary>
     public bool Immediate { get; set; }
 
@@ -133,7 +130,6 @@ namespace IOComponents.Contextual
       base.AppendAdditionalMenuItems(menu);
       Menu_AppendItem(menu, "Prompt…", (s, e) => EditPromptDialog());
       Menu_AppendItem(menu, "Immediate", ImmediateClickedHandler, true, Immediate).ToolTipText = "Assign and solve each value as soon as it is given.";
-      Menu_AppendItem(menu, "Tree Access", TreeAccessClickedHandler, true, TreeAccess).ToolTipText = "Take this input as a data tree in a remote request.";
       Menu_AppendContextualItems(menu);
     }
 
@@ -146,12 +142,6 @@ namespace IOComponents.Contextual
     {
       RecordUndoEvent("Immediate");
       Immediate = !Immediate;
-    }
-
-    void TreeAccessClickedHandler(object sender, EventArgs e)
-    {
-      RecordUndoEvent("Tree Access");
-      TreeAccess = !TreeAccess;
     }
 
     /// <summary>
@@ -197,7 +187,7 @@ namespace IOComponents.Contextual
 
     static bool Reject<N>(string text, N current, out N value)
     {
-      Console.Out.WriteLine($"\"{text}\" is not a valid number; the value stays {current}.");
+      Rhino.RhinoApp.WriteLine($"\"{text}\" is not a valid number; the value stays {current}.");
       value = current;
       return false;
     }
@@ -221,7 +211,6 @@ namespace IOComponents.Contextual
       writer.SetString("Prompt", Prompt);
       writer.SetInt32("AtLeast", AtLeast);
       writer.SetInt32("AtMost", AtMost);
-      writer.SetBoolean("TreeAccess", TreeAccess);
       writer.SetBoolean("Immediate", Immediate);
       return base.Write(writer);
     }
@@ -229,9 +218,6 @@ namespace IOComponents.Contextual
     /// <summary>Settings missing from the file keep their defaults.</summary>
     public override bool Read(GH_IReader reader)
     {
-      var name = Name;
-      if (reader.TryGetString("Name", ref name))
-        Name = name;
       var prompt = Prompt;
       if (reader.TryGetString("Prompt", ref prompt))
         Prompt = prompt;
@@ -241,9 +227,6 @@ namespace IOComponents.Contextual
       var atMost = AtMost;
       if (reader.TryGetInt32("AtMost", ref atMost))
         AtMost = atMost;
-      var treeAccess = TreeAccess;
-      if (reader.TryGetBoolean("TreeAccess", ref treeAccess))
-        TreeAccess = treeAccess;
       var immediate = Immediate;
       if (reader.TryGetBoolean("Immediate", ref immediate))
         Immediate = immediate;

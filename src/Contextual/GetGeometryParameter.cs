@@ -318,7 +318,7 @@ namespace IOComponents.Contextual
           go.AcceptNothing(true);
           go.GeometryFilter = GeometryFilter;
           go.SetCustomGeometryFilter(CustomGeometryFilter);
-          go.SetCommandPrompt(ImpliedPrompt);
+          go.SetCommandPrompt(string.Format(ImpliedPrompt, geometries.Count));
           // A limit of one uses a single-object get. GetMultiple takes -1 to mean no upper limit,
           // so an unbounded AtMost of int.MaxValue is passed as -1.
           var get = AtMost == 1 ? go.Get() : go.GetMultiple(AtLeast, AtMost == int.MaxValue ? -1 : AtMost);

@@ -342,7 +342,7 @@ namespace IOComponents.Contextual
                     gs.AcceptNothing(true);
                     gs.GeometryFilter = GeometryFilter;
                     gs.SetCustomGeometryFilter(CustomGeometryFilter);
-                    gs.SetCommandPrompt(ImpliedPrompt);
+                    gs.SetCommandPrompt(string.Format(ImpliedPrompt, objects.Count));
 
                     // A single Get is used when At Most is 1; otherwise GetMultiple takes At Least
                     // as the minimum, and an unbounded At Most (int.MaxValue) becomes -1, meaning

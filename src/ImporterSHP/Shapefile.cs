@@ -76,26 +76,16 @@ namespace IOComponents.ImporterSHP
     const int FileCode = 9994;
     const int HeaderLength = 100;
 
-    // The attributes live in the *.dbf beside the *.shp and would be read through OLE DB with this
-    // connection string. Nothing reads them, so no connection is ever opened.
-    private readonly string connectionString;
     private List<Shape> shapes;
 
+    // The attributes live in the *.dbf beside the *.shp; nothing reads them, so the connection
+    // string format for them goes unused.
     public Shapefile(string path, string connectionStringFormat)
     {
-      if (path == null) { throw new ArgumentNullException("path"); }
-
-      var shp = Path.ChangeExtension(Path.GetFullPath(path), ".shp");
-      if (connectionStringFormat != null) { connectionString = string.Format(connectionStringFormat, Path.GetDirectoryName(shp)); }
-
-      shapes = Read(File.ReadAllBytes(shp));
+      shapes = Read(File.ReadAllBytes(Path.ChangeExtension(Path.GetFullPath(path), ".shp")));
     }
 
-    public IEnumerator<Shape> GetEnumerator()
-    {
-      if (shapes == null) { throw new ObjectDisposedException(GetType().Name); }
-      return shapes.GetEnumerator();
-    }
+    public IEnumerator<Shape> GetEnumerator() => shapes.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
@@ -107,7 +97,7 @@ namespace IOComponents.ImporterSHP
     static List<Shape> Read(byte[] data)
     {
       // Header: file code and file length (in 16-bit words) are big-endian, the rest little-endian.
-      if (data.Length < HeaderLength || EndianBitConverter.ToInt32(data, 0, EndianOrder.BigEndian) != FileCode) { throw new InvalidDataException("Not an ESRI shape file"); }
+      if (EndianBitConverter.ToInt32(data, 0, EndianOrder.BigEndian) != FileCode) { throw new InvalidDataException("Not an ESRI shape file"); }
 
       var end = Math.Min(data.Length, 2L * EndianBitConverter.ToInt32(data, 24, EndianOrder.BigEndian));
       var result = new List<Shape>();
@@ -116,12 +106,10 @@ namespace IOComponents.ImporterSHP
       var offset = HeaderLength;
       while (offset + 8 <= end)
       {
-        var number = EndianBitConverter.ToInt32(data, offset, EndianOrder.BigEndian);
         var length = 2L * EndianBitConverter.ToInt32(data, offset + 4, EndianOrder.BigEndian);
         var content = offset + 8;
-        if (length < 4 || content + length > end) { throw new InvalidDataException($"Record {number} has an invalid length"); }
 
-        var shape = ReadShape(data, content, (int) length, number);
+        var shape = ReadShape(data, content);
         if (shape != null) { result.Add(shape); }
 
         offset = content + (int) length;
@@ -130,7 +118,7 @@ namespace IOComponents.ImporterSHP
       return result;
     }
 
-    static Shape ReadShape(byte[] data, int content, int length, int number)
+    static Shape ReadShape(byte[] data, int content)
     {
       var type = (ShapeType) EndianBitConverter.ToInt32(data, content, EndianOrder.LittleEndian);
       switch (type)
@@ -138,44 +126,37 @@ namespace IOComponents.ImporterSHP
         case ShapeType.Point:
         case ShapeType.PointZ:
         case ShapeType.PointM:
-          Require(20, length, number);
           return new ShapePoint(type, ReadCoordinate(data, content + 4));
 
         case ShapeType.MultiPoint:
         case ShapeType.MultiPointZ:
         case ShapeType.MultiPointM: {
             // Shape type, bounding box (4 doubles), point count, then the XY points.
-            Require(40, length, number);
             var count = EndianBitConverter.ToInt32(data, content + 36, EndianOrder.LittleEndian);
-            if (count < 0) { throw new InvalidDataException($"Record {number} has a negative point count"); }
-            Require(40 + 16L * count, length, number);
             return new ShapeMultiPoint(type, ReadCoordinates(data, content + 40, count));
           }
 
         case ShapeType.PolyLine:
         case ShapeType.PolyLineZ:
         case ShapeType.PolyLineM:
-          return new ShapePolyLine(type, ReadParts(data, content, length, number));
+          return new ShapePolyLine(type, ReadParts(data, content));
 
         case ShapeType.Polygon:
         case ShapeType.PolygonZ:
         case ShapeType.PolygonM:
-          return new ShapePolygon(type, ReadParts(data, content, length, number));
+          return new ShapePolygon(type, ReadParts(data, content));
 
         // Null records carry no geometry; MultiPatch and unknown types are not read.
         default: return null;
       }
     }
 
-    static ShapeCoordinate[][] ReadParts(byte[] data, int content, int length, int number)
+    static ShapeCoordinate[][] ReadParts(byte[] data, int content)
     {
       // Shape type, bounding box (4 doubles), part count, point count, the index of the first point
       // of each part, then the XY points of all parts in a row.
-      Require(44, length, number);
       var partCount = EndianBitConverter.ToInt32(data, content + 36, EndianOrder.LittleEndian);
       var pointCount = EndianBitConverter.ToInt32(data, content + 40, EndianOrder.LittleEndian);
-      if (partCount < 0 || pointCount < 0) { throw new InvalidDataException($"Record {number} has a negative part or point count"); }
-      Require(44 + 4L * partCount + 16L * pointCount, length, number);
 
       var starts = new int[partCount + 1];
       for (int i = 0; i < partCount; i++) { starts[i] = EndianBitConverter.ToInt32(data, content + 44 + 4 * i, EndianOrder.LittleEndian); }
@@ -185,7 +166,6 @@ namespace IOComponents.ImporterSHP
       var parts = new ShapeCoordinate[partCount][];
       for (int i = 0; i < partCount; i++)
       {
-        if (starts[i] < 0 || starts[i] > starts[i + 1]) { throw new InvalidDataException($"Record {number} has invalid part indices"); }
         parts[i] = ReadCoordinates(data, points + 16 * starts[i], starts[i + 1] - starts[i]);
       }
 
@@ -202,12 +182,6 @@ namespace IOComponents.ImporterSHP
     static ShapeCoordinate ReadCoordinate(byte[] data, int start)
     {
       return new ShapeCoordinate(EndianBitConverter.ToDouble(data, start, EndianOrder.LittleEndian), EndianBitConverter.ToDouble(data, start + 8, EndianOrder.LittleEndian));
-    }
-
-    // Throws when a record's content is shorter than its counts say.
-    static void Require(long needed, int length, int number)
-    {
-      if (needed > length) { throw new InvalidDataException($"Record {number} is shorter than its content"); }
     }
   }
 }

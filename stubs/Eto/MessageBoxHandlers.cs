@@ -1,7 +1,9 @@
 // Stand-in for the GUI toolkit's platform: the handlers a message box is made of (label, image, button, layouts, dialog, bitmap).
-// Each keeps what is set on it; a dialog prints its title and text and answers as a user pressing its default button.
+// Each keeps what is set on it; a dialog prints its title, text and buttons, and presses the button whose text is the next
+// line of standard input (an empty line or the end of input presses the default button).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
@@ -45,7 +47,10 @@ namespace EtoPlatform
                 var dialog = values.TryGetValue("Widget", out var widget) ? widget as Dialog : null;
                 Console.WriteLine($"dialog: {dialog?.Title}");
                 if (dialog is Eto.Forms.ThemedControls.ThemedMessageBox box) Console.WriteLine(box.Text?.TrimEnd());
-                var button = dialog?.DefaultButton;
+                var buttons = dialog is null ? new List<Button>() : dialog.PositiveButtons.Concat(dialog.NegativeButtons).ToList();
+                Console.WriteLine($"dialog buttons: {string.Join(", ", buttons.Select(x => x.Text))}");
+                var answer = Console.In.ReadLine()?.Trim();
+                var button = buttons.FirstOrDefault(x => string.Equals(x.Text, answer, StringComparison.OrdinalIgnoreCase)) ?? dialog?.DefaultButton;
                 Console.WriteLine($"dialog answer: {button?.Text ?? "none"}");
                 button?.PerformClick();
             }

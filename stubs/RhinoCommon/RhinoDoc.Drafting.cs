@@ -41,12 +41,17 @@ namespace Rhino
         {
             if (undoSteps.Count == 0) return false;
             var record = undoSteps[undoSteps.Count - 1].Key;
-            for (int i = undoSteps.Count - 1; i >= 0 && undoSteps[i].Key == record; i--)
+            UndoActive = true;
+            try
             {
-                var step = undoSteps[i].Value;
-                undoSteps.RemoveAt(i);
-                step();
+                for (int i = undoSteps.Count - 1; i >= 0 && undoSteps[i].Key == record; i--)
+                {
+                    var step = undoSteps[i].Value;
+                    undoSteps.RemoveAt(i);
+                    step();
+                }
             }
+            finally { UndoActive = false; }
             return true;
         }
 

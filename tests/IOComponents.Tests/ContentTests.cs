@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
@@ -45,8 +46,12 @@ namespace IOComponents.Tests
       host.RunStep("Object", "G=Line {0,0,0} {10,0,0}", "N=a");
       var cache = host.RunStep("Cache", "N=W", "C=@1.O", "!menu=Push", "!button");
       Assert.Equal(new[] { "Model Object: Curve 'a' on Default" }, TestHost.Items(cache, "Result"));
+      var stdin = Console.In;
+      try { Console.SetIn(new StringReader("Cancel\n")); host.RunStep("Cache", "N=W", "!menu=Bake…"); }
+      finally { Console.SetIn(stdin); }
+      Assert.Equal(new[] { "Model Object: Curve 'a' on Default" }, TestHost.Items(host.RunStep("Cache", "N=W", "A=Pull"), "Result"));
       host.RunStep("Model Action", "!menu=Bake");
-      host.RunStep("Cache", "N=W", "A=@3.Action");
+      host.RunStep("Cache", "N=W", "A=@5.Action");
       Assert.Empty(TestHost.Items(host.RunStep("Cache", "N=W", "A=Pull"), "Result"));
       Assert.Equal(new[] { "a" }, Objects(host));
     }
@@ -170,7 +175,8 @@ namespace IOComponents.Tests
       Assert.Equal(new[] { "a", "b", "c" }, TestHost.Items(order, "Values"));
       var group = host.RunStep("Group", "C=@1.O", "C=@2.O", "C=@3.O", "K=Geometry.Boundingbox.Max.X");
       Assert.Equal(new[] { "10", "30" }, TestHost.Items(group, "Values"));
-      Assert.Equal(new[] { "{0;0}", "{0;1}" }, ((IGH_Component)group).Params.Output[0].VolatileData.Paths.Select(x => x.ToString()));
+      foreach (var output in ((IGH_Component)group).Params.Output)
+        Assert.Equal(new[] { "{0;0}", "{0;1}" }, output.VolatileData.Paths.Select(x => x.ToString()));
       Assert.Contains("Can't group by 'Geometry'.", TestHost.Messages(host.RunStep("Group", "C=@1.O", "K=Geometry"), GH_RuntimeMessageLevel.Error));
     }
 

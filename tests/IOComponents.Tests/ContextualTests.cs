@@ -103,10 +103,12 @@ namespace IOComponents.Tests
     public void GetPointTakesTypedCoordinates()
     {
       var host = TestHost.Create();
-      IGH_DocumentObject step = null;
-      var console = Typing("here\n{1,2,3}\n", () => step = host.RunStep("Get Point", "!contextual"));
+      IGH_DocumentObject step = null, relative = null;
+      var console = Typing("here\n{1,2,3}\n@1,1,1\n", () => { step = host.RunStep("Get Point", "!contextual"); relative = host.RunStep("Get Point", "!contextual"); });
       Assert.Contains("Unknown command option or point \"here\".", console);
       Assert.Equal(new[] { "{1,2,3}" }, TestHost.Items(step, "Get Point"));
+      // "@x,y,z" is taken from the last point picked.
+      Assert.Equal(new[] { "{2,3,4}" }, TestHost.Items(relative, "Get Point"));
     }
 
     [Fact]
@@ -137,6 +139,8 @@ namespace IOComponents.Tests
       Assert.Contains("in the document.", console);
       Assert.Equal(new[] { "Line {0,0,0} {1,0,0}" }, TestHost.Items(step, "Get Geometry"));
       Assert.Equal(0, host.RhinoDocument.Objects.Count(o => o.IsSelected(false) > 0));
+      // With Curves off the type filter, the curve is refused.
+      Assert.Contains("cannot be picked here.", Typing(curve + "\nCancel\n", () => host.RunStep("Get Geometry", "!menu=Curves", "!contextual")));
     }
 
     [Fact]

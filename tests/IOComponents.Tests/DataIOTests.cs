@@ -23,14 +23,14 @@ namespace IOComponents.Tests
         // The destination and source menu items open a file dialog, answered on standard input.
         Console.SetIn(new StringReader(file + "\n" + file + "\n"));
         host.RunStep("Coords", "F=" + coords);
-        var writer = host.RunStep("Data Output", "A=@1.P", "!menu=Destination");
+        var writer = host.RunStep("Data Output", "A=@1.P", "B=@1.P", "!menu=Destination");
         Assert.Equal("data", ((GH_Component)writer).Message);
         Assert.True(File.Exists(file));
 
         var reader = (GH_Component)host.RunStep("Data Input", "!menu=Source");
-        // The first solution finds one stored tree, adds the output, and solves again.
-        var output = Assert.Single(reader.Params.Output);
-        Assert.Equal("A", output.NickName);
+        // The first solution finds the stored trees, adds their outputs, and solves again.
+        Assert.Equal(new[] { "A", "B" }, reader.Params.Output.Select(x => x.NickName));
+        var output = reader.Params.Output[0];
         Assert.Equal(new[] { "{1,2,3}", "{4,5,6}" }, TestHost.Items(reader, "A"));
         Assert.Equal("{0}", output.VolatileData.Paths.Single().ToString());
       }

@@ -126,6 +126,8 @@ namespace IOComponents.Tests
       var pattern = host.RunStep("Hatch Pattern", "N=Stripes", "L=@1.L", "L=@2.L");
       Assert.Equal(new[] { "Model Hatch Pattern: Stripes" }, TestHost.Items(pattern, "P"));
       Assert.Equal(2, TestHost.Items(pattern, "L").Count);
+      // A document pattern named by text brings its lines.
+      Assert.Equal(2, TestHost.Items(host.RunStep("Hatch Pattern", "P=Grid"), "L").Count);
 
       Assert.Equal(new[] { "' bad' is not a valid hatch pattern name." }, Error(host.RunStep("Hatch Pattern", "N= bad")));
       var unnamed = host.RunStep("Hatch Pattern", "D=orphan");

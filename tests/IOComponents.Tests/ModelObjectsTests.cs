@@ -113,6 +113,12 @@ namespace IOComponents.Tests
       var colour = host.RunStep("Display Colour", "Dc=@6.Dc");
       Assert.Equal(new[] { "1" }, Items(colour, "Source"));
       Assert.Equal(new[] { "255,0,0" }, Items(colour, "Colour"));
+
+      // Baked, the object is one document object that keeps its display mode.
+      host.RunStep("Object", "G={1,2,3}", "Ds=@3.Ds", "!bake");
+      Assert.Single(Items(host.RunStep("M-Objects"), "Objects"));
+      host.RunStep("Object", "O=@9.O");
+      Assert.Equal(new[] { "Model Display Mode: Wireframe" }, Items(host.RunStep("Display", "Ds=@10.Ds"), "Display Mode"));
     }
 
     [Fact]

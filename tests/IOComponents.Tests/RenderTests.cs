@@ -122,6 +122,9 @@ namespace IOComponents.Tests
       Assert.Contains(TestHost.Messages(unnamed, GH_RuntimeMessageLevel.Warning), m => m.StartsWith("Assign a 'Name'"));
       var bad = host.RunStep("Material", "N= Red");
       Assert.Contains("' Red' is not a valid material name.", TestHost.Messages(bad, GH_RuntimeMessageLevel.Error));
+      // A baked material is found by its name.
+      host.RunStep("Material", "N=Blue", "S=0,0,255", "!bake");
+      Assert.Equal(new[] { "Model Render Material: Blue" }, TestHost.Items(host.RunStep("Materials", "N=Blue"), "Materials"));
     }
 
     [Fact]
@@ -246,6 +249,9 @@ namespace IOComponents.Tests
       Assert.Equal(new[] { "Model Render Texture: wood::wood", "Model Render Texture: Red Plastic::Dimples" }, TestHost.Items(textures, "Textures"));
       var filtered = host.RunStep("Textures", "N=d*");
       Assert.Equal(new[] { "Model Render Texture: Red Plastic::Dimples" }, TestHost.Items(filtered, "Textures"));
+      // Each of three child textures is listed once.
+      host.RunStep("I-Material", "F=" + Write("three.rmtl", "<material name='Three'><texture slot='a' name='a'/><texture slot='b' name='b'/><texture slot='c' name='c'/></material>"), "!bake");
+      Assert.Equal(new[] { "Three::a", "Three::b", "Three::c" }, TestHost.Items(host.RunStep("Textures"), "Textures").Skip(2).Select(x => x.Substring(22)));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ namespace IOComponents.Tests
       var viewport = host.RunStep("Model Viewport", "Name=Plan", "V=Top", "Display Mode=Shaded");
       Assert.Equal(new[] { "Plan" }, TestHost.Items(viewport, "Name"));
       Assert.Equal(new[] { "Model Display Mode: Shaded" }, TestHost.Items(viewport, "Display Mode"));
-      Assert.StartsWith("Untitled (Parallel camera {0,0,100}", TestHost.Items(viewport, "View").Single());
+      Assert.StartsWith("Plan (Parallel camera {0,0,100}", TestHost.Items(viewport, "View").Single());
 
       var bad = host.RunStep("Model Viewport", "Name= Plan");
       Assert.Contains("' Plan' is not a valid viewport name.", TestHost.Messages(bad, GH_RuntimeMessageLevel.Error));

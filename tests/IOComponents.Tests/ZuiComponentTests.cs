@@ -28,6 +28,7 @@ namespace IOComponents.Tests
       var grafted = host.RunStep("Directory", "D=" + root, "M=5", "!menu=Graft by directory");
       var files = ((IGH_Component)grafted).Params.Output[2].VolatileData;
       Assert.Equal(new[] { "{0;0}", "{0;0;0;0}" }, files.Paths.Select(p => p.ToString()));
+      Assert.Equal(new[] { "{0;0}" }, ((IGH_Component)grafted).Params.Output[0].VolatileData.Paths.Select(p => p.ToString()));
 
       var missing = host.RunStep("Directory", "D=" + Path.Combine(root, "none"));
       Assert.Contains(TestHost.Messages(missing, GH_RuntimeMessageLevel.Warning), m => m.EndsWith("doesn't exist."));

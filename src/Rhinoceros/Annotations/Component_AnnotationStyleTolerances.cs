@@ -203,8 +203,8 @@ namespace IOComponents.Rhinoceros.Annotations
                 tolSettings = attributes.ToModelData() as AnnotationToleranceSettings;
             }
 
-            // Outputs are written only when settings are present. With no settings connected,
-            // every output stays empty.
+            // Outputs are written only when settings are present, connected or built from the edit
+            // inputs. With neither, every output stays empty.
             if (tolSettings is object)
             {
                 // The index is reset so each TrySetData call targets outputs in the order they are

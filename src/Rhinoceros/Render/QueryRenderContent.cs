@@ -30,13 +30,12 @@ namespace IOComponents.Rhinoceros.Render
 
       if (nested ?? true)
       {
-        // Recursion passes null so each sibling also contributes its own siblings and children.
+        // Only the next sibling is visited: recursion passes null, so it contributes the siblings after it and its children.
         var nextSibling = content.NextSibling; // Get sibling recursively
-        while (!(nextSibling is null))
+        if (!(nextSibling is null))
         {
           foreach (var result in GetContent(nextSibling, null))
             yield return result;
-          nextSibling = nextSibling.NextSibling;
         }
         var child = content.FirstChild;
         if (child is null)

@@ -73,7 +73,8 @@ namespace Grasshopper.Kernel
         /// <summary>Bakes the data of every output.</summary>
         public virtual void BakeGeometry(Rhino.RhinoDoc doc, Rhino.DocObjects.ObjectAttributes att, List<Guid> obj_ids)
         {
-            foreach (var p in Params.Output.OfType<IGH_BakeAwareObject>()) p.BakeGeometry(doc, att, obj_ids);
+            // Hidden outputs are not baked, as they are not drawn.
+            foreach (var p in Params.Output.OfType<IGH_BakeAwareObject>()) if (!(p is IGH_PreviewObject preview && preview.Hidden)) p.BakeGeometry(doc, att, obj_ids);
         }
 
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu) => AppendAdditionalComponentMenuItems(menu);
@@ -124,7 +125,13 @@ namespace Grasshopper.Kernel
             }
             SolvingComponent.Current = outer;
             AfterSolveInstance();
-            foreach (var p in Params.Output) p.Phase = GH_SolutionPhase.Computed;
+            // Outputs apply their data mapping once every iteration has set its data, as inputs do when they collect.
+            foreach (var p in Params.Output)
+            {
+                if (p.DataMapping == GH_DataMapping.Flatten) p.VolatileData.Flatten();
+                else if (p.DataMapping == GH_DataMapping.Graft) p.VolatileData.Graft();
+                p.Phase = GH_SolutionPhase.Computed;
+            }
             Phase = GH_SolutionPhase.Computed;
         }
 

@@ -97,6 +97,7 @@ namespace Grasshopper.Kernel
         }
         public virtual bool Read(GH_IReader reader)
         {
+            if (reader.ItemExists("Name")) Name = reader.GetString("Name");
             if (reader.ItemExists("NickName")) NickName = reader.GetString("NickName");
             return true;
         }

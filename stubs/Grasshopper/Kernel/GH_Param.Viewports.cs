@@ -31,6 +31,8 @@ namespace Grasshopper.Kernel
             foreach (var property in param.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
                 if (property.CanRead && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0 && property.Name != nameof(IGH_Param.Attributes))
                     property.SetValue(twin, property.GetValue(param));
+            if (param is Parameters.Param_Integer integer)
+                foreach (var named in integer.NamedValues) ((Parameters.Param_Integer)twin).AddNamedValue(named.Key, named.Value);
             var persistent = param.GetType().GetProperty("PersistentData");
             if (persistent != null) ((dynamic)twin).SetPersistentData((dynamic)persistent.GetValue(param));
             return twin;

@@ -24,7 +24,11 @@ namespace Grasshopper.Rhinoceros
             /// <summary>Setting a parent drops the path set (the name stays), so that the path follows the parent.</summary>
             public ModelContent Parent { get => parent; set { if (Name.IsEmpty && path != null) Name = LastPart(path); parent = value; path = null; } }
             /// <summary>The full path; when unset, the parent's path and the name. Setting a path names the content by its last part.</summary>
-            public string Path { get => path; set { path = value; if (value != null) Name = LastPart(value); } }
+            public string Path
+            {
+                get => path ?? (Name.IsEmpty ? null : parent?.Path is string parentPath ? parentPath + ModelContentName.Separator + Name : Name.ToString());
+                set { path = value; if (value != null) Name = LastPart(value); }
+            }
             static string LastPart(string path) => path.Substring(path.LastIndexOf(ModelContentName.Separator, StringComparison.Ordinal) is int i && i >= 0 ? i + ModelContentName.Separator.Length : 0);
             public string Notes { get; set; }
             public ModelTags Tags { get; set; }

@@ -37,6 +37,12 @@ namespace Rhino.DocObjects
         public bool CastsShadows { get; set; } = true;
         public bool ReceivesShadows { get; set; } = true;
 
+        /// <summary>The display mode the object is drawn in, by name; null for the viewport's own.</summary>
+        public string DisplayModeName { get; set; }
+        /// <summary>The object's own render meshing: a preset name and a density from 0 to 1; both null for the document's.</summary>
+        public string CustomMeshingName { get; set; }
+        public double? CustomMeshingDensity { get; set; }
+
         public ObjectAttributes Duplicate()
         {
             var copy = CloneWithUserStrings<ObjectAttributes>();

@@ -43,6 +43,8 @@ namespace Grasshopper.Kernel.Data
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         bool IsEmpty { get; }
         void Clear();
+        void Flatten();
+        void Graft(bool skipNulls = false);
     }
 
     public partial class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo

@@ -14,7 +14,12 @@ namespace Grasshopper.Rhinoceros.Drafting
 
         public Attributes ToAttributes() => (Attributes)Content.Copy();
 
-        protected override ModelContent.Attributes CastFromSource(object source) =>
-            source is string text && !string.IsNullOrWhiteSpace(text) ? new Attributes { Name = text.Trim() } : null;
+        /// <summary>Text names a pattern: the active document's pattern of that name, else a pattern known only by name.</summary>
+        protected override ModelContent.Attributes CastFromSource(object source)
+        {
+            if (!(source is string text) || string.IsNullOrWhiteSpace(text)) return null;
+            var found = ActiveDoc?.HatchPatterns.FindName(text.Trim());
+            return found != null ? ((ModelHatchPattern)found).Content : new Attributes { Name = text.Trim() };
+        }
     }
 }

@@ -57,10 +57,12 @@ namespace Grasshopper.Rhinoceros.Model
                 {
                     Hidden = !a.Visible || a.Mode == ObjectMode.Hidden,
                     Locked = a.Mode == ObjectMode.Locked,
+                    Viewport = a.ViewportId == Guid.Empty ? null : (ModelPageViewport)doc?.Views.Find(a.ViewportId)?.MainViewport,
                 }),
                 Display = new ObjectDisplay(new ObjectDisplay.Attributes
                 {
                     Color = new ObjectDisplayColor.Value(a.ColorSource, a.ObjectColor),
+                    Mode = a.DisplayModeName is null ? null : (ModelDisplayMode)new ModelDisplayMode.Attributes { Name = a.DisplayModeName }.ToModelData(),
                     WireDensity = a.WireDensity,
                 }),
                 Drafting = new ObjectDrafting(new ObjectDrafting.Attributes
@@ -76,6 +78,8 @@ namespace Grasshopper.Rhinoceros.Model
                     Material = new ObjectRenderMaterial.Value(a.MaterialSource, a.MaterialIndex < 0 ? ModelRenderMaterial.Default : (ModelRenderMaterial)doc?.Materials[a.MaterialIndex]),
                     CastsShadows = a.CastsShadows,
                     ReceivesShadows = a.ReceivesShadows,
+                    MeshingParameters = a.CustomMeshingName is null && a.CustomMeshingDensity is null ? null
+                        : new ModelMeshingParameters(new ModelMeshingParameters.Attributes { Name = a.CustomMeshingName, Density = a.CustomMeshingDensity }),
                 }),
             };
             attributes.Id = obj.Id;
@@ -160,11 +164,16 @@ namespace Grasshopper.Rhinoceros.Model
             {
                 if (Visibility.Hidden is bool hidden) a.Visible = !hidden;
                 if (Visibility.Locked is bool locked) a.Mode = locked ? ObjectMode.Locked : ObjectMode.Normal;
+                // A page viewport known only by name is the document's page of that name.
+                if (Visibility.Viewport is ModelViewport viewport &&
+                    (viewport.Id ?? doc.Views.GetPageViews().FirstOrDefault(x => x.MainViewport.Name == viewport.Name.ToString())?.MainViewport.Id) is Guid viewportId)
+                { a.ViewportId = viewportId; a.Space = ActiveSpace.PageSpace; }
             }
             if (Display != null)
             {
                 if (Display.Color is ObjectDisplayColor.Value color) { a.ColorSource = color.Source; a.ObjectColor = color.Color; }
                 if (Display.WireDensity is int density) a.WireDensity = density;
+                if (Display.Mode != null) a.DisplayModeName = Display.Mode.Name.ToString();
             }
             if (Drafting != null)
             {
@@ -187,6 +196,7 @@ namespace Grasshopper.Rhinoceros.Model
                 }
                 if (Render.CastsShadows is bool casts) a.CastsShadows = casts;
                 if (Render.ReceivesShadows is bool receives) a.ReceivesShadows = receives;
+                if (Render.MeshingParameters != null) { a.CustomMeshingName = Render.MeshingParameters.Name; a.CustomMeshingDensity = Render.MeshingParameters.Density; }
             }
             if (UserText != null) foreach (var item in UserText) a.SetUserString(item.Key, item.Value);
             return a;

@@ -49,7 +49,11 @@ namespace Grasshopper.Rhinoceros.Render
         {
             if (IsDefault) return -1;
             var index = doc.Materials.Find(Name.ToString(), true);
-            return index >= 0 ? index : doc.Materials.Add(new Material { Name = Name.ToString(), RenderMaterial = RenderMaterial });
+            if (index >= 0) return index;
+            // The render material baked is a copy of this one under this name, as an environment's is.
+            var render = (Rhino.Render.RenderMaterial)RenderMaterial?.MakeCopy();
+            if (render != null) render.Name = Name.ToString();
+            return doc.Materials.Add(new Material { Name = Name.ToString(), RenderMaterial = render });
         }
 
         public override bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)
