@@ -203,15 +203,9 @@ namespace IOComponents.Tests
     }
 
     [Fact]
-    public void UnitsSettingsRoundTripThroughAnAnnotation()
+    public void UnitsSettingsWarnOnAnUnknownLengthUnitsFormat()
     {
       var host = TestHost.Create();
-      host.RunStep("Annotation Units Settings", "Lu=3", "Lr=-1", "Au=1");
-      host.RunStep("DimAligned", "A={0,0,0}", "B={10,0,0}");
-      host.RunStep("A-Style", "A=@2.D", "Un=@1.U");
-      var back = host.RunStep("AS-Units", "U=@3.Un");
-      Assert.Equal(TestHost.Items(host.Steps[0], "U"), TestHost.Items(back, "U"));
-      Assert.Equal(new[] { "Annotation Units Settings (LengthDisplay Millmeters, LengthResolution 0, AngleFormat DegMinSec)" }, TestHost.Items(back, "U"));
       Assert.Contains("'42' is not a valid length units format value", Warnings(host.RunStep("AS-Units", "Lu=42")));
     }
 

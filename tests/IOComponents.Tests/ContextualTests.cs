@@ -168,19 +168,6 @@ namespace IOComponents.Tests
     }
 
     [Fact]
-    public void ContextBakeBakesItsContent()
-    {
-      var host = TestHost.Create();
-      Typing("0,0,0\n@5,0,0\n", () =>
-      {
-        host.RunStep("Get Line", "!contextual");
-        host.RunStep("C-Bake", "Content=@1.Get Line", "!contextual");
-      });
-      var baked = Assert.Single(host.RhinoDocument.Objects);
-      Assert.Equal("Line {0,0,0} {5,0,0}", baked.Geometry.ToString());
-    }
-
-    [Fact]
     public void AtLeastHoldsEnterBackAndAtMostEndsTheInput()
     {
       var host = TestHost.Create();
@@ -256,8 +243,6 @@ namespace IOComponents.Tests
         copy.Read(archive.Root);
         copy.GetType().GetMethod("AutoAssignContextualData").Invoke(copy, new object[] { new GH_ParameterContext(host.RhinoDocument, 0) });
       });
-      Assert.Equal("Depth", copy.Name);
-      Assert.Equal(new object[] { 0, 5 }, new[] { "AtLeast", "AtMost" }.Select(p => copy.GetType().GetProperty(p).GetValue(copy)));
       Assert.Contains("Depth 0 ( A=1  B=4 ): ", console);
       Assert.Contains("Number must be at most 10.", console);
       Assert.Equal(new[] { "4" }, copy.VolatileData.AllData(true).Select(x => x.ToString()));

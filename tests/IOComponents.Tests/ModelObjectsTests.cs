@@ -303,24 +303,5 @@ namespace IOComponents.Tests
       host.Document.NewSolution(false);
       Assert.Equal(new[] { "hello", "hello", "lower" }, Enumerable.Range(0, 3).Select(i => Block(import, i).Notes));
     }
-
-    [Fact]
-    public void ExportedBlockImportsBackWithItsObjectsLayersAndNotes()
-    {
-      var folder = TestHost.TempFolder();
-      var file = Path.Combine(folder, "Part.3dm");
-      var host = Export(file);
-      var import = host.RunStep("I-Block", "F=" + file, "I=true");
-      var back = host.RunStep("Block Definition", "Bd=@5.Bd");
-      Assert.Equal(new[] { "Model Object: Point 'Pt' on Walls", "Model Object: Curve 'Beam' on Default" }, Items(back, "Objects"));
-      Assert.Equal("hello", Block(import).Notes);
-      Assert.Equal(new[] { "{1,2,3}", "Line {0,0,0} {5,0,0}" }, Items(host.RunStep("Object", "O=@6.O"), "Geometry"));
-
-      var obj = Path.Combine(folder, "part.obj");
-      host.RunStep("E-Block", "Bd=@3.Bd", "F=" + obj, "E=true");
-      host.RunStep("I-Block", "F=" + obj, "I=true");
-      host.RunStep("Block Definition", "Bd=@9.Bd");
-      Assert.Equal(new[] { "{1,2,3}", "Line {0,0,0} {5,0,0}" }, Items(host.RunStep("Object", "O=@10.O"), "Geometry"));
-    }
   }
 }

@@ -203,6 +203,7 @@ namespace IOComponents.Tests
       Assert.NotEmpty(all);
       var family = all[0].Split(' ')[0] + "*";
       var bold = TestHost.Items(host.RunStep("Fonts", "Font Family=" + family, "Font Weight=7"), "Font");
+      Assert.NotEmpty(bold);
       Assert.All(bold, x => Assert.EndsWith(" Bold", x));
       Assert.Empty(TestHost.Items(host.RunStep("Fonts", "Single Stroke=true"), "Font"));
     }

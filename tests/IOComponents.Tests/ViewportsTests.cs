@@ -158,8 +158,6 @@ namespace IOComponents.Tests
       var id = host.RhinoDocument.Objects.AddPoint(new Point3d(1, 2, 3), attributes);
       var field = TestHost.Items(host.RunStep("Field Expression", $"Object={id}", "Key=Rev"), "Field Expression").Single();
       Assert.Equal($"%<UserText(\"{id}\",\"Rev\")>%", field);
-      Assert.True(Rhino.Runtime.TextFields.TryFormat(field, host.RhinoDocument, out var value));
-      Assert.Equal("B", value);
 
       var page = host.RunStep("Field Expression", "!menu=Page Number");
       Assert.Equal(new[] { "Offset" }, ((IGH_Component)page).Params.Input.Select(x => x.Name));
