@@ -1,4 +1,3 @@
 // Stand-in for the node editor's SDK: namespaces the plug-in imports without using anything of them.
-namespace Grasshopper.Kernel.Expressions { internal static class NamespacePlaceholder { } }
 namespace Grasshopper.Kernel.Parameters.Hints { internal static class NamespacePlaceholder { } }
 namespace Grasshopper.UI { internal static class NamespacePlaceholder { } }

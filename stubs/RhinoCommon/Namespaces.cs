@@ -1,5 +1,3 @@
 // Stand-in for the CAD host's SDK: namespaces the plug-in imports but takes nothing from yet.
-namespace Rhino.Runtime { internal static class NamespaceHolder { } }
 namespace Rhino.UI.Gumball { internal static class NamespaceHolder { } }
-namespace Rhino.Commands { internal static class NamespaceHolder { } }
 namespace Rhino.DocObjects.Custom { internal static class NamespaceHolder { } }

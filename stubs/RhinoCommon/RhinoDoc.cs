@@ -16,7 +16,6 @@ namespace Rhino
         internal DocumentEventArgs(RhinoDoc document) { Document = document; }
 
         public RhinoDoc Document { get; }
-        public uint DocumentSerialNumber => Document.RuntimeSerialNumber;
     }
 
     public sealed partial class RhinoDoc : Rhino.Runtime.UserStringHolder, IDisposable
@@ -59,8 +58,6 @@ namespace Rhino
 
         public static RhinoDoc CreateHeadless(string modelTemplateFileName) => new RhinoDoc(true);
 
-        public static RhinoDoc OpenHeadless(string filePath) => OpenHeadless(filePath, null);
-
         // Reads what SaveAs, Export and FileObj.Write wrote; null when the file is missing or unreadable.
         public static RhinoDoc OpenHeadless(string filePath, ArchivableDictionary options)
         {
@@ -79,8 +76,6 @@ namespace Rhino
             doc.Path = filePath;
             return doc;
         }
-
-        public static RhinoDoc FromRuntimeSerialNumber(uint serialNumber) => openDocuments.FirstOrDefault(x => x.RuntimeSerialNumber == serialNumber);
 
         public void Dispose()
         {
@@ -197,8 +192,6 @@ namespace Rhino
         #endregion
 
         #region files
-        public bool SaveAs(string file3dmPath) => SaveAs(file3dmPath, 0, false, true, false, true);
-
         // Writes the document in the stand-in's own readable form (XML); the document takes the path.
         public bool SaveAs(string file3dmPath, int version, bool saveSmall, bool saveTextures, bool saveGeometryOnly, bool savePluginData)
         {
@@ -207,8 +200,6 @@ namespace Rhino
             Path = file3dmPath;
             return true;
         }
-
-        public bool Export(string filePath) => Export(filePath, null);
 
         // Writes by extension: .3dm as SaveAs does, .obj as OBJ, .stl as ASCII STL, any other as plain text.
         public bool Export(string filePath, ArchivableDictionary options) => ModelFile.Export(this, filePath, options);
@@ -229,7 +220,6 @@ namespace Rhino
 
         internal static void RaiseAddRhinoObject(RhinoObject obj) => AddRhinoObject?.Invoke(obj.Document, new RhinoObjectEventArgs(obj));
         internal static void RaiseDeleteRhinoObject(RhinoObject obj) => DeleteRhinoObject?.Invoke(obj.Document, new RhinoObjectEventArgs(obj));
-        internal static void RaiseUndeleteRhinoObject(RhinoObject obj) => UndeleteRhinoObject?.Invoke(obj.Document, new RhinoObjectEventArgs(obj));
         internal static void RaiseReplaceRhinoObject(RhinoObject oldObject, RhinoObject newObject) => ReplaceRhinoObject?.Invoke(newObject.Document, new RhinoReplaceObjectEventArgs(oldObject, newObject));
         internal static void RaiseModifyObjectAttributes(RhinoObject obj, ObjectAttributes oldAttributes, ObjectAttributes newAttributes) => ModifyObjectAttributes?.Invoke(obj.Document, new RhinoModifyObjectAttributesEventArgs(obj, oldAttributes, newAttributes));
         internal static void RaiseLayerTableEvent(LayerTableEventArgs e) => LayerTableEvent?.Invoke(e.Document, e);

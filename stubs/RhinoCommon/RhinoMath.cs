@@ -7,7 +7,6 @@ public static partial class RhinoMath
 {
     /// <summary>The value the host uses for "not set".</summary>
     public const double UnsetValue = -1.23432101234321e+308;
-    public const float UnsetSingle = -1.234321e+38f;
     public const double ZeroTolerance = 2.3283064365386963e-10;
     public const double SqrtEpsilon = 1.490116119385e-08;
     public const double TwoPI = 2.0 * Math.PI;
@@ -16,17 +15,10 @@ public static partial class RhinoMath
     public static double ToDegrees(double radians) => radians * (180.0 / Math.PI);
 
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
-    public static bool IsValidSingle(float x) => x != UnsetSingle && !float.IsNaN(x) && !float.IsInfinity(x);
 
     public static double Clamp(double value, double bound1, double bound2)
     {
         double min = Math.Min(bound1, bound2), max = Math.Max(bound1, bound2);
-        return value < min ? min : value > max ? max : value;
-    }
-
-    public static int Clamp(int value, int bound1, int bound2)
-    {
-        int min = Math.Min(bound1, bound2), max = Math.Max(bound1, bound2);
         return value < min ? min : value > max ? max : value;
     }
 

@@ -131,7 +131,7 @@ namespace IOComponents.Tests
     public void GetGeometryPicksObjectsOfTheDocumentByTheirIds()
     {
       var host = TestHost.Create();
-      var curve = host.RhinoDocument.Objects.AddLine(new Rhino.Geometry.Line(new Rhino.Geometry.Point3d(0, 0, 0), new Rhino.Geometry.Point3d(1, 0, 0)));
+      var curve = host.RhinoDocument.Objects.AddLine(new Rhino.Geometry.Line(new Rhino.Geometry.Point3d(0, 0, 0), new Rhino.Geometry.Point3d(1, 0, 0)), null);
       IGH_DocumentObject step = null;
       var console = Typing(Guid.NewGuid() + "\n" + curve + "\n", () => step = host.RunStep("Get Geometry", "!contextual"));
       Assert.Contains("in the document.", console);
@@ -251,7 +251,7 @@ namespace IOComponents.Tests
       var console = Typing("Depth\nDepth {0}\n0\n5\n2\n10\n1\n4\n\n" + "50\nB\n\n", () =>
       {
         var original = host.RunStep("Get Number", "!menu=Prompt", "!menu=Minimum", "!menu=Maximum", "!menu=Presets");
-        original.Write(archive.GetRootNode);
+        original.Write(archive.Root);
         Assert.True(archive.Deserialize_Binary(archive.Serialize_Binary()));
         copy.Read(archive.Root);
         copy.GetType().GetMethod("AutoAssignContextualData").Invoke(copy, new object[] { new GH_ParameterContext(host.RhinoDocument, 0) });

@@ -65,7 +65,7 @@ namespace IOComponents.Tests
     public void QueryModelObjectsFiltersByNameLayerAndGroupWithWildcards()
     {
       var host = NewHost(out var doc);
-      var walls = doc.Layers.Add("Walls", Color.Red);
+      var walls = doc.Layers.Add(new Layer { Name = "Walls", Color = Color.Red });
       var inner = doc.Layers.Add(new Layer { Name = "Inner", ParentLayerId = doc.Layers[walls].Id });
       AddPoint(doc, "a1", walls);
       AddPoint(doc, "a2", inner);
@@ -126,9 +126,9 @@ namespace IOComponents.Tests
 
       // A rename made on the table's own layer raises no event: it shows once a matching event expires the query.
       doc.Layers[0].Name = "Alpha";
-      doc.Layers.Add("B", Color.Black);
+      doc.Layers.Add(new Layer { Name = "B", Color = Color.Black });
       Assert.Empty(TestHost.Items(step, "Layers"));
-      var a = doc.Layers.Add("A1", Color.Black);
+      var a = doc.Layers.Add(new Layer { Name = "A1", Color = Color.Black });
       Assert.Equal(new[] { "Model Layer: Alpha", "Model Layer: A1" }, TestHost.Items(step, "Layers"));
       doc.Layers.Delete(a, true);
       Assert.Equal(new[] { "Model Layer: Alpha" }, TestHost.Items(step, "Layers"));
@@ -141,7 +141,7 @@ namespace IOComponents.Tests
       public override Guid ComponentGuid => new Guid("{6F1C3A52-8E0B-4D2A-9B7E-1C4D5E6F7A80}");
       protected override void RegisterInputParams(GH_InputParamManager pManager) { }
       protected override void RegisterOutputParams(GH_OutputParamManager pManager) { }
-      protected override void SolveInstance(IGH_DataAccess DA) => OnPingDocument().RhinoDocument.Layers.Add("Made", Color.Black);
+      protected override void SolveInstance(IGH_DataAccess DA) => OnPingDocument().RhinoDocument.Layers.Add(new Layer { Name = "Made", Color = Color.Black });
     }
 
     [Fact]
@@ -158,7 +158,7 @@ namespace IOComponents.Tests
     {
       var host = NewHost(out var doc);
       var step = host.RunStep("Layers", "!menu=Synchronise");
-      doc.Layers.Add("New", Color.Black);
+      doc.Layers.Add(new Layer { Name = "New", Color = Color.Black });
       Assert.Equal(new[] { "Model Layer: Default" }, TestHost.Items(step, "Layers"));
 
       ClickButton(step);
@@ -169,10 +169,10 @@ namespace IOComponents.Tests
     public void QueryBlockDefinitionsListsAndFollowsTheTable()
     {
       var host = NewHost(out var doc);
-      doc.InstanceDefinitions.Add("Chair", "", Point3d.Origin, new Point(Point3d.Origin), null);
+      doc.InstanceDefinitions.Add("Chair", "", null, null, Point3d.Origin, new GeometryBase[] { new Point(Point3d.Origin) }, new ObjectAttributes[] { null });
       var step = host.RunStep("Block Definitions", "Name=C*");
       Assert.Single(TestHost.Items(step, "Block Definitions"));
-      doc.InstanceDefinitions.Add("Couch", "", Point3d.Origin, new Point(Point3d.Origin), null);
+      doc.InstanceDefinitions.Add("Couch", "", null, null, Point3d.Origin, new GeometryBase[] { new Point(Point3d.Origin) }, new ObjectAttributes[] { null });
       Assert.Equal(2, TestHost.Items(step, "Block Definitions").Count);
     }
 

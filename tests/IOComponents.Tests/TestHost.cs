@@ -29,7 +29,7 @@ namespace IOComponents.Tests
       return param.VolatileData.AllData(false).Select(x => x?.ToString()).ToList();
     }
 
-    public static List<string> Messages(IGH_DocumentObject obj, GH_RuntimeMessageLevel level) => ((IGH_ActiveObject)obj).RuntimeMessages(level).ToList();
+    public static List<string> Messages(IGH_DocumentObject obj, GH_RuntimeMessageLevel level) => ((GH_ActiveObject)obj).AllRuntimeMessages.Where(m => m.Key == level).Select(m => m.Value).ToList();
 
     public static string TempFolder()
     {

@@ -35,16 +35,16 @@ namespace IOComponents.Tests
       var host = TestHost.Create();
       var objects = host.RhinoDocument.Objects;
       var rectangle = new PolylineCurve(new Polyline(new[] { new Point3d(0, 0, 0), new Point3d(20, 0, 0), new Point3d(20, 10, 0), new Point3d(0, 10, 0), new Point3d(0, 0, 0) }));
-      var curve = objects.AddCurve(rectangle);
+      var curve = objects.AddCurve(rectangle, null);
       Assert.Equal("200", Evaluate(host, "Surface Area", $"Object={curve}"));
       Assert.Equal("2", Evaluate(host, "Surface Area", $"Object={curve}", "Units=Centimeters"));
       Assert.Equal("60", Evaluate(host, "Curve Length", $"Object={curve}"));
       Assert.Equal("0.06", Evaluate(host, "Curve Length", $"Object={curve}", "Units=Meters"));
-      Assert.Equal("1,3", Evaluate(host, "Point Coordinate", $"Object={objects.AddPoint(new Point3d(1, 2, 3))}", "Y=false"));
+      Assert.Equal("1,3", Evaluate(host, "Point Coordinate", $"Object={objects.AddPoint(new Point3d(1, 2, 3), null)}", "Y=false"));
 
       // A planar brep with a hole: the hole's area is taken away.
       var hole = new PolylineCurve(new Polyline(new[] { new Point3d(1, 1, 0), new Point3d(3, 1, 0), new Point3d(3, 3, 0), new Point3d(1, 3, 0), new Point3d(1, 1, 0) }));
-      var brep = objects.AddBrep(Brep.CreatePlanarBreps(new Curve[] { rectangle, hole }, 0.001).Single());
+      var brep = objects.Add(Brep.CreatePlanarBreps(new Curve[] { rectangle, hole }, 0.001).Single(), null);
       Assert.Equal("196", Evaluate(host, "Surface Area", $"Object={brep}"));
 
       // A closed mesh has a volume; an open brep (the host's breps are planar faces) keeps its field.
@@ -76,7 +76,7 @@ namespace IOComponents.Tests
       // Date modified: now for an unsaved document, else the file's write time.
       Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Evaluate(host, "Date Modified", "Format=yyyy/MM/dd"));
       var file = System.IO.Path.Combine(TestHost.TempFolder(), "plan.3dm");
-      Assert.True(host.RhinoDocument.SaveAs(file));
+      Assert.True(host.RhinoDocument.SaveAs(file, 0, false, true, false, true));
       System.IO.File.SetLastWriteTime(file, new DateTime(2001, 2, 3));
       Assert.Equal("2001/02/03", Evaluate(host, "Date Modified", "Format=yyyy/MM/dd"));
 

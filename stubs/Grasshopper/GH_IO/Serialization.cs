@@ -19,7 +19,6 @@ namespace GH_IO.Serialization
 
     public interface GH_IChunk
     {
-        string Name { get; }
         int Index { get; }
         string ArchiveLocation { get; }
     }
@@ -30,10 +29,8 @@ namespace GH_IO.Serialization
         void SetString(string name, int index, string value);
         void SetBoolean(string name, bool value);
         void SetInt32(string name, int value);
-        void SetInt32(string name, int index, int value);
         void SetInt64(string name, long value);
         void SetDouble(string name, double value);
-        void SetDouble(string name, int index, double value);
         void SetGuid(string name, Guid value);
         void SetPath(string name, string path, string basePath);
         GH_IWriter CreateChunk(string name);
@@ -43,16 +40,12 @@ namespace GH_IO.Serialization
     public interface GH_IReader : GH_IChunk
     {
         bool ItemExists(string name);
-        bool ItemExists(string name, int index);
         string GetString(string name);
         string GetString(string name, int index);
         bool GetBoolean(string name);
         int GetInt32(string name);
-        int GetInt32(string name, int index);
         long GetInt64(string name);
         double GetDouble(string name);
-        double GetDouble(string name, int index);
-        Guid GetGuid(string name);
         string[] GetPath(string name, string basePath);
         bool TryGetString(string name, ref string value);
         bool TryGetBoolean(string name, ref bool value);
@@ -61,7 +54,6 @@ namespace GH_IO.Serialization
         bool TryGetDouble(string name, ref double value);
         GH_IReader FindChunk(string name);
         GH_IReader FindChunk(string name, int index);
-        int ChunkCount { get; }
         GH_IReader[] Chunks { get; }
         void AddMessage(string message, GH_Message_Type type);
     }
@@ -98,10 +90,8 @@ namespace GH_IO.Serialization
         public void SetString(string name, int index, string value) => Set(name, index, value);
         public void SetBoolean(string name, bool value) => Set(name, -1, value);
         public void SetInt32(string name, int value) => Set(name, -1, value);
-        public void SetInt32(string name, int index, int value) => Set(name, index, value);
         public void SetInt64(string name, long value) => Set(name, -1, value);
         public void SetDouble(string name, double value) => Set(name, -1, value);
-        public void SetDouble(string name, int index, double value) => Set(name, index, value);
         public void SetGuid(string name, Guid value) => Set(name, -1, value);
         public void SetPath(string name, string path, string basePath)
         {
@@ -117,16 +107,12 @@ namespace GH_IO.Serialization
         }
 
         public bool ItemExists(string name) => items.ContainsKey(Key(name, -1));
-        public bool ItemExists(string name, int index) => items.ContainsKey(Key(name, index));
         public string GetString(string name) => Get<string>(name, -1);
         public string GetString(string name, int index) => Get<string>(name, index);
         public bool GetBoolean(string name) => Get<bool>(name, -1);
         public int GetInt32(string name) => Get<int>(name, -1);
-        public int GetInt32(string name, int index) => Get<int>(name, index);
         public long GetInt64(string name) => Get<long>(name, -1);
         public double GetDouble(string name) => Get<double>(name, -1);
-        public double GetDouble(string name, int index) => Get<double>(name, index);
-        public Guid GetGuid(string name) => Get<Guid>(name, -1);
         /// <summary>The stored absolute path, and where the archive now lies, the same path resolved from it.</summary>
         public string[] GetPath(string name, string basePath) => new[] { Get<string>(name, -1) };
         public bool TryGetString(string name, ref string value) => TryGet(name, ref value);
@@ -136,7 +122,6 @@ namespace GH_IO.Serialization
         public bool TryGetDouble(string name, ref double value) => TryGet(name, ref value);
         public GH_IReader FindChunk(string name) => chunks.FirstOrDefault(c => c.Name == name);
         public GH_IReader FindChunk(string name, int index) => chunks.FirstOrDefault(c => c.Name == name && c.Index == index);
-        public int ChunkCount => chunks.Count;
         public GH_IReader[] Chunks => chunks.ToArray<GH_IReader>();
 
         internal XElement ToXml()
@@ -181,7 +166,6 @@ namespace GH_IO.Serialization
     {
         public GH_Archive() { Root = new GH_Chunk("Root"); }
         public GH_Chunk Root { get; private set; }
-        public GH_IWriter GetRootNode => Root;
 
         public byte[] Serialize_Binary() => Encoding.UTF8.GetBytes(Root.ToXml().ToString());
 

@@ -8,10 +8,10 @@ namespace Grasshopper.Kernel
     public enum GH_RuntimeMessageLevel { Blank = 0, Remark = 1, Warning = 10, Error = 20 }
     public enum GH_DataMapping { None, Flatten, Graft }
     public enum GH_SolutionPhase { Blank, Collecting, Collected, Computing, Computed, Failed, None }
-    public enum GH_SolutionMode { Default, Silent, CommandLine }
+    public enum GH_SolutionMode { Default, Silent }
     public enum GH_ProcessStep { Idle, Process }
-    public enum GH_LibraryLicense { unset, opensource, free, commercial, developer }
-    public enum GH_ObjectEventType { Custom, NickName, NickNameAccepted, Icon, IconDisplayMode, Sources, Layout, PersistentData, Selected, Enabled, Preview, DataMatching }
+    public enum GH_LibraryLicense { unset, opensource }
+    public enum GH_ObjectEventType { Custom, NickName, NickNameAccepted, Icon, IconDisplayMode, Sources, Layout, PersistentData }
     public enum GH_DocumentContext { None, Loaded, Unloaded, Open, Close, Lock, Unlock }
     public enum GH_ObjectResponse { Ignore, Handled, Capture, Release }
     [Flags]

@@ -31,8 +31,6 @@ namespace Grasshopper.Kernel
             if (!table.TryGetValue(id, out var list)) table[id] = list = new List<IGH_DocumentObject>();
             if (!list.Contains(obj)) list.Add(obj);
         }
-
-        public IReadOnlyList<IGH_DocumentObject> this[Guid id] => table.TryGetValue(id, out var list) ? list : (IReadOnlyList<IGH_DocumentObject>)Array.Empty<IGH_DocumentObject>();
     }
 
     public partial class GH_Document
@@ -41,20 +39,6 @@ namespace Grasshopper.Kernel
 
         /// <summary>1 while a solution runs, else 0 (solutions here do not nest).</summary>
         public int SolutionDepth => solving ? 1 : 0;
-
-        /// <summary>Which objects refer to which model ids; built from the objects when asked for after a clear.</summary>
-        public GH_GuidTable ReferenceTable
-        {
-            get
-            {
-                if (referenceTable is null)
-                {
-                    referenceTable = new GH_GuidTable();
-                    foreach (var obj in objects.OfType<GH_ActiveObject>()) obj.RegisterRemoteIDs(referenceTable);
-                }
-                return referenceTable;
-            }
-        }
 
         public void ClearReferenceTable() => referenceTable = null;
     }

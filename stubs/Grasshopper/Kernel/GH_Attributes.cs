@@ -13,16 +13,10 @@ namespace Grasshopper.Kernel
         IGH_Attributes Parent { get; set; }
         IGH_Attributes GetTopLevel { get; }
         RectangleF Bounds { get; set; }
-        PointF Pivot { get; set; }
         bool Selected { get; set; }
-        bool HasInputGrip { get; }
-        bool HasOutputGrip { get; }
-        bool AllowMessageBalloon { get; }
-        void ExpireLayout();
         void PerformLayout();
         GH_ObjectResponse RespondToMouseDown(GH_Canvas sender, GH_CanvasMouseEvent e);
         GH_ObjectResponse RespondToMouseUp(GH_Canvas sender, GH_CanvasMouseEvent e);
-        void SetupTooltip(PointF canvasPoint, GH_TooltipDisplayEventArgs e);
     }
 
     public abstract partial class GH_Attributes<T> : IGH_Attributes where T : class, IGH_DocumentObject
@@ -50,7 +44,6 @@ namespace Grasshopper.Kernel
         /// <summary>Where wires go out: the middle of the right edge.</summary>
         public virtual PointF OutputGrip => new PointF(Bounds.Right, Bounds.Top + Bounds.Height / 2);
 
-        public void ExpireLayout() { }
         public void PerformLayout() => Layout();
         protected virtual void Layout() { Bounds = new RectangleF(Pivot.X, Pivot.Y, 100, 40); }
         protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
@@ -120,7 +113,7 @@ namespace Grasshopper.GUI
 
 namespace Grasshopper.GUI.Canvas
 {
-    public enum GH_CanvasChannel { First, Groups, Wires, Objects, Overlay, Last }
+    public enum GH_CanvasChannel { First, Groups, Wires, Objects }
 
     /// <summary>The editor's canvas: a plain WinForms control that paints nothing.</summary>
     public partial class GH_Canvas : System.Windows.Forms.Control
@@ -131,10 +124,8 @@ namespace Grasshopper.GUI.Canvas
             Painter = new GH_Painter(this);
         }
 
-        public Grasshopper.Kernel.GH_Document Document { get; set; }
         public GH_Viewport Viewport { get; }
         public GH_Painter Painter { get; }
-        public void Refresh(bool all) { }
 
         /// <summary>The opacity (0 to 255) of details that fade out as the active canvas zooms out below 75%.</summary>
         public static int ZoomFadeMedium => Fade(0.5f, 0.75f);

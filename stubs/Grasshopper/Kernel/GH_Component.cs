@@ -152,7 +152,6 @@ namespace Grasshopper.Kernel
             protected readonly GH_Component owner;
             protected GH_ParamManager(GH_Component owner) { this.owner = owner; }
             protected abstract List<IGH_Param> List { get; }
-            public int ParamCount => List.Count;
             public IGH_Param this[int index] => List[index];
 
             public int AddParameter(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access)
@@ -162,7 +161,6 @@ namespace Grasshopper.Kernel
                 return List.Count - 1;
             }
             public void AddParameter(IGH_Param param) => List.Add(param);
-            public void HideParameter(int index) { if (List[index] is GH_ActiveObject a) a.Hidden = true; }
 
             protected int Add<P, G>(string name, string nickname, string description, GH_ParamAccess access, object[] defaults)
                 where P : GH_PersistentParam<G>, new() where G : class, IGH_Goo
@@ -173,24 +171,14 @@ namespace Grasshopper.Kernel
             }
             public int AddTextParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_String, GH_String>(n, k, d, a, null);
             public int AddTextParameter(string n, string k, string d, GH_ParamAccess a, string v) => Add<Param_String, GH_String>(n, k, d, a, new object[] { v });
-            public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Number, GH_Number>(n, k, d, a, null);
-            public int AddNumberParameter(string n, string k, string d, GH_ParamAccess a, double v) => Add<Param_Number, GH_Number>(n, k, d, a, new object[] { v });
             public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Integer, GH_Integer>(n, k, d, a, null);
             public int AddIntegerParameter(string n, string k, string d, GH_ParamAccess a, int v) => Add<Param_Integer, GH_Integer>(n, k, d, a, new object[] { v });
             public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Boolean, GH_Boolean>(n, k, d, a, null);
             public int AddBooleanParameter(string n, string k, string d, GH_ParamAccess a, bool v) => Add<Param_Boolean, GH_Boolean>(n, k, d, a, new object[] { v });
-            public int AddColourParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Colour, GH_Colour>(n, k, d, a, null);
             public int AddPointParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Point, GH_Point>(n, k, d, a, null);
-            public int AddVectorParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Vector, GH_Vector>(n, k, d, a, null);
-            public int AddPlaneParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Plane, GH_Plane>(n, k, d, a, null);
-            public int AddLineParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Line, GH_Line>(n, k, d, a, null);
             public int AddCurveParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Curve, GH_Curve>(n, k, d, a, null);
-            public int AddSurfaceParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Surface, GH_Surface>(n, k, d, a, null);
             public int AddBrepParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Brep, GH_Brep>(n, k, d, a, null);
-            public int AddMeshParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Mesh, GH_Mesh>(n, k, d, a, null);
-            public int AddIntervalParameter(string n, string k, string d, GH_ParamAccess a) => Add<Param_Interval, GH_Interval>(n, k, d, a, null);
             public int AddGenericParameter(string n, string k, string d, GH_ParamAccess a) => AddParameter(new Param_GenericObject(), n, k, d, a);
-            public int AddGeometryParameter(string n, string k, string d, GH_ParamAccess a) => AddParameter(new Param_Geometry(), n, k, d, a);
         }
 
         public partial class GH_InputParamManager : GH_ParamManager
@@ -217,8 +205,6 @@ namespace Grasshopper.Kernel
 
         public int IndexOfInputParam(string name) => Input.FindIndex(p => p.Name == name);
         public int IndexOfOutputParam(string name) => Output.FindIndex(p => p.Name == name);
-        public int IndexOfInputParam(Guid id) => Input.FindIndex(p => p.InstanceGuid == id);
-        public int IndexOfOutputParam(Guid id) => Output.FindIndex(p => p.InstanceGuid == id);
 
         internal void Attach(IGH_Param param)
         {

@@ -7,7 +7,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel
 {
-    public enum GH_Conversion { Primary = 1, Secondary = 2, Both = 3 }
+    public enum GH_Conversion { Primary = 1, Both = 3 }
 
     public static partial class GH_Convert
     {

@@ -12,21 +12,15 @@ namespace Grasshopper.Kernel
     {
         int Iteration { get; }
         bool GetData<T>(int index, ref T destination);
-        bool GetData<T>(string name, ref T destination);
         bool GetDataList<T>(int index, List<T> list);
-        bool GetDataList<T>(string name, List<T> list);
         bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
-        bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo;
         bool SetData(int index, object data);
         bool SetData(string name, object data);
         bool SetDataList(int index, IEnumerable data);
-        bool SetDataList(string name, IEnumerable data);
         bool SetDataTree(int index, IGH_Structure tree);
         void DisableGapLogic();
-        void DisableGapLogic(int index);
         GH_Path ParameterTargetPath(int index);
         int ParameterTargetIndex(int index);
-        void AbortComponentSolution();
     }
 
     internal partial class GH_DataAccess : IGH_DataAccess
@@ -105,7 +99,6 @@ namespace Grasshopper.Kernel
             destination = value;
             return true;
         }
-        public bool GetData<T>(string name, ref T destination) => GetData(component.Params.IndexOfInputParam(name), ref destination);
 
         public bool GetDataList<T>(int index, List<T> list)
         {
@@ -115,7 +108,6 @@ namespace Grasshopper.Kernel
                 list.Add(Convert(item, out T value) ? value : default);
             return true;
         }
-        public bool GetDataList<T>(string name, List<T> list) => GetDataList(component.Params.IndexOfInputParam(name), list);
 
         public bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo
         {
@@ -129,7 +121,6 @@ namespace Grasshopper.Kernel
             }
             return true;
         }
-        public bool GetDataTree<T>(string name, out GH_Structure<T> tree) where T : IGH_Goo => GetDataTree(component.Params.IndexOfInputParam(name), out tree);
 
         IGH_Param Output(int index)
         {
@@ -147,12 +138,10 @@ namespace Grasshopper.Kernel
         public bool SetData(string name, object data) => SetData(component.Params.IndexOfOutputParam(name), data);
 
         public bool SetDataList(int index, IEnumerable data) => Output(index).AddVolatileDataList(ParameterTargetPath(index), data);
-        public bool SetDataList(string name, IEnumerable data) => SetDataList(component.Params.IndexOfOutputParam(name), data);
 
         public bool SetDataTree(int index, IGH_Structure tree) => Output(index).AddVolatileDataTree(tree);
 
         public void DisableGapLogic() { }
-        public void DisableGapLogic(int index) { }
 
         /// <summary>The branch the current iteration writes to: a list output written per item gets the item's index appended.</summary>
         public GH_Path ParameterTargetPath(int index)
@@ -161,6 +150,5 @@ namespace Grasshopper.Kernel
             return param.Access != GH_ParamAccess.item && itemCount > 1 ? targetPath.AppendElement(itemIndex) : targetPath;
         }
         public int ParameterTargetIndex(int index) => component.Params.Output[index].VolatileData.get_Branch(ParameterTargetPath(index))?.Count ?? 0;
-        public void AbortComponentSolution() => aborted = true;
     }
 }

@@ -18,7 +18,6 @@ namespace Grasshopper.Kernel
         readonly List<string> records = new List<string>();
         public bool IsUndoing { get; internal set; }
         public bool IsRedoing { get; internal set; }
-        public IReadOnlyList<string> Records => records;
         public void RecordEvent(string name) => records.Add(name);
         public void MergeRecords(int count) { }
     }
@@ -33,10 +32,7 @@ namespace Grasshopper.Kernel
 
         public Guid DocumentID { get; } = Guid.NewGuid();
         public string FilePath { get; set; }
-        public bool IsFilePathDefined => !string.IsNullOrEmpty(FilePath);
         public bool Enabled { get; set; } = true;
-        public IList<IGH_DocumentObject> Objects => objects.AsReadOnly();
-        public int ObjectCount => objects.Count;
         public GH_UndoServer UndoServer { get; } = new GH_UndoServer();
         public GH_ProcessStep SolutionState { get; private set; }
         public Rhino.RhinoDoc RhinoDocument { get; set; }
@@ -56,17 +52,6 @@ namespace Grasshopper.Kernel
             if (update) NewSolution(false);
             return true;
         }
-
-        public bool RemoveObject(IGH_DocumentObject obj, bool update)
-        {
-            if (!objects.Remove(obj)) return false;
-            obj.RemovedFromDocument(this);
-            if (obj is GH_DocumentObject o) o.document = null;
-            if (update) NewSolution(false);
-            return true;
-        }
-
-        public IGH_DocumentObject FindObject(Guid id, bool topLevelOnly) => objects.FirstOrDefault(o => o.InstanceGuid == id);
 
         public void NewSolution(bool expireAllObjects) => NewSolution(expireAllObjects, GH_SolutionMode.Default);
 
@@ -106,7 +91,6 @@ namespace Grasshopper.Kernel
         }
 
         /// <summary>Schedules a solution; a delay of int.MaxValue milliseconds means never.</summary>
-        public void ScheduleSolution(int delay) => ScheduleSolution(delay, null);
         public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
         {
             if (delay == int.MaxValue) return;

@@ -29,16 +29,11 @@ namespace Grasshopper.Kernel
     public partial interface IGH_DocumentObject : IGH_InstanceDescription, GH_ISerializable
     {
         Guid ComponentGuid { get; }
-        GH_Exposure Exposure { get; }
         Bitmap Icon_24x24 { get; }
         IGH_Attributes Attributes { get; set; }
         GH_Document OnPingDocument();
         void ExpireSolution(bool recompute);
-        void ExpirePreview(bool redraw);
-        void CreateAttributes();
         void AddedToDocument(GH_Document document);
-        void RemovedFromDocument(GH_Document document);
-        void DocumentContextChanged(GH_Document document, GH_DocumentContext context);
         bool AppendMenuItems(ToolStripDropDown menu);
         event ObjectChangedEventHandler ObjectChanged;
     }
@@ -113,13 +108,6 @@ namespace Grasshopper.Kernel
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click) => Menu_AppendItem(menu, text, click, null, true, false);
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, bool enabled) => Menu_AppendItem(menu, text, click, null, enabled, false);
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, bool enabled, bool @checked) => Menu_AppendItem(menu, text, click, null, enabled, @checked);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, Image icon) => Menu_AppendItem(menu, text, click, icon, true, false);
-        public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, Image icon, object tag)
-        {
-            var item = Menu_AppendItem(menu, text, click, icon, true, false);
-            item.Tag = tag;
-            return item;
-        }
         public static ToolStripMenuItem Menu_AppendItem(ToolStrip menu, string text, EventHandler click, Image icon, bool enabled, bool @checked)
         {
             var item = new ToolStripMenuItem(text, icon) { Enabled = enabled, Checked = @checked };
@@ -133,27 +121,14 @@ namespace Grasshopper.Kernel
             menu?.Items.Add(item);
             return item;
         }
-        public static bool Menu_AppendTextItem(ToolStrip menu, string text, KeyEventHandler keyDown, EventHandler textChanged, bool enabled)
-        {
-            var item = new ToolStripTextBox { Text = text ?? string.Empty, Enabled = enabled };
-            if (keyDown != null) item.KeyDown += keyDown;
-            if (textChanged != null) item.TextChanged += textChanged;
-            menu?.Items.Add(item);
-            return true;
-        }
-        public static ToolStripMenuItem Menu_AppendObjectHelp(ToolStrip menu, EventHandler click) => null;
 
         public override string ToString() => $"{Name} ({NickName})";
     }
 
     public interface IGH_ActiveObject : IGH_DocumentObject
     {
-        bool Locked { get; set; }
         GH_SolutionPhase Phase { get; set; }
-        GH_RuntimeMessageLevel RuntimeMessageLevel { get; }
-        IList<string> RuntimeMessages(GH_RuntimeMessageLevel level);
         void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text);
-        void ClearRuntimeMessages();
         void ClearData();
         void CollectData();
         void ComputeData();
@@ -168,8 +143,6 @@ namespace Grasshopper.Kernel
 
         public virtual bool Locked { get; set; }
         public GH_SolutionPhase Phase { get; set; } = GH_SolutionPhase.Blank;
-        public GH_RuntimeMessageLevel RuntimeMessageLevel => messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key);
-        public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level) => messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
         public IEnumerable<KeyValuePair<GH_RuntimeMessageLevel, string>> AllRuntimeMessages => messages;
         public virtual void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text)
         {

@@ -14,14 +14,10 @@ namespace Grasshopper.Kernel
 {
     public partial interface IGH_Param : IGH_ActiveObject
     {
-        Type Type { get; }
-        string TypeName { get; }
         GH_ParamAccess Access { get; set; }
         bool Optional { get; set; }
         bool MutableNickName { get; set; }
         GH_DataMapping DataMapping { get; set; }
-        bool Reverse { get; set; }
-        bool Simplify { get; set; }
         IList<IGH_Param> Sources { get; }
         int SourceCount { get; }
         IList<IGH_Param> Recipients { get; }
@@ -45,16 +41,12 @@ namespace Grasshopper.Kernel
         protected GH_Param(string name, string nickname, string description, string category, string subcategory, GH_ParamAccess access)
             : base(name, nickname, description, category, subcategory) { Access = access; }
         protected GH_Param(IGH_InstanceDescription tag) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, GH_ParamAccess.item) { }
-        protected GH_Param(IGH_InstanceDescription tag, GH_ParamAccess access) : this(tag.Name, tag.NickName, tag.Description, tag.Category, tag.SubCategory, access) { }
 
-        public Type Type => typeof(T);
         public virtual string TypeName => typeof(T).Name.Replace("GH_", "");
         public GH_ParamAccess Access { get; set; }
         public bool Optional { get; set; }
         public bool MutableNickName { get; set; } = true;
         public GH_DataMapping DataMapping { get; set; }
-        public bool Reverse { get; set; }
-        public bool Simplify { get; set; }
         public IList<IGH_Param> Sources => sources;
         public int SourceCount => sources.Count;
         public IList<IGH_Param> Recipients => recipients;
@@ -127,7 +119,6 @@ namespace Grasshopper.Kernel
             foreach (var path in tree.Paths) ok &= AddVolatileDataList(path, tree.get_Branch(path));
             return ok;
         }
-        public void ClearVolatileData() => m_data.Clear();
 
         static string TypeNameOf(object data) => data is IGH_Goo goo ? goo.TypeName : data?.GetType().Name ?? "null";
 
@@ -237,7 +228,6 @@ namespace Grasshopper.Kernel
         protected GH_PersistentParam(string name, string nickname, string description, string category, string subcategory)
             : base(name, nickname, description, category, subcategory, GH_ParamAccess.item) { }
         protected GH_PersistentParam(IGH_InstanceDescription tag) : base(tag) { }
-        protected GH_PersistentParam(IGH_InstanceDescription tag, bool skipFirst) : base(tag) { }
 
         public GH_Structure<T> PersistentData => persistent;
         public int PersistentDataCount => persistent.DataCount;
@@ -314,7 +304,7 @@ namespace Grasshopper.Kernel
         }
     }
 
-    public enum GH_GetterResult { success, cancel, accept }
+    public enum GH_GetterResult { success, cancel }
 
     public partial class GH_ParamServerEventArgs : EventArgs
     {

@@ -21,7 +21,6 @@ namespace Grasshopper.Rhinoceros
         public static ModelContentName From(ModelComponent component) => new ModelContentName(component?.Name);
 
         public static implicit operator ModelContentName(string name) => new ModelContentName(name);
-        public static explicit operator string(ModelContentName name) => name.value;
 
         public bool Equals(ModelContentName other) => string.Equals(value ?? string.Empty, other.value ?? string.Empty, StringComparison.OrdinalIgnoreCase);
         public override bool Equals(object obj) => obj is ModelContentName other && Equals(other);

@@ -43,8 +43,6 @@ namespace Grasshopper.Rhinoceros
 
         public virtual string TypeName =>
             GetType().GetCustomAttributes(typeof(TypeNameAttribute), true).OfType<TypeNameAttribute>().FirstOrDefault()?.Name ?? NameOfKind(GetType());
-        public virtual string TypeDescription =>
-            GetType().GetCustomAttributes(typeof(TypeDescriptionAttribute), true).OfType<TypeDescriptionAttribute>().FirstOrDefault()?.Description ?? $"A {TypeName}";
 
         /// <summary>"ModelLayer" shows as "Model Layer", "ObjectDisplay" as "Object Display".</summary>
         static string NameOfKind(Type type)

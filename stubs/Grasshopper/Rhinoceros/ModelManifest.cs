@@ -11,9 +11,6 @@ namespace Grasshopper.Rhinoceros
         /// <summary>A scope for reading the document; expireOnModelEvent tells whether model events should expire the caller.</summary>
         public static IDisposable SynchronizedScope(bool expireOnModelEvent) => new Scope();
 
-        /// <summary>A scope for reading the document while making geometry from it.</summary>
-        public static IDisposable EndAutomaticCommitScope(bool expireOnModelEvent) => new Scope();
-
         sealed partial class Scope : IDisposable
         {
             bool disposed;

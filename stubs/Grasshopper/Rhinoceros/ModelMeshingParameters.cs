@@ -17,8 +17,6 @@ namespace Grasshopper.Rhinoceros
         public ModelMeshingParameters() { }
         public ModelMeshingParameters(Attributes attributes) : base(attributes) { }
 
-        public Attributes ToAttributes() => values;
-
         public string Name => values.Name;
         public double? Density => values.Density;
 

@@ -18,7 +18,6 @@ namespace Grasshopper.Rhinoceros
                 if (!string.IsNullOrWhiteSpace(tag) && !Contains(tag)) this.tags.Add(tag.Trim());
         }
 
-        public int Count => tags.Count;
         public bool Contains(string tag) => tags.Any(x => string.Equals(x, tag?.Trim(), StringComparison.OrdinalIgnoreCase));
 
         public IEnumerator<string> GetEnumerator() => tags.GetEnumerator();

@@ -39,8 +39,6 @@ namespace Grasshopper.Rhinoceros
             else items.Add(new KeyValuePair<string, string>(key, value));
         }
 
-        public int Count => items.Count;
-
         public bool TryGetValue(string key, out string value)
         {
             var index = items.FindIndex(x => string.Equals(x.Key, key, StringComparison.OrdinalIgnoreCase));

@@ -13,22 +13,6 @@ namespace Rhino.Collections
 
         public string Name { get; set; }
 
-        public int Count => items.Count;
-
-        public ICollection<string> Keys => items.Keys;
-
-        public object this[string key]
-        {
-            get => items.TryGetValue(key, out var value) ? value : null;
-            set => Set(key, value);
-        }
-
-        public bool ContainsKey(string key) => items.ContainsKey(key);
-
-        public bool Remove(string key) => items.Remove(key);
-
-        public void Clear() => items.Clear();
-
         public bool Set(string key, object value)
         {
             if (key is null)
@@ -37,17 +21,7 @@ namespace Rhino.Collections
             return true;
         }
 
-        public bool TryGetValue(string key, out object value) => items.TryGetValue(key, out value);
-
         public bool TryGetBool(string key, out bool value) => TryGet(key, out value);
-
-        public bool TryGetInteger(string key, out int value) => TryGet(key, out value);
-
-        public bool TryGetDouble(string key, out double value) => TryGet(key, out value);
-
-        public bool TryGetString(string key, out string value) => TryGet(key, out value);
-
-        public bool TryGetGuid(string key, out Guid value) => TryGet(key, out value);
 
         bool TryGet<T>(string key, out T value)
         {

@@ -28,22 +28,12 @@ namespace Rhino.Display
 
         public Guid Id { get; }
         public string EnglishName => DisplayAttributes.EnglishName;
-        public string LocalName => EnglishName;
         public DisplayPipelineAttributes DisplayAttributes { get; }
 
         public static Guid WireframeId => IdOf("Wireframe");
         public static Guid ShadedId => IdOf("Shaded");
-        public static Guid RenderedId => IdOf("Rendered");
-        public static Guid GhostedId => IdOf("Ghosted");
-        public static Guid XRayId => IdOf("XRay");
-        public static Guid TechnicalId => IdOf("Technical");
-        public static Guid ArtisticId => IdOf("Artistic");
-        public static Guid PenId => IdOf("Pen");
 
-        public static DisplayModeDescription[] GetDisplayModes() => (DisplayModeDescription[])modes.Clone();
         public static DisplayModeDescription GetDisplayMode(Guid id) => modes.FirstOrDefault(x => x.Id == id);
-        /// <summary>By English name, ignoring case; null where none has it.</summary>
-        public static DisplayModeDescription FindByName(string englishName) => modes.FirstOrDefault(x => string.Equals(x.EnglishName, englishName, StringComparison.OrdinalIgnoreCase));
 
         public override string ToString() => EnglishName;
     }

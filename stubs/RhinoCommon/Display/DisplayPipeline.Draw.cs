@@ -20,7 +20,6 @@ namespace Rhino.Display
         public bool PatternBySegment { get; set; }
         public bool PatternLengthInWorldUnits { get; set; }
         public void SetPattern(IEnumerable<float> dashesAndGaps) => pattern = new List<float>(dashesAndGaps).ToArray();
-        public float[] PatternAsArray() => (float[])pattern.Clone();
         public override string ToString() => $"pen {Color.R},{Color.G},{Color.B} {Thickness}{(pattern.Length > 0 ? " pattern " + string.Join(",", pattern) : "")}";
     }
 

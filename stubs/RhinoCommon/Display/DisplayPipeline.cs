@@ -10,7 +10,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Display
 {
-    public enum PointStyle { Simple, ControlPoint, ActivePoint, X, RoundSimple, Circle, Square }
+    public enum PointStyle { Simple, ControlPoint, ActivePoint, X, RoundSimple }
 
     public partial class DisplayPipeline
     {
@@ -35,8 +35,6 @@ namespace Rhino.Display
         public void DrawLine(Line line, Color color) => Print("line", line, color);
         public void DrawLine(Line line, Color color, int thickness) => Print("line", line, color, thickness);
         public void DrawLines(IEnumerable<Line> lines, Color color) { foreach (var l in lines) DrawLine(l, color); }
-        public void DrawLines(IEnumerable<Line> lines, Color color, int thickness) { foreach (var l in lines) DrawLine(l, color, thickness); }
-        public void DrawCurve(Curve curve, Color color) => Print("curve", curve, color);
         public void DrawCurve(Curve curve, Color color, int thickness) => Print("curve", curve, color, thickness);
     }
 }

@@ -24,7 +24,6 @@ namespace Rhino.Display
         public RhinoDoc Document { get; }
         public RhinoViewport MainViewport { get; }
         public RhinoViewport ActiveViewport => MainViewport;
-        public Guid ActiveViewportID => MainViewport.Id;
         /// <summary>A pipeline drawing this view's main viewport; it prints nothing.</summary>
         public DisplayPipeline DisplayPipeline => new DisplayPipeline(MainViewport, null);
 
@@ -37,8 +36,6 @@ namespace Rhino.Display
         internal static void OnDestroy(RhinoView view) => Destroy?.Invoke(view.Document, new ViewEventArgs(view));
         internal static void OnModified(RhinoView view) => Modified?.Invoke(view.Document, new ViewEventArgs(view));
         internal static void OnRename(RhinoView view) => Rename?.Invoke(view.Document, new ViewEventArgs(view));
-
-        public void Redraw() { }
 
         /// <summary>Removes the view from its document.</summary>
         public bool Close() => Document.Views.Remove(this);
@@ -78,7 +75,6 @@ namespace Rhino.Display
         public double PageHeight { get; set; }
         public string PaperName { get; set; } = string.Empty;
 
-        public bool SetUserString(string key, string value) => Rhino.Runtime.UserStringHolder.Set(userStrings, key, value);
         public string GetUserString(string key) => key is null ? null : userStrings[key];
     }
 }

@@ -33,23 +33,12 @@ namespace Rhino.Display
         void Modified() { if (ParentView != null) RhinoView.OnModified(ParentView); }
 
         public bool IsPerspectiveProjection => Info.IsPerspectiveProjection;
-        public bool IsParallelProjection => Info.IsParallelProjection;
         public Point3d CameraLocation => Info.CameraLocation;
         public Vector3d CameraDirection => Info.CameraDirection;
-        public Vector3d CameraUp => Info.CameraUp;
-        public Point3d CameraTarget => Info.TargetPoint.IsValid ? Info.TargetPoint : Info.CameraLocation + Info.CameraZ * -Info.TargetDistance(true);
         public Vector3d CameraX => Info.CameraX;
         public Vector3d CameraY => Info.CameraY;
         public Vector3d CameraZ => Info.CameraZ;
         public double Camera35mmLensLength => Info.Camera35mmLensLength;
-
-        /// <summary>Takes the camera of the given view.</summary>
-        public bool SetViewProjection(ViewportInfo projection, bool updateTargetLocation)
-        {
-            Info = new ViewportInfo(projection);
-            Modified();
-            return true;
-        }
 
         public Transform GetTransform(CoordinateSystem sourceSystem, CoordinateSystem destinationSystem) => Info.GetXform(sourceSystem, destinationSystem);
 

@@ -8,7 +8,7 @@ using System.Runtime.CompilerServices;
 
 namespace Rhino.DocObjects
 {
-    public enum TextOrientation { InPlane, InView, Horizontal }
+    public enum TextOrientation { InPlane, InView }
 
     public partial class DimensionStyle : ModelComponent, IDisposable
     {

@@ -22,8 +22,6 @@ namespace Rhino.DocObjects
 
         public RhinoObject[] GetObjects() => Objects.ToArray();
 
-        public Guid[] GetObjectIds() => Objects.Select(x => x.Id).ToArray();
-
         // The instances of this definition in the document, nested ones included.
         public InstanceObject[] GetReferences(int whereToLook)
         {
@@ -35,7 +33,5 @@ namespace Rhino.DocObjects
 
         // The number of live instances of this definition placed directly in the model.
         public int UseCount() => GetReferences(0).Length;
-
-        public bool InUse(int wheretoLook) => GetReferences(wheretoLook).Length > 0;
     }
 }

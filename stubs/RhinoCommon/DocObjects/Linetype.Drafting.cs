@@ -21,8 +21,6 @@ namespace Rhino.DocObjects
         double[] segments = Array.Empty<double>();
         Point2d[] taperPoints = Array.Empty<Point2d>();
 
-        public int SegmentCount => segments.Length;
-        public double PatternLength => segments.Sum(Math.Abs);
         public double[] GetSegments() => (double[])segments.Clone();
         public void SetSegments(IEnumerable<double> values) => segments = values?.ToArray() ?? Array.Empty<double>();
 

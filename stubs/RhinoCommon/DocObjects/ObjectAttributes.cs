@@ -45,8 +45,6 @@ namespace Rhino.DocObjects
         }
 
         #region groups
-        public int GroupCount => groups.Count;
-
         // Null when the object is in no group.
         public int[] GetGroupList() => groups.Count == 0 ? null : groups.ToArray();
 
@@ -55,10 +53,6 @@ namespace Rhino.DocObjects
             if (groupIndex >= 0 && !groups.Contains(groupIndex))
                 groups.Add(groupIndex);
         }
-
-        public void RemoveFromGroup(int groupIndex) => groups.Remove(groupIndex);
-
-        public void RemoveFromAllGroups() => groups.Clear();
         #endregion
     }
 }

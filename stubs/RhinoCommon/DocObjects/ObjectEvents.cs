@@ -9,7 +9,6 @@ namespace Rhino.DocObjects
 
         public RhinoObject TheObject { get; }
         public Guid ObjectId => TheObject.Id;
-        public RhinoDoc Document => TheObject.Document;
     }
 
     public partial class RhinoReplaceObjectEventArgs : EventArgs
@@ -23,7 +22,6 @@ namespace Rhino.DocObjects
         public RhinoObject OldRhinoObject { get; }
         public RhinoObject NewRhinoObject { get; }
         public Guid ObjectId => NewRhinoObject.Id;
-        public RhinoDoc Document => NewRhinoObject.Document;
     }
 
     public partial class RhinoModifyObjectAttributesEventArgs : EventArgs

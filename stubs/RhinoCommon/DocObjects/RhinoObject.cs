@@ -55,11 +55,7 @@ namespace Rhino.DocObjects
 
         public bool Visible => !IsHidden;
 
-        public virtual bool IsValid => Geometry?.IsValid ?? false;
-
         public uint RuntimeSerialNumber { get; internal set; }
-
-        public GeometryBase DuplicateGeometry() => Geometry?.Duplicate();
 
         // 0 when not selected, 2 when the whole object is selected.
         public int IsSelected(bool checkSubObjects) => selected ? 2 : 0;
@@ -81,36 +77,26 @@ namespace Rhino.DocObjects
     public partial class PointObject : RhinoObject
     {
         internal PointObject(GeometryBase geometry) : base(geometry) { }
-
-        public Point PointGeometry => Geometry as Point;
     }
 
     public partial class CurveObject : RhinoObject
     {
         internal CurveObject(GeometryBase geometry) : base(geometry) { }
-
-        public Curve CurveGeometry => Geometry as Curve;
     }
 
     public partial class BrepObject : RhinoObject
     {
         internal BrepObject(GeometryBase geometry) : base(geometry) { }
-
-        public Brep BrepGeometry => Geometry as Brep;
     }
 
     public partial class MeshObject : RhinoObject
     {
         internal MeshObject(GeometryBase geometry) : base(geometry) { }
-
-        public Mesh MeshGeometry => Geometry as Mesh;
     }
 
     public partial class PointCloudObject : RhinoObject
     {
         internal PointCloudObject(GeometryBase geometry) : base(geometry) { }
-
-        public PointCloud PointCloudGeometry => Geometry as PointCloud;
     }
 
     // A block instance: a definition placed by a transform; it has no geometry of its own.
@@ -127,39 +113,6 @@ namespace Rhino.DocObjects
         public Transform InstanceXform { get; internal set; }
 
         public override ObjectType ObjectType => ObjectType.InstanceReference;
-
-        public Point3d InsertionPoint => InstanceXform * Point3d.Origin;
-
-        public override bool IsValid => InstanceDefinition != null && !InstanceDefinition.IsDeleted;
-
-        // The definition's objects, each placed by this instance's transform; nested instances are
-        // exploded too when explodeNestedInstances is true.
-        public void Explode(bool explodeNestedInstances, out RhinoObject[] pieces, out ObjectAttributes[] pieceAttributes, out Transform[] pieceTransforms)
-        {
-            var objects = new List<RhinoObject>();
-            var attributes = new List<ObjectAttributes>();
-            var transforms = new List<Transform>();
-            foreach (var item in InstanceDefinition.GetObjects())
-            {
-                if (explodeNestedInstances && item is InstanceObject nested)
-                {
-                    nested.Explode(true, out var p, out var a, out var t);
-                    for (int i = 0; i < p.Length; i++)
-                    {
-                        objects.Add(p[i]);
-                        attributes.Add(a[i]);
-                        transforms.Add(InstanceXform * t[i]);
-                    }
-                    continue;
-                }
-                objects.Add(item);
-                attributes.Add(item.Attributes.Duplicate());
-                transforms.Add(InstanceXform);
-            }
-            pieces = objects.ToArray();
-            pieceAttributes = attributes.ToArray();
-            pieceTransforms = transforms.ToArray();
-        }
 
         public override string ToString() => $"{ObjectType} {InstanceDefinition?.Name} {Id}";
     }

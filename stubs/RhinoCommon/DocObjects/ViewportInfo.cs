@@ -35,11 +35,9 @@ namespace Rhino.DocObjects
         public ViewportInfo(RhinoViewport viewport) : this(viewport.Info) { }
 
         public bool IsPerspectiveProjection { get => perspective; set => perspective = value; }
-        public bool IsParallelProjection => !perspective;
 
         public Point3d CameraLocation { get; private set; } = Point3d.Origin;
         public Vector3d CameraDirection => direction;
-        public Vector3d CameraUp => up;
         /// <summary>The point looked at; unset until set.</summary>
         public Point3d TargetPoint { get; set; } = Point3d.Unset;
         public Rectangle ScreenPort { get; set; } = new Rectangle(0, 0, 800, 600);

@@ -35,7 +35,7 @@ namespace Rhino.FileIO
         public enum PolylineExportType { Segments, Polyline }
         public enum NGons { Faces }
         public enum SubDMeshing { QuadMesh }
-        public enum ObjObjectNames { DoNotExport, ExportAsObjects, ExportAsGroups }
+        public enum ObjObjectNames { DoNotExport, ExportAsObjects }
         public enum ObjGroupNames { DoNotExport, ExportLayerNames }
 
         public FileObjWriteOptions(FileWriteOptions writeOptions) { WriteOptions = writeOptions; }

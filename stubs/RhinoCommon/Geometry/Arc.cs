@@ -13,8 +13,6 @@ public partial struct Arc : IEquatable<Arc>
         Radius = circle.Radius;
         AngleDomain = angleIntervalRadians;
     }
-    public Arc(Plane plane, double radius, double angleRadians) : this(new Circle(plane, radius), angleRadians) { }
-    public Arc(Point3d center, double radius, double angleRadians) : this(new Circle(center, radius), angleRadians) { }
 
     /// <summary>Arc from <paramref name="startPoint"/> through <paramref name="pointOnInterior"/> to <paramref name="endPoint"/>.</summary>
     public Arc(Point3d startPoint, Point3d pointOnInterior, Point3d endPoint)
@@ -38,10 +36,8 @@ public partial struct Arc : IEquatable<Arc>
     public double StartAngle => AngleDomain.T0;
     public double EndAngle => AngleDomain.T1;
     public double Angle => AngleDomain.Length;
-    public double AngleDegrees => RhinoMath.ToDegrees(Angle);
     public Point3d Center => Plane.Origin;
     public Vector3d Normal => Plane.ZAxis;
-    public double Diameter => 2 * Radius;
     public double Length => Math.Abs(Angle * Radius);
     public bool IsCircle => Math.Abs(Math.Abs(Angle) - 2 * Math.PI) <= RhinoMath.ZeroTolerance;
     public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0 && AngleDomain.IsIncreasing && Angle <= 2 * Math.PI + RhinoMath.ZeroTolerance;
@@ -52,7 +48,6 @@ public partial struct Arc : IEquatable<Arc>
 
     /// <summary>Point at angle t (radians).</summary>
     public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
-    public Vector3d TangentAt(double t) => -Math.Sin(t) * Plane.XAxis + Math.Cos(t) * Plane.YAxis;
 
     /// <summary>Angle of the closest point, within the angle domain.</summary>
     public double ClosestParameter(Point3d testPoint)
@@ -96,12 +91,6 @@ public partial struct Arc : IEquatable<Arc>
         Plane = circle.Plane;
         Radius = circle.Radius;
         return true;
-    }
-
-    public void Reverse()
-    {
-        Plane = new Plane(Plane.Origin, Plane.XAxis, -Plane.YAxis);
-        AngleDomain = new Interval(-EndAngle, -StartAngle);
     }
 
     /// <summary>Exact rational quadratic form, one span per quarter turn or less.</summary>

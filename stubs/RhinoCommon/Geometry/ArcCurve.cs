@@ -9,12 +9,9 @@ public partial class ArcCurve : Curve
     /// <summary>The domain is the arc's angle interval in radians.</summary>
     public ArcCurve(Arc arc) : base(arc.AngleDomain) { Arc = arc; }
     public ArcCurve(Circle circle) : this(new Arc(circle, 2 * Math.PI)) { }
-    public ArcCurve(Arc arc, double t0, double t1) : base(new Interval(t0, t1)) { Arc = arc; }
 
     public Arc Arc { get; set; }
     public double Radius => Arc.Radius;
-    public double AngleRadians => Arc.Angle;
-    public double AngleDegrees => Arc.AngleDegrees;
     public bool IsCompleteCircle => Arc.IsCircle;
 
     internal override Interval NaturalDomain => new Interval(0, 1);

@@ -8,8 +8,6 @@ namespace Rhino.Geometry;
 public partial struct BoundingBox : IEquatable<BoundingBox>
 {
     public BoundingBox(Point3d min, Point3d max) { Min = min; Max = max; }
-    public BoundingBox(double minX, double minY, double minZ, double maxX, double maxY, double maxZ)
-        : this(new Point3d(minX, minY, minZ), new Point3d(maxX, maxY, maxZ)) { }
 
     /// <summary>Smallest box around the valid points; Empty when there are none.</summary>
     public BoundingBox(IEnumerable<Point3d> points)
@@ -31,8 +29,6 @@ public partial struct BoundingBox : IEquatable<BoundingBox>
     public bool IsValid => Min.IsValid && Max.IsValid && Min.X <= Max.X && Min.Y <= Max.Y && Min.Z <= Max.Z;
     public Point3d Center => 0.5 * (Min + Max);
     public Vector3d Diagonal => Max - Min;
-    public double Area => IsValid ? 2 * (Diagonal.X * Diagonal.Y + Diagonal.Y * Diagonal.Z + Diagonal.Z * Diagonal.X) : 0;
-    public double Volume => IsValid ? Diagonal.X * Diagonal.Y * Diagonal.Z : 0;
 
     public void Union(Point3d point)
     {
@@ -48,17 +44,6 @@ public partial struct BoundingBox : IEquatable<BoundingBox>
         Union(other.Min);
         Union(other.Max);
     }
-
-    public static BoundingBox Union(BoundingBox a, BoundingBox b)
-    {
-        a.Union(b);
-        return a;
-    }
-
-    public bool Contains(Point3d point) => Contains(point, false);
-    public bool Contains(Point3d point, bool strict) => IsValid && (strict
-        ? point.X > Min.X && point.X < Max.X && point.Y > Min.Y && point.Y < Max.Y && point.Z > Min.Z && point.Z < Max.Z
-        : point.X >= Min.X && point.X <= Max.X && point.Y >= Min.Y && point.Y <= Max.Y && point.Z >= Min.Z && point.Z <= Max.Z);
 
     public void Inflate(double amount)
     {
@@ -91,21 +76,6 @@ public partial struct BoundingBox : IEquatable<BoundingBox>
             new Line(c[0], c[4]), new Line(c[1], c[5]), new Line(c[2], c[6]), new Line(c[3], c[7]),
         };
     }
-
-    public Point3d ClosestPoint(Point3d point) => new Point3d(
-        Math.Max(Min.X, Math.Min(Max.X, point.X)), Math.Max(Min.Y, Math.Min(Max.Y, point.Y)), Math.Max(Min.Z, Math.Min(Max.Z, point.Z)));
-
-    /// <summary>Becomes the box around the transformed corners.</summary>
-    public bool Transform(Transform xform)
-    {
-        var corners = GetCorners();
-        if (corners is null) return false;
-        this = new BoundingBox(corners, xform);
-        return true;
-    }
-
-    public static bool operator ==(BoundingBox a, BoundingBox b) => a.Equals(b);
-    public static bool operator !=(BoundingBox a, BoundingBox b) => !a.Equals(b);
 
     public bool Equals(BoundingBox other) => Min.Equals(other.Min) && Max.Equals(other.Max);
     public override bool Equals(object obj) => obj is BoundingBox other && Equals(other);

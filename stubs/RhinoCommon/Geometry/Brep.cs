@@ -21,7 +21,6 @@ public partial class Brep : GeometryBase
 
     public IReadOnlyList<BrepFace> Faces => faces;
     public IReadOnlyList<BrepLoop> Loops => loops;
-    public IReadOnlyList<BrepEdge> Edges => edges;
 
     public override ObjectType ObjectType => ObjectType.Brep;
     public override bool IsValid => faces.Count > 0 && faces.All(f => f.IsValid);
@@ -107,9 +106,6 @@ public partial class Brep : GeometryBase
         }
         return inside;
     }
-
-    /// <summary>Copies of the edge curves (one per segment of each loop).</summary>
-    public Curve[] DuplicateEdgeCurves() => edges.Select(e => e.DuplicateCurve()).ToArray();
 
     public override bool Transform(Transform xform)
     {
@@ -248,11 +244,6 @@ public partial class BrepEdge
 
     public Brep Brep { get; }
     public int EdgeIndex { get; }
-    public Curve EdgeCurve => curve;
-    public Point3d PointAtStart => curve.PointAtStart;
-    public Point3d PointAtEnd => curve.PointAtEnd;
-
-    public Curve DuplicateCurve() => curve.DuplicateCurve();
 
     public override string ToString() => $"BrepEdge {EdgeIndex}";
 }

@@ -6,9 +6,6 @@ namespace Rhino.Geometry;
 public partial struct Circle : IEquatable<Circle>
 {
     public Circle(Plane plane, double radius) { Plane = plane; Radius = radius; }
-    public Circle(double radius) : this(Plane.WorldXY, radius) { }
-    public Circle(Point3d center, double radius) : this(new Plane(center, Vector3d.ZAxis), radius) { }
-    public Circle(Plane plane, Point3d center, double radius) : this(new Plane(center, plane.XAxis, plane.YAxis), radius) { }
 
     /// <summary>Circle through three points, in the order a, b, c (counter-clockwise about its normal); the seam is at a.</summary>
     public Circle(Point3d point1, Point3d point2, Point3d point3)
@@ -54,14 +51,7 @@ public partial struct Circle : IEquatable<Circle>
 
     public Point3d Center { get => Plane.Origin; set { var p = Plane; p.Origin = value; Plane = p; } }
     public Vector3d Normal => Plane.ZAxis;
-    public double Diameter { get => 2 * Radius; set => Radius = value / 2; }
-    public double Circumference => 2 * Math.PI * Math.Abs(Radius);
     public bool IsValid => Plane.IsValid && RhinoMath.IsValidDouble(Radius) && Radius > 0;
-    public BoundingBox BoundingBox => new Arc(this, 2 * Math.PI).BoundingBox;
-
-    /// <summary>Point at angle t (radians) from the plane's X axis.</summary>
-    public Point3d PointAt(double t) => Plane.PointAt(Radius * Math.Cos(t), Radius * Math.Sin(t));
-    public Vector3d TangentAt(double t) => -Math.Sin(t) * Plane.XAxis + Math.Cos(t) * Plane.YAxis;
 
     public bool ClosestParameter(Point3d testPoint, out double t)
     {
@@ -70,8 +60,6 @@ public partial struct Circle : IEquatable<Circle>
         if (t < 0) t += 2 * Math.PI;
         return IsValid;
     }
-
-    public Point3d ClosestPoint(Point3d testPoint) => ClosestParameter(testPoint, out var t) ? PointAt(t) : Point3d.Unset;
 
     /// <summary>Applies a similarity transformation; false when the transformation would not keep a circle.</summary>
     public bool Transform(Transform xform)
@@ -85,13 +73,6 @@ public partial struct Circle : IEquatable<Circle>
         Radius = x.Length;
         return true;
     }
-
-    public NurbsCurve ToNurbsCurve() => new Arc(this, 2 * Math.PI).ToNurbsCurve();
-
-    public bool EpsilonEquals(Circle other, double epsilon) => Plane.EpsilonEquals(other.Plane, epsilon) && Math.Abs(Radius - other.Radius) <= epsilon;
-
-    public static bool operator ==(Circle a, Circle b) => a.Equals(b);
-    public static bool operator !=(Circle a, Circle b) => !a.Equals(b);
 
     public bool Equals(Circle other) => Plane.Equals(other.Plane) && Radius.Equals(other.Radius);
     public override bool Equals(object obj) => obj is Circle other && Equals(other);

@@ -6,13 +6,8 @@ namespace Rhino.Geometry;
 public enum ComponentIndexType
 {
     InvalidType = 0,
-    BrepVertex = 1,
     BrepEdge = 2,
     BrepFace = 3,
-    BrepLoop = 4,
-    MeshVertex = 5,
-    MeshFace = 6,
-    PolycurveSegment = 7,
 }
 
 public partial struct ComponentIndex : IEquatable<ComponentIndex>
@@ -23,13 +18,10 @@ public partial struct ComponentIndex : IEquatable<ComponentIndex>
     public int Index { get; }
 
     public static ComponentIndex Unset => new ComponentIndex(ComponentIndexType.InvalidType, -1);
-    public bool IsUnset() => ComponentIndexType == ComponentIndexType.InvalidType && Index == -1;
 
     public bool Equals(ComponentIndex other) => ComponentIndexType == other.ComponentIndexType && Index == other.Index;
     public override bool Equals(object obj) => obj is ComponentIndex other && Equals(other);
     public override int GetHashCode() => ((int)ComponentIndexType << 24) ^ Index;
-    public static bool operator ==(ComponentIndex a, ComponentIndex b) => a.Equals(b);
-    public static bool operator !=(ComponentIndex a, ComponentIndex b) => !a.Equals(b);
 
     public override string ToString() => $"{ComponentIndexType}[{Index}]";
 }

@@ -78,14 +78,6 @@ public abstract partial class Curve : GeometryBase
     public Point3d PointAt(double t) => NaturalPointAt(ToNatural(t));
     public Point3d PointAtStart => NaturalPointAt(NaturalDomain.T0);
     public Point3d PointAtEnd => NaturalPointAt(NaturalDomain.T1);
-    public Point3d PointAtNormalizedLength(double length) => PointAt(domain.ParameterAt(length));
-
-    /// <summary>First derivative with respect to the curve's Domain.</summary>
-    public Vector3d DerivativeAt(double t)
-    {
-        NaturalDerivatives(ToNatural(t), out var d1, out _);
-        return d1 * (NaturalDomain.Length / domain.Length);
-    }
 
     public Vector3d TangentAt(double t)
     {
@@ -147,8 +139,6 @@ public abstract partial class Curve : GeometryBase
         return IsValid;
     }
 
-    public bool IsPlanar() => TryGetPlane(out _);
-    public bool IsPlanar(double tolerance) => TryGetPlane(out _, tolerance);
     public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
 
     /// <summary>
@@ -194,7 +184,6 @@ public abstract partial class Curve : GeometryBase
 
     public bool IsPolyline() => TryGetPolyline(out _);
 
-    public bool IsArc() => TryGetArc(out _);
     public bool TryGetArc(out Arc arc) => TryGetArc(out arc, RhinoMath.ZeroTolerance);
 
     /// <summary>True when the curve lies on the arc (or circle) through its start, one third, and two thirds points (end for open curves).</summary>
@@ -217,7 +206,6 @@ public abstract partial class Curve : GeometryBase
         return true;
     }
 
-    public bool IsEllipse() => TryGetEllipse(out _);
     public bool TryGetEllipse(out Ellipse ellipse) => TryGetEllipse(out ellipse, RhinoMath.ZeroTolerance);
 
     /// <summary>

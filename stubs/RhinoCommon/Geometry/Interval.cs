@@ -18,14 +18,10 @@ public partial struct Interval : IEquatable<Interval>
     public double Length => T1 - T0;
     public bool IsValid => RhinoMath.IsValidDouble(T0) && RhinoMath.IsValidDouble(T1);
     public bool IsIncreasing => IsValid && T0 < T1;
-    public bool IsDecreasing => IsValid && T0 > T1;
-    public bool IsSingleton => IsValid && T0 == T1;
 
     /// <summary>Parameter at a normalized position (0 = T0, 1 = T1).</summary>
     public double ParameterAt(double normalizedParameter) => T0 + normalizedParameter * (T1 - T0);
     public double NormalizedParameterAt(double parameter) => T1 == T0 ? 0.0 : (parameter - T0) / (T1 - T0);
-    public bool IncludesParameter(double t) => t >= Min && t <= Max;
-    public void Swap() => (T0, T1) = (T1, T0);
 
     public static bool operator ==(Interval a, Interval b) => a.T0 == b.T0 && a.T1 == b.T1;
     public static bool operator !=(Interval a, Interval b) => !(a == b);

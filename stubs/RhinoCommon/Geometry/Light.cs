@@ -5,7 +5,7 @@ using Rhino.DocObjects;
 
 namespace Rhino.Geometry;
 
-public enum LightStyle { None = 0, WorldDirectional = 7, WorldPoint = 8, WorldSpot = 9, WorldLinear = 11, WorldRectangular = 12, RhinoLinear = 13 }
+public enum LightStyle { None = 0, WorldDirectional = 7, WorldPoint = 8, WorldSpot = 9, WorldLinear = 11, WorldRectangular = 12 }
 
 /// <summary>A light: where it is, where it shines, its extent (linear and rectangular lights) and its strength.</summary>
 public partial class Light : GeometryBase

@@ -9,11 +9,6 @@ public partial struct Line : IEquatable<Line>
 {
     public Line(Point3d from, Point3d to) { From = from; To = to; }
     public Line(Point3d start, Vector3d span) { From = start; To = start + span; }
-    public Line(double x0, double y0, double z0, double x1, double y1, double z1)
-    {
-        From = new Point3d(x0, y0, z0);
-        To = new Point3d(x1, y1, z1);
-    }
 
     public Point3d From { get; set; }
     public Point3d To { get; set; }
@@ -66,8 +61,6 @@ public partial struct Line : IEquatable<Line>
         return true;
     }
 
-    public void Flip() => (From, To) = (To, From);
-
     /// <summary>Least squares line through the points, from the first to the last projected point.</summary>
     public static bool TryFitLineToPoints(IEnumerable<Point3d> points, out Line fitLine)
     {
@@ -83,11 +76,6 @@ public partial struct Line : IEquatable<Line>
         fitLine = new Line(center + t0 * direction, center + t1 * direction);
         return true;
     }
-
-    public bool EpsilonEquals(Line other, double epsilon) => From.EpsilonEquals(other.From, epsilon) && To.EpsilonEquals(other.To, epsilon);
-
-    public static bool operator ==(Line a, Line b) => a.Equals(b);
-    public static bool operator !=(Line a, Line b) => !a.Equals(b);
 
     public bool Equals(Line other) => From.Equals(other.From) && To.Equals(other.To);
     public override bool Equals(object obj) => obj is Line other && Equals(other);

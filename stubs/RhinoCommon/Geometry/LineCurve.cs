@@ -7,8 +7,6 @@ namespace Rhino.Geometry;
 public partial class LineCurve : Curve
 {
     public LineCurve(Line line) : base(DefaultDomain(line)) { Line = line; }
-    public LineCurve(Point3d from, Point3d to) : this(new Line(from, to)) { }
-    public LineCurve(Line line, double t0, double t1) : base(new Interval(t0, t1)) { Line = line; }
 
     // One unit of parameter per unit of length.
     static Interval DefaultDomain(Line line) => line.Length > 0 ? new Interval(0, line.Length) : new Interval(0, 1);

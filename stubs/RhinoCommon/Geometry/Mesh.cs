@@ -44,7 +44,6 @@ public partial class MeshFaceList : List<MeshFace>
 {
     public int AddFace(int a, int b, int c) { Add(new MeshFace(a, b, c)); return Count - 1; }
     public int AddFace(int a, int b, int c, int d) { Add(new MeshFace(a, b, c, d)); return Count - 1; }
-    public int AddFace(MeshFace face) { Add(face); return Count - 1; }
 }
 
 public partial class Mesh : GeometryBase

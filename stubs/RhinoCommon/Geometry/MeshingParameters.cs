@@ -14,8 +14,6 @@ public partial class MeshingParameters
     public bool SimplePlanes { get; set; }
     public bool JaggedSeams { get; set; }
 
-    public MeshingParameters Duplicate() => (MeshingParameters)MemberwiseClone();
-
     public override bool Equals(object obj) => obj is MeshingParameters other &&
         Tolerance == other.Tolerance && RelativeTolerance == other.RelativeTolerance && MinimumEdgeLength == other.MinimumEdgeLength &&
         MaximumEdgeLength == other.MaximumEdgeLength && GridAngle == other.GridAngle && RefineGrid == other.RefineGrid &&

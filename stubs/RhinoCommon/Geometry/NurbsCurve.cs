@@ -10,7 +10,6 @@ public partial struct ControlPoint
 {
     public ControlPoint(Point3d location) : this(location, 1.0) { }
     public ControlPoint(Point3d location, double weight) { Location = location; Weight = weight; }
-    public ControlPoint(double x, double y, double z) : this(new Point3d(x, y, z)) { }
 
     public Point3d Location { get; set; }
     public double Weight { get; set; }
@@ -23,10 +22,6 @@ public partial class NurbsCurvePointList : IEnumerable<ControlPoint>
     readonly List<ControlPoint> points;
 
     internal NurbsCurvePointList(List<ControlPoint> points) { this.points = points; }
-
-    public int Count => points.Count;
-    public ControlPoint this[int index] { get => points[index]; set => points[index] = value; }
-    public bool SetPoint(int index, Point3d point) { points[index] = new ControlPoint(point, points[index].Weight); return true; }
 
     public IEnumerator<ControlPoint> GetEnumerator() => points.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -58,10 +53,8 @@ public partial class NurbsCurve : Curve
     }
 
     public int Degree { get; private set; }
-    public int Order => Degree + 1;
     public NurbsCurvePointList Points => new NurbsCurvePointList(points);
     public bool IsRational => points.Any(p => p.Weight != 1.0);
-    public bool IsPeriodic => false;
 
     internal override Interval NaturalDomain => new Interval(knots[Degree], knots[points.Count]);
     internal override IEnumerable<Point3d> DefiningPoints => points.Select(p => p.Location);

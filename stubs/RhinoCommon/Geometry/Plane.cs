@@ -31,21 +31,13 @@ public partial struct Plane : IEquatable<Plane>
         ZAxis = Vector3d.CrossProduct(XAxis, YAxis);
     }
 
-    public Plane(Plane other) { this = other; }
-
     public Point3d Origin { get; set; }
     public Vector3d XAxis { get; set; }
     public Vector3d YAxis { get; set; }
     public Vector3d ZAxis { get; set; }
     public Vector3d Normal => ZAxis;
 
-    public double OriginX => Origin.X;
-    public double OriginY => Origin.Y;
-    public double OriginZ => Origin.Z;
-
     public static Plane WorldXY => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.XAxis, YAxis = Vector3d.YAxis, ZAxis = Vector3d.ZAxis };
-    public static Plane WorldYZ => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.YAxis, YAxis = Vector3d.ZAxis, ZAxis = Vector3d.XAxis };
-    public static Plane WorldZX => new Plane { Origin = Point3d.Origin, XAxis = Vector3d.ZAxis, YAxis = Vector3d.XAxis, ZAxis = Vector3d.YAxis };
     public static Plane Unset => new Plane { Origin = Point3d.Unset, XAxis = Vector3d.Unset, YAxis = Vector3d.Unset, ZAxis = Vector3d.Unset };
 
     /// <summary>Valid when the origin is set and the axes are a right-handed orthonormal frame.</summary>
@@ -62,7 +54,6 @@ public partial struct Plane : IEquatable<Plane>
     }
 
     public Point3d PointAt(double u, double v) => Origin + u * XAxis + v * YAxis;
-    public Point3d PointAt(double u, double v, double w) => Origin + u * XAxis + v * YAxis + w * ZAxis;
 
     /// <summary>Coordinates of the projection of <paramref name="point"/> along the X and Y axes.</summary>
     public bool ClosestParameter(Point3d point, out double s, out double t)
@@ -89,18 +80,8 @@ public partial struct Plane : IEquatable<Plane>
         return true;
     }
 
-    public bool Rotate(double angle, Vector3d axis) => Rotate(angle, axis, Origin);
     public bool Rotate(double angle, Vector3d axis, Point3d centerOfRotation) =>
         Transform(Geometry.Transform.Rotation(angle, axis, centerOfRotation));
-
-    public bool Translate(Vector3d delta) { Origin += delta; return true; }
-
-    /// <summary>Swaps the X and Y axes and reverses the normal.</summary>
-    public void Flip()
-    {
-        (XAxis, YAxis) = (YAxis, XAxis);
-        ZAxis = -ZAxis;
-    }
 
     /// <summary>Plane through three points: origin at a, X towards b, Y on the side of c.</summary>
     public static Plane CreateFromPoints(Point3d origin, Point3d xPoint, Point3d yPoint) =>
@@ -145,10 +126,6 @@ public partial struct Plane : IEquatable<Plane>
         maximumDeviation = list.Max(p => Math.Abs(fitted.DistanceTo(p)));
         return result;
     }
-
-    public bool EpsilonEquals(Plane other, double epsilon) =>
-        Origin.EpsilonEquals(other.Origin, epsilon) && XAxis.EpsilonEquals(other.XAxis, epsilon) &&
-        YAxis.EpsilonEquals(other.YAxis, epsilon) && ZAxis.EpsilonEquals(other.ZAxis, epsilon);
 
     public static bool operator ==(Plane a, Plane b) => a.Equals(b);
     public static bool operator !=(Plane a, Plane b) => !a.Equals(b);

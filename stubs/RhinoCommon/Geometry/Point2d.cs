@@ -13,19 +13,13 @@ public partial struct Point2d : IEquatable<Point2d>
     public static Point2d Origin => new Point2d(0, 0);
     public static Point2d Unset => new Point2d(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
-    public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y);
     public double DistanceTo(Point2d other) => (this - other).Length;
-    public bool EpsilonEquals(Point2d other, double epsilon) => Math.Abs(X - other.X) <= epsilon && Math.Abs(Y - other.Y) <= epsilon;
 
     public static Point2d operator +(Point2d a, Point2d b) => new Point2d(a.X + b.X, a.Y + b.Y);
     public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
-    public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
     public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
     public static Point2d operator *(Point2d p, double t) => new Point2d(p.X * t, p.Y * t);
     public static Point2d operator *(double t, Point2d p) => p * t;
-    public static Point2d operator /(Point2d p, double t) => new Point2d(p.X / t, p.Y / t);
-    public static bool operator ==(Point2d a, Point2d b) => a.X == b.X && a.Y == b.Y;
-    public static bool operator !=(Point2d a, Point2d b) => !(a == b);
 
     public bool Equals(Point2d other) => X.Equals(other.X) && Y.Equals(other.Y);
     public override bool Equals(object obj) => obj is Point2d other && Equals(other);
@@ -51,21 +45,11 @@ public partial struct Vector2d : IEquatable<Vector2d>
     public double X { get; set; }
     public double Y { get; set; }
 
-    public static Vector2d Zero => new Vector2d(0, 0);
     public static Vector2d Unset => new Vector2d(RhinoMath.UnsetValue, RhinoMath.UnsetValue);
 
     public double Length => Math.Sqrt(X * X + Y * Y);
-    public bool IsValid => RhinoMath.IsValidDouble(X) && RhinoMath.IsValidDouble(Y);
 
-    public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-    public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-    public static Vector2d operator -(Vector2d v) => new Vector2d(-v.X, -v.Y);
     public static Vector2d operator *(Vector2d v, double t) => new Vector2d(v.X * t, v.Y * t);
-    public static Vector2d operator *(double t, Vector2d v) => v * t;
-    public static Vector2d operator /(Vector2d v, double t) => new Vector2d(v.X / t, v.Y / t);
-    public static double operator *(Vector2d a, Vector2d b) => a.X * b.X + a.Y * b.Y;
-    public static bool operator ==(Vector2d a, Vector2d b) => a.X == b.X && a.Y == b.Y;
-    public static bool operator !=(Vector2d a, Vector2d b) => !(a == b);
 
     public bool Equals(Vector2d other) => X.Equals(other.X) && Y.Equals(other.Y);
     public override bool Equals(object obj) => obj is Vector2d other && Equals(other);

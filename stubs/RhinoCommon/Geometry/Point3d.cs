@@ -7,7 +7,6 @@ namespace Rhino.Geometry;
 public partial struct Point3d : IEquatable<Point3d>
 {
     public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-    public Point3d(Point3d point) { X = point.X; Y = point.Y; Z = point.Z; }
     public Point3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
 
     public double X { get; set; }
@@ -29,10 +28,8 @@ public partial struct Point3d : IEquatable<Point3d>
 
     public static Point3d operator +(Point3d a, Point3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
     public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-    public static Point3d operator +(Vector3d v, Point3d p) => p + v;
     public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
     public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-    public static Point3d operator -(Point3d p) => new Point3d(-p.X, -p.Y, -p.Z);
     public static Point3d operator *(Point3d p, double t) => new Point3d(p.X * t, p.Y * t, p.Z * t);
     public static Point3d operator *(double t, Point3d p) => p * t;
     public static Point3d operator /(Point3d p, double t) => new Point3d(p.X / t, p.Y / t, p.Z / t);
@@ -40,7 +37,6 @@ public partial struct Point3d : IEquatable<Point3d>
     public static bool operator !=(Point3d a, Point3d b) => !(a == b);
 
     public static explicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
-    public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
     public static implicit operator Point3d(Point3f p) => new Point3d(p.X, p.Y, p.Z);
 
     public bool Equals(Point3d other) => X.Equals(other.X) && Y.Equals(other.Y) && Z.Equals(other.Z);

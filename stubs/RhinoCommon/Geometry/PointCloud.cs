@@ -30,32 +30,6 @@ public partial class PointCloud : GeometryBase, IEnumerable<PointCloudItem>
     public bool ContainsColors => colors is not null;
     public bool ContainsPointValues => values is not null;
     public bool ContainsHiddenFlags => hidden is not null;
-    public int HiddenPointCount => hidden?.Count(h => h) ?? 0;
-
-    public void Add(Point3d point) => AddPoint(point, null, null, null);
-    public void Add(Point3d point, Vector3d normal) => AddPoint(point, normal, null, null);
-    public void Add(Point3d point, Color color) => AddPoint(point, null, color, null);
-    public void Add(Point3d point, Vector3d normal, Color color) => AddPoint(point, normal, color, null);
-    public void Add(Point3d point, double value) => AddPoint(point, null, null, value);
-    public void AddRange(IEnumerable<Point3d> points) { foreach (var p in points) Add(p); }
-
-    void AddPoint(Point3d point, Vector3d? normal, Color? color, double? value)
-    {
-        points.Add(point);
-        normals?.Add(Vector3d.Zero);
-        colors?.Add(Color.Black);
-        values?.Add(0.0);
-        hidden?.Add(false);
-        int index = points.Count - 1;
-        if (normal.HasValue) SetNormal(index, normal.Value);
-        if (color.HasValue) SetColor(index, color.Value);
-        if (value.HasValue) SetPointValue(index, value.Value);
-    }
-
-    public void ClearNormals() => normals = null;
-    public void ClearColors() => colors = null;
-    public void ClearPointValues() => values = null;
-    public void ClearHiddenFlags() => hidden = null;
 
     public Point3d[] GetPoints() => points.ToArray();
     public Vector3d[] GetNormals() => normals?.ToArray() ?? Array.Empty<Vector3d>();
@@ -158,9 +132,6 @@ public partial class PointCloudItem
     public int Index { get; }
 
     public Point3d Location { get => cloud.GetLocation(Index); set => cloud.SetLocation(Index, value); }
-    public double X { get => Location.X; set => Location = new Point3d(value, Location.Y, Location.Z); }
-    public double Y { get => Location.Y; set => Location = new Point3d(Location.X, value, Location.Z); }
-    public double Z { get => Location.Z; set => Location = new Point3d(Location.X, Location.Y, value); }
     public Vector3d Normal { get => cloud.GetNormal(Index); set => cloud.SetNormal(Index, value); }
     public Color Color { get => cloud.GetColor(Index); set => cloud.SetColor(Index, value); }
     public double PointValue { get => cloud.GetPointValue(Index); set => cloud.SetPointValue(Index, value); }

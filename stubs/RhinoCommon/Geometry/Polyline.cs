@@ -13,13 +13,10 @@ public partial class Polyline : List<Point3d>
 
     public void Add(double x, double y, double z) => Add(new Point3d(x, y, z));
 
-    public bool IsValid => Count >= 2 && this.All(p => p.IsValid);
     /// <summary>Closed when it has at least 3 segments and its last point equals its first.</summary>
     public bool IsClosed => Count >= 4 && this[0].DistanceTo(this[Count - 1]) <= RhinoMath.ZeroTolerance;
     public int SegmentCount => Math.Max(0, Count - 1);
     public double Length => Enumerable.Range(0, SegmentCount).Sum(i => this[i].DistanceTo(this[i + 1]));
-    public Point3d First => this[0];
-    public Point3d Last => this[Count - 1];
 
     public Line SegmentAt(int index) => new Line(this[index], this[index + 1]);
     public Line[] GetSegments() => Enumerable.Range(0, SegmentCount).Select(SegmentAt).ToArray();
@@ -46,8 +43,6 @@ public partial class Polyline : List<Point3d>
         return best;
     }
 
-    public Point3d ClosestPoint(Point3d testPoint) => PointAt(ClosestParameter(testPoint));
-
     public BoundingBox BoundingBox => new BoundingBox(this);
 
     public bool Transform(Transform xform)
@@ -55,11 +50,6 @@ public partial class Polyline : List<Point3d>
         for (int i = 0; i < Count; i++) this[i] = xform * this[i];
         return true;
     }
-
-    public Polyline Duplicate() => new Polyline(this);
-
-    public PolylineCurve ToPolylineCurve() => new PolylineCurve(this);
-    public NurbsCurve ToNurbsCurve() => new PolylineCurve(this).ToNurbsCurve();
 
     /// <summary>Text form "Polyline {p0} {p1} ...".</summary>
     public override string ToString() => "Polyline " + string.Join(" ", this.Select(p => p.ToString()));

@@ -17,11 +17,6 @@ public partial class PolylineCurve : Curve
         this.points = new Polyline(points ?? Enumerable.Empty<Point3d>());
     }
 
-    public int PointCount => points.Count;
-    public Point3d Point(int index) => points[index];
-    public void SetPoint(int index, Point3d point) => points[index] = point;
-    public Polyline ToPolyline() => new Polyline(points);
-
     internal override Interval NaturalDomain => new Interval(0, Math.Max(1, points.Count - 1));
     internal override Point3d NaturalPointAt(double s) => points.PointAt(s);
     internal override IEnumerable<Point3d> DefiningPoints => points;

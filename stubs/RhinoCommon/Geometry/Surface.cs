@@ -12,10 +12,7 @@ public abstract partial class Surface : GeometryBase
     public abstract Interval Domain(int direction);
     public abstract Point3d PointAt(double u, double v);
 
-    public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
     public abstract bool TryGetPlane(out Plane plane, double tolerance);
-    public bool IsPlanar() => TryGetPlane(out _);
-    public bool IsPlanar(double tolerance) => TryGetPlane(out _, tolerance);
 
     public abstract Brep ToBrep();
 }

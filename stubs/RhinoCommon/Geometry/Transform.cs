@@ -69,7 +69,6 @@ public partial struct Transform : IEquatable<Transform>
         }
     }
 
-    public bool IsIdentity => this == Identity;
     public bool IsValid
     {
         get
@@ -98,14 +97,6 @@ public partial struct Transform : IEquatable<Transform>
         return t;
     }
 
-    /// <summary>Scale along the axes of <paramref name="plane"/>, about its origin.</summary>
-    public static Transform Scale(Plane plane, double xScaleFactor, double yScaleFactor, double zScaleFactor)
-    {
-        var s = Identity;
-        s.M00 = xScaleFactor; s.M11 = yScaleFactor; s.M22 = zScaleFactor;
-        return PlaneToPlane(Plane.WorldXY, plane) * s * PlaneToPlane(plane, Plane.WorldXY);
-    }
-
     /// <summary>Rotation by <paramref name="angleRadians"/> counter-clockwise about <paramref name="rotationAxis"/> through <paramref name="rotationCenter"/>.</summary>
     public static Transform Rotation(double angleRadians, Vector3d rotationAxis, Point3d rotationCenter)
     {
@@ -122,9 +113,6 @@ public partial struct Transform : IEquatable<Transform>
         r.M23 = rotationCenter.Z - moved.Z;
         return r;
     }
-
-    public static Transform Rotation(double angleRadians, Point3d rotationCenter) =>
-        Rotation(angleRadians, Vector3d.ZAxis, rotationCenter);
 
     /// <summary>Maps geometry placed relative to <paramref name="plane0"/> onto the same place relative to <paramref name="plane1"/>.</summary>
     public static Transform PlaneToPlane(Plane plane0, Plane plane1) => Frame(plane1) * Frame(plane0).Inverse();
@@ -161,41 +149,6 @@ public partial struct Transform : IEquatable<Transform>
             for (int c = 0; c < 4; c++) inverseTransform[r, c] = b[r, c];
         return true;
     }
-
-    public double Determinant
-    {
-        get
-        {
-            var a = new double[4, 4];
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++) a[r, c] = this[r, c];
-            double det = 1;
-            for (int col = 0; col < 4; col++)
-            {
-                int pivot = col;
-                for (int r = col + 1; r < 4; r++) if (Math.Abs(a[r, col]) > Math.Abs(a[pivot, col])) pivot = r;
-                if (a[pivot, col] == 0) return 0;
-                if (pivot != col) { det = -det; for (int k = 0; k < 4; k++) (a[col, k], a[pivot, k]) = (a[pivot, k], a[col, k]); }
-                det *= a[col, col];
-                for (int r = col + 1; r < 4; r++)
-                {
-                    double f = a[r, col] / a[col, col];
-                    for (int k = col; k < 4; k++) a[r, k] -= f * a[col, k];
-                }
-            }
-            return det;
-        }
-    }
-
-    public Transform Transpose()
-    {
-        var t = new Transform();
-        for (int r = 0; r < 4; r++)
-            for (int c = 0; c < 4; c++) t[r, c] = this[c, r];
-        return t;
-    }
-
-    public static Transform Multiply(Transform a, Transform b) => a * b;
 
     public static Transform operator *(Transform a, Transform b)
     {

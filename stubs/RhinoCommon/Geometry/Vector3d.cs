@@ -6,7 +6,6 @@ namespace Rhino.Geometry;
 public partial struct Vector3d : IEquatable<Vector3d>
 {
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-    public Vector3d(Vector3d vector) { X = vector.X; Y = vector.Y; Z = vector.Z; }
     public Vector3d(Point3d point) { X = point.X; Y = point.Y; Z = point.Z; }
 
     public double X { get; set; }
@@ -36,8 +35,6 @@ public partial struct Vector3d : IEquatable<Vector3d>
         this = this / length;
         return true;
     }
-
-    public bool Reverse() { this = -this; return true; }
 
     public void Transform(Transform xform) => this = xform * this;
 
@@ -90,7 +87,6 @@ public partial struct Vector3d : IEquatable<Vector3d>
     public static double operator *(Vector3d a, Vector3d b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
     public static bool operator ==(Vector3d a, Vector3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
     public static bool operator !=(Vector3d a, Vector3d b) => !(a == b);
-    public static implicit operator Vector3d(Vector3f v) => new Vector3d(v.X, v.Y, v.Z);
 
     public bool Equals(Vector3d other) => X.Equals(other.X) && Y.Equals(other.Y) && Z.Equals(other.Z);
     public override bool Equals(object obj) => obj is Vector3d other && Equals(other);

@@ -5,6 +5,5 @@ namespace Rhino.PlugIns
     {
         Failure = 0,
         Success = 1,
-        Cancel = 2,
     }
 }

@@ -11,7 +11,7 @@ using Rhino.Geometry;
 
 namespace Rhino.Render
 {
-    public enum TextureProjectionMode { MappingChannel = 0, View = 1, Wcs = 2, EnvironmentMap = 3, WcsBox = 4, Screen = 5 }
+    public enum TextureProjectionMode { MappingChannel = 0, WcsBox = 4 }
 
     public static partial class ContentUuids
     {

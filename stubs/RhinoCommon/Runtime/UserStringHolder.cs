@@ -29,8 +29,6 @@ namespace Rhino.Runtime
 
         public bool DeleteUserString(string key) => SetUserString(key, null);
 
-        public void DeleteAllUserStrings() => userStrings.Clear();
-
         // A memberwise copy with its own user strings.
         protected T CloneWithUserStrings<T>() where T : UserStringHolder
         {

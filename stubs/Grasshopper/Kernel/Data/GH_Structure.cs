@@ -15,9 +15,7 @@ namespace Grasshopper.Kernel.Data
         public GH_Path(params int[] args) { indices = (int[])args.Clone(); }
         public GH_Path(GH_Path other) { indices = (int[])other.indices.Clone(); }
 
-        public int[] Indices => (int[])indices.Clone();
         public int Length => indices.Length;
-        public int this[int index] => indices[index];
 
         public GH_Path AppendElement(int element) => new GH_Path(indices.Concat(new[] { element }).ToArray());
         public GH_Path CullElement() => new GH_Path(indices.Take(Math.Max(0, indices.Length - 1)).ToArray());
@@ -37,12 +35,9 @@ namespace Grasshopper.Kernel.Data
     public interface IGH_Structure
     {
         IList<GH_Path> Paths { get; }
-        int PathCount { get; }
-        int DataCount { get; }
         IList get_Branch(GH_Path path);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         bool IsEmpty { get; }
-        void Clear();
     }
 
     public partial class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
@@ -50,11 +45,6 @@ namespace Grasshopper.Kernel.Data
         readonly SortedDictionary<GH_Path, List<T>> branches = new SortedDictionary<GH_Path, List<T>>();
 
         public GH_Structure() { }
-        public GH_Structure(GH_Structure<T> other, bool shallowCopy)
-        {
-            foreach (var b in other.branches)
-                branches[b.Key] = b.Value.Select(x => shallowCopy || x == null ? x : (T)x.Duplicate()).ToList();
-        }
 
         public IList<GH_Path> Paths => branches.Keys.ToList();
         public int PathCount => branches.Count;
@@ -63,8 +53,6 @@ namespace Grasshopper.Kernel.Data
         public IList<List<T>> Branches => branches.Values.ToList();
         public List<T> get_Branch(GH_Path path) => branches.TryGetValue(path, out var b) ? b : null;
         IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
-        public List<T> this[GH_Path path] => get_Branch(path);
-        public T get_DataItem(GH_Path path, int index) { var b = get_Branch(path); return b == null || index < 0 || index >= b.Count ? default : b[index]; }
 
         public List<T> EnsurePath(GH_Path path)
         {
@@ -84,7 +72,6 @@ namespace Grasshopper.Kernel.Data
             if (index < b.Count) b[index] = data; else b.Add(data);
         }
         public void Clear() => branches.Clear();
-        public void RemovePath(GH_Path path) => branches.Remove(path);
         public void Flatten() { var all = AllData(false).Cast<T>().ToList(); Clear(); AppendRange(all); }
         public void Graft(bool skipNulls = false)
         {
@@ -97,12 +84,10 @@ namespace Grasshopper.Kernel.Data
             foreach (var b in other.branches) AppendRange(b.Value, b.Key);
         }
 
-        public IEnumerable<T> NonNulls => AllData(true).Cast<T>();
         public IEnumerable<IGH_Goo> AllData(bool skipNulls) => branches.Values.SelectMany(b => b).Where(x => !skipNulls || x != null).Cast<IGH_Goo>();
         public IEnumerator<T> GetEnumerator() => branches.Values.SelectMany(b => b).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-        public GH_Structure<T> Duplicate() => new GH_Structure<T>(this, false);
         public override string ToString() => $"{PathCount} branches, {DataCount} items";
     }
 }

@@ -22,12 +22,10 @@ namespace Grasshopper.Kernel.Parameters
     public partial class Param_Vector : GH_StandardParam<GH_Vector> { public Param_Vector() : base("Vector", "Vec", "Contains a collection of vectors") { } }
     public partial class Param_Plane : GH_StandardParam<GH_Plane> { public Param_Plane() : base("Plane", "Pln", "Contains a collection of planes") { } }
     public partial class Param_Line : GH_StandardParam<GH_Line> { public Param_Line() : base("Line", "Ln", "Contains a collection of lines") { } }
-    public partial class Param_Circle : GH_StandardParam<GH_Circle> { public Param_Circle() : base("Circle", "Circle", "Contains a collection of circles") { } }
     public partial class Param_Arc : GH_StandardParam<GH_Arc> { public Param_Arc() : base("Arc", "Arc", "Contains a collection of arcs") { } }
     public partial class Param_Surface : GH_StandardParam<GH_Surface> { public Param_Surface() : base("Surface", "Srf", "Contains a collection of surfaces") { } }
     public partial class Param_Brep : GH_StandardParam<GH_Brep> { public Param_Brep() : base("Brep", "Brep", "Contains a collection of breps") { } }
     public partial class Param_Transform : GH_StandardParam<GH_Transform> { public Param_Transform() : base("Transform", "X", "Contains a collection of transformations") { } }
-    public partial class Param_Mesh : GH_StandardParam<GH_Mesh> { public Param_Mesh() : base("Mesh", "Mesh", "Contains a collection of meshes") { } }
 
     public partial class Param_Curve : GH_StandardParam<GH_Curve>
     {
@@ -48,7 +46,6 @@ namespace Grasshopper.Kernel.Parameters
         readonly List<KeyValuePair<string, int>> namedValues = new List<KeyValuePair<string, int>>();
         public Param_Integer() : base("Integer", "Int", "Contains a collection of integer numbers") { }
         public IReadOnlyList<KeyValuePair<string, int>> NamedValues => namedValues;
-        public bool HasNamedValues => namedValues.Count > 0;
         public void AddNamedValue(string name, int value) => namedValues.Add(new KeyValuePair<string, int>(name, value));
         public void ClearNamedValues() => namedValues.Clear();
     }

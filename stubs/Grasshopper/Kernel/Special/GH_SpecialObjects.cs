@@ -7,7 +7,7 @@ using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Special
 {
-    public enum GH_ValueListMode { CheckList, DropDown, Sequence, Cycle }
+    public enum GH_ValueListMode { CheckList, DropDown, Sequence }
 
     /// <summary>A list of named expressions; puts out the expressions of the selected items (the first where none is).</summary>
     public partial class GH_ValueList : GH_Param<IGH_Goo>

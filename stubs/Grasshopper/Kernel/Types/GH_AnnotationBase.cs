@@ -24,7 +24,6 @@ namespace Grasshopper.Kernel.Types
         public ModelAnnotationStyle Style { get; set; }
 
         public override string TypeName => "Annotation";
-        public override string TypeDescription => "An annotation";
         public override bool IsValid => m_value?.IsValid == true;
         protected virtual bool Accepts(AnnotationBase annotation) => annotation != null;
 
@@ -166,7 +165,6 @@ namespace Grasshopper.Kernel.Types
         public GH_TextDot(TextDot dot) : base(dot) { }
 
         public override string TypeName => "Text Dot";
-        public override string TypeDescription => "A text dot";
         public override bool IsValid => m_value?.IsValid == true;
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_TextDot((TextDot)m_value?.Duplicate()) { ReferenceID = ReferenceID };
 

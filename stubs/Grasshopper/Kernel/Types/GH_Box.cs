@@ -9,7 +9,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Box(BoundingBox value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Box";
-        public override string TypeDescription => "A box";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Box(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) => IsValid ? new BoundingBox(m_value.GetCorners(), xform) : BoundingBox.Empty;
         /// <summary>The box holding the moved corners.</summary>

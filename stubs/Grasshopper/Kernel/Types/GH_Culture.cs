@@ -30,7 +30,6 @@ namespace Grasshopper.Kernel.Types
         }
 
         public override string TypeName => "Culture";
-        public override string TypeDescription => "A culture for text comparison";
         public override IGH_Goo Duplicate() => new GH_Culture(m_value);
         public override string ToString() => m_value is null ? "<null>" : m_value.Name.Length == 0 ? "Invariant" : m_value.Name;
     }

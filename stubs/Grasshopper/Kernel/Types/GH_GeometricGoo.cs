@@ -74,7 +74,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Point(Point3d value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Point";
-        public override string TypeDescription => "A 3D point";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Point(m_value) { ReferenceID = ReferenceID };
         public override BoundingBox GetBoundingBox(Transform xform) { var p = m_value; p.Transform(xform); return new BoundingBox(p, p); }
         public override IGH_GeometricGoo Transform(Transform xform) { var p = m_value; p.Transform(xform); return new GH_Point(p); }
@@ -87,7 +86,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Vector(Vector3d value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Vector";
-        public override string TypeDescription => "A 3D vector";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Vector(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) => BoundingBox.Empty;
         public override IGH_GeometricGoo Transform(Transform xform) { var v = m_value; v.Transform(xform); return new GH_Vector(v); }
@@ -100,7 +98,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Plane(Plane value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Plane";
-        public override string TypeDescription => "A 3D plane";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Plane(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) { var p = m_value.Origin; p.Transform(xform); return new BoundingBox(p, p); }
         public override IGH_GeometricGoo Transform(Transform xform) { var p = m_value; p.Transform(xform); return new GH_Plane(p); }
@@ -113,7 +110,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Line(Line value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Line";
-        public override string TypeDescription => "A line segment";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Line(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) => new LineCurve(m_value).GetBoundingBox(xform);
         public override IGH_GeometricGoo Transform(Transform xform) { var l = m_value; l.Transform(xform); return new GH_Line(l); }
@@ -126,7 +122,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Circle(Circle value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Circle";
-        public override string TypeDescription => "A circle";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Circle(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) => new ArcCurve(m_value).GetBoundingBox(xform);
         public override string ToString() => m_value.ToString();
@@ -138,7 +133,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Arc(Arc value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Arc";
-        public override string TypeDescription => "An arc";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Arc(m_value);
         public override BoundingBox GetBoundingBox(Transform xform) => new ArcCurve(m_value).GetBoundingBox(xform);
         public override string ToString() => m_value.ToString();
@@ -150,7 +144,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Curve(Curve value) : base(value) { }
         public override bool IsValid => m_value != null && m_value.IsValid;
         public override string TypeName => "Curve";
-        public override string TypeDescription => "A curve";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Curve((Curve)m_value?.Duplicate()) { ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Curve";
     }
@@ -160,7 +153,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Surface() { }
         public GH_Surface(Brep value) : base(value) { }
         public override string TypeName => "Surface";
-        public override string TypeDescription => "A surface";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Surface((Brep)m_value?.Duplicate()) { ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Surface";
     }
@@ -170,7 +162,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Brep() { }
         public GH_Brep(Brep value) : base(value) { }
         public override string TypeName => "Brep";
-        public override string TypeDescription => "A boundary representation";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Brep((Brep)m_value?.Duplicate()) { ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Brep";
     }
@@ -180,7 +171,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Mesh() { }
         public GH_Mesh(Mesh value) : base(value) { }
         public override string TypeName => "Mesh";
-        public override string TypeDescription => "A polygon mesh";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Mesh((Mesh)m_value?.Duplicate()) { ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Mesh";
     }
@@ -191,7 +181,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Interval(Interval value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Domain";
-        public override string TypeDescription => "A numeric interval";
         public override IGH_Goo Duplicate() => new GH_Interval(m_value);
         public override string ToString() => m_value.ToString();
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
@@ -203,7 +192,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Transform(Transform value) : base(value) { }
         public override bool IsValid => m_value.IsValid;
         public override string TypeName => "Transform";
-        public override string TypeDescription => "A transformation matrix";
         public override IGH_Goo Duplicate() => new GH_Transform(m_value);
         public override string ToString() => m_value.ToString();
         public override bool CastFrom(object source)

@@ -8,7 +8,6 @@ namespace Grasshopper.Kernel.Types
         public GH_GeometricGooWrapper() { }
 
         public override string TypeName => m_value?.ObjectType.ToString() ?? "Geometry";
-        public override string TypeDescription => "Geometry of any kind";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_GeometricGooWrapper { m_value = m_value?.Duplicate(), ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Geometry";
 

@@ -11,7 +11,6 @@ namespace Grasshopper.Kernel.Types
         bool IsValid { get; }
         string IsValidWhyNot { get; }
         string TypeName { get; }
-        string TypeDescription { get; }
         IGH_Goo Duplicate();
         object ScriptVariable();
         bool CastFrom(object source);
@@ -30,7 +29,6 @@ namespace Grasshopper.Kernel.Types
         public virtual bool IsValid => m_value != null;
         public virtual string IsValidWhyNot => IsValid ? string.Empty : $"{TypeName} is not valid";
         public abstract string TypeName { get; }
-        public abstract string TypeDescription { get; }
         public abstract IGH_Goo Duplicate();
         public virtual object ScriptVariable() => m_value;
         public override string ToString() => m_value == null ? "<null>" : Convert.ToString(m_value, CultureInfo.InvariantCulture);
@@ -62,7 +60,6 @@ namespace Grasshopper.Kernel.Types
         public GH_String() { }
         public GH_String(string value) : base(value) { }
         public override string TypeName => "Text";
-        public override string TypeDescription => "A text string";
         public override IGH_Goo Duplicate() => new GH_String(m_value);
         public override string ToString() => m_value ?? string.Empty;
         public override bool CastFrom(object source)
@@ -80,7 +77,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Number(double value) : base(value) { }
         public override bool IsValid => !double.IsNaN(m_value);
         public override string TypeName => "Number";
-        public override string TypeDescription => "A double precision number";
         public override IGH_Goo Duplicate() => new GH_Number(m_value);
         public override string ToString() => m_value.ToString(CultureInfo.InvariantCulture);
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
@@ -92,7 +88,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Integer(int value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Integer";
-        public override string TypeDescription => "A 32-bit integer";
         public override IGH_Goo Duplicate() => new GH_Integer(m_value);
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
@@ -103,7 +98,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Boolean(bool value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Boolean";
-        public override string TypeDescription => "A boolean";
         public override IGH_Goo Duplicate() => new GH_Boolean(m_value);
         public override string ToString() => m_value ? "True" : "False";
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
@@ -115,7 +109,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Colour(Color value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Colour";
-        public override string TypeDescription => "A colour";
         public override IGH_Goo Duplicate() => new GH_Colour(m_value);
         public override string ToString() => m_value.A == 255 ? $"{m_value.R},{m_value.G},{m_value.B}" : $"{m_value.A},{m_value.R},{m_value.G},{m_value.B}";
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
@@ -127,7 +120,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Guid(Guid value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Guid";
-        public override string TypeDescription => "A globally unique identifier";
         public override IGH_Goo Duplicate() => new GH_Guid(m_value);
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
     }
@@ -138,7 +130,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Time(DateTime value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Time";
-        public override string TypeDescription => "A date and time";
         public override IGH_Goo Duplicate() => new GH_Time(m_value);
         public override string ToString() => m_value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
         public override bool CastFrom(object source) => GH_Convert.TryConvert(source, out m_value);
@@ -150,7 +141,6 @@ namespace Grasshopper.Kernel.Types
         public GH_ObjectWrapper() { }
         public GH_ObjectWrapper(object value) : base(value) { }
         public override string TypeName => m_value?.GetType().Name ?? "Object";
-        public override string TypeDescription => "A wrapped object";
         public override IGH_Goo Duplicate() => new GH_ObjectWrapper(m_value);
         public override bool CastFrom(object source)
         {

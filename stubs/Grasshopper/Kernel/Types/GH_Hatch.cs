@@ -9,7 +9,6 @@ namespace Grasshopper.Kernel.Types
     public partial class GH_Hatch : GH_GeometricGoo<Hatch>
     {
         public GH_Hatch() { }
-        public GH_Hatch(Hatch hatch) : base(hatch) { }
         public GH_Hatch(Hatch hatch, ModelHatchPattern pattern) : base(hatch) { Pattern = pattern; }
 
         public ModelHatchPattern Pattern { get; set; }
@@ -17,7 +16,6 @@ namespace Grasshopper.Kernel.Types
         public Color BackgroundColor { get; set; }
 
         public override string TypeName => "Hatch";
-        public override string TypeDescription => "A hatch";
 
         public GH_Hatch DuplicateHatch() => new GH_Hatch((Hatch)m_value?.Duplicate(), Pattern)
         {

@@ -19,7 +19,6 @@ namespace Grasshopper.Kernel.Types
         public override bool IsValid => InstanceDefinition != null && m_value.IsValid;
         public override string IsValidWhyNot => InstanceDefinition is null ? "Block Instance has no definition" : m_value.IsValid ? string.Empty : "Block Instance transform is not valid";
         public override string TypeName => "Block Instance";
-        public override string TypeDescription => "A block instance";
 
         public GH_InstanceReference DuplicateInstanceReference() => new GH_InstanceReference(m_value, InstanceDefinition) { ReferenceID = ReferenceID };
         public override IGH_GeometricGoo DuplicateGeometry() => DuplicateInstanceReference();

@@ -14,7 +14,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Light(Light light) : base(light) { }
 
         public override string TypeName => "Light";
-        public override string TypeDescription => "A light";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_Light((Light)m_value?.Duplicate()) { ReferenceID = ReferenceID };
 
         public override bool CastFrom(object source)
@@ -56,7 +55,6 @@ namespace Grasshopper.Kernel.Types
         public RenderMaterial MaterialBestGuess() => (RenderMaterial)m_value?.MakeCopy();
 
         public override string TypeName => "Shader";
-        public override string TypeDescription => "A display material";
         public override IGH_Goo Duplicate() => new GH_Material { m_value = (RenderMaterial)m_value?.MakeCopy(), Type = Type };
 
         public override bool CastFrom(object source)

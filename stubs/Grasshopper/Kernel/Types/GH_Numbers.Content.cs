@@ -14,7 +14,6 @@ namespace Grasshopper.Kernel.Types
         public GH_ComplexNumber(Complex value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Complex";
-        public override string TypeDescription => "A complex number";
         public override IGH_Goo Duplicate() => new GH_ComplexNumber(m_value);
     }
 
@@ -24,7 +23,6 @@ namespace Grasshopper.Kernel.Types
         public GH_Interval2D(UVInterval value) : base(value) { }
         public override bool IsValid => true;
         public override string TypeName => "Domain²";
-        public override string TypeDescription => "A two-dimensional domain";
         public override IGH_Goo Duplicate() => new GH_Interval2D(m_value);
         public override string ToString() => $"{m_value.U} x {m_value.V}";
     }
@@ -33,7 +31,6 @@ namespace Grasshopper.Kernel.Types
     public partial class GH_Field : GH_Goo<string>
     {
         public override string TypeName => "Field";
-        public override string TypeDescription => "A field";
         public override IGH_Goo Duplicate() => new GH_Field { m_value = m_value };
     }
 }

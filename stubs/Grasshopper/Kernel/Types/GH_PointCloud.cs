@@ -9,7 +9,6 @@ namespace Grasshopper.Kernel.Types
         public GH_PointCloud(PointCloud value) : base(value) { }
         public override bool IsValid => m_value != null && m_value.IsValid;
         public override string TypeName => "Point Cloud";
-        public override string TypeDescription => "A collection of points";
         public override IGH_GeometricGoo DuplicateGeometry() => new GH_PointCloud((PointCloud)m_value?.Duplicate()) { ReferenceID = ReferenceID };
         public override string ToString() => m_value?.ToString() ?? "Null Point Cloud";
 

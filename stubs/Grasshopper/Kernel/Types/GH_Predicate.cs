@@ -35,7 +35,6 @@ namespace Grasshopper.Kernel.Types
         }
 
         public override string TypeName => "Predicate";
-        public override string TypeDescription => "A filter condition";
         public override IGH_Goo Duplicate() => new GH_Predicate(m_value, Description);
         public override string ToString() => Description.Replace("{0}", "x");
     }

@@ -22,7 +22,6 @@ namespace Grasshopper.Rhinoceros.Annotations
         }
 
         public override string TypeName => "Date Time Format";
-        public override string TypeDescription => "A date and time format";
         public override IGH_Goo Duplicate() => new AnnotationDateTimeFormat(m_value);
 
         public override bool CastFrom(object source)

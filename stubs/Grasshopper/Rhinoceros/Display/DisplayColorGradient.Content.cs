@@ -24,7 +24,6 @@ namespace Grasshopper.Rhinoceros.Display
 
         public override bool IsValid => !m_value.Color.IsEmpty;
         public override string TypeName => "Colour Stop";
-        public override string TypeDescription => "A colour at a position of a gradient";
         public override IGH_Goo Duplicate() => new DisplayColorStop(m_value);
 
         public override bool CastFrom(object source)

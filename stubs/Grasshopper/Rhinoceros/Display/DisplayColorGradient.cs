@@ -12,7 +12,6 @@ namespace Grasshopper.Rhinoceros.Display
         public DisplayColorGradient(ColorGradient value) : base(value) { }
 
         public override string TypeName => "Colour Gradient";
-        public override string TypeDescription => "A colour gradient";
         public override IGH_Goo Duplicate() => new DisplayColorGradient(m_value?.Duplicate());
     }
 }

@@ -12,8 +12,6 @@ namespace Grasshopper.Rhinoceros.Display
         public ModelDisplayMode() : base(new Attributes()) { }
         protected ModelDisplayMode(Attributes attributes) : base(attributes) { }
 
-        public Attributes ToAttributes() => (Attributes)Content.Copy();
-
         protected override ModelContent.Attributes CastFromSource(object source) =>
             source is string text && !string.IsNullOrWhiteSpace(text) ? new Attributes { Name = text.Trim() } : null;
     }

@@ -61,7 +61,6 @@ namespace Grasshopper.Rhinoceros.Display
         public ModelNamedView() : base(new Attributes()) { }
         protected ModelNamedView(Attributes attributes) : base(attributes) { }
 
-        public Attributes ToAttributes() => (Attributes)Content.Copy();
         public ModelView View => ((Attributes)Content).View;
 
         public static ModelNamedView Cast(ViewInfo view) => view is null ? null : (ModelNamedView)view;

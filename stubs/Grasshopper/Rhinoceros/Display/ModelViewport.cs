@@ -35,8 +35,6 @@ namespace Grasshopper.Rhinoceros.Display
         public ModelPageViewport() : base(new Attributes()) { }
         protected ModelPageViewport(Attributes attributes) : base(attributes) { }
 
-        public Attributes ToAttributes() => (Attributes)Content.Copy();
-
         protected override ModelContent.Attributes CastFromSource(object source) =>
             source is string text && !string.IsNullOrWhiteSpace(text) ? new Attributes { Name = text.Trim() } : null;
     }

@@ -23,7 +23,6 @@ namespace Grasshopper.Rhinoceros.Drafting
         public Color Color => values.Color;
 
         public static implicit operator ObjectDraftingColor(Value value) => new ObjectDraftingColor(value);
-        public static explicit operator Value(ObjectDraftingColor value) => value.values;
 
         public override string DisplayName => values.ToString();
     }

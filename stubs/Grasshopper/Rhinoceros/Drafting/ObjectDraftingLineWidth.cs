@@ -23,7 +23,6 @@ namespace Grasshopper.Rhinoceros.Drafting
         public double Width => values.Width;
 
         public static implicit operator ObjectDraftingLineWidth(Value value) => new ObjectDraftingLineWidth(value);
-        public static explicit operator Value(ObjectDraftingLineWidth value) => value.values;
 
         public override string DisplayName => values.ToString();
     }

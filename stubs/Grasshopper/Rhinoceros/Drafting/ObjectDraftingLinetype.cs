@@ -22,7 +22,6 @@ namespace Grasshopper.Rhinoceros.Drafting
         public ModelLinetype Linetype => values.Linetype;
 
         public static implicit operator ObjectDraftingLinetype(Value value) => new ObjectDraftingLinetype(value);
-        public static explicit operator Value(ObjectDraftingLinetype value) => value.values;
 
         public override string DisplayName => values.ToString();
     }

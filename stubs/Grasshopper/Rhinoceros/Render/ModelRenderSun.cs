@@ -75,7 +75,6 @@ namespace Grasshopper.Rhinoceros.Render
         public Attributes ToAttributes() => (Attributes)Values.Copy();
 
         public bool? Enabled => Values.Enabled;
-        public bool? Manual => Values.Manual;
         public double? Intensity => Values.Intensity;
         public System.DateTime? DateTime => Values.DateTime;
         public bool? DaylightSavingEnabled => Values.DaylightSavingEnabled;

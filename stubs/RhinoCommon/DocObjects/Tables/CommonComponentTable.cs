@@ -17,14 +17,10 @@ namespace Rhino.DocObjects.Tables
         // Deleted entries are counted too: indices never move.
         public int Count => Items.Count;
 
-        public int ActiveCount => Items.Count(x => !x.IsDeleted);
-
         // Null for an index out of range.
         public T this[int index] => index >= 0 && index < Items.Count ? Items[index] : null;
 
         public T FindId(Guid id) => Items.FirstOrDefault(x => x.Id == id && !x.IsDeleted);
-
-        public T FindIndex(int index) => this[index];
 
         // Takes the component into the table: its index, document and (when it has none) id.
         internal int AddItem(T item)
@@ -55,21 +51,6 @@ namespace Rhino.DocObjects.Tables
             var copy = duplicate(item);
             copy.Id = item.Id;
             return AddItem(copy);
-        }
-
-        // Puts a copy of newSettings (its name valid and no other entry's) in place of the live entry at index,
-        // which it returns; null when it cannot.
-        internal T ReplaceNamed(int index, T newSettings, Func<T, T> duplicate)
-        {
-            var item = Live(index);
-            var found = Named(newSettings?.Name);
-            if (item is null || !ModelComponent.IsValidComponentName(newSettings?.Name) || (found != null && found != item))
-                return null;
-            Items[index] = duplicate(newSettings);
-            Items[index].Id = item.Id;
-            Items[index].Index = index;
-            Items[index].Document = Document;
-            return item;
         }
 
         public IEnumerator<T> GetEnumerator() => Items.GetEnumerator();

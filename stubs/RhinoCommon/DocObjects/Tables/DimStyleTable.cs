@@ -49,14 +49,6 @@ namespace Rhino.DocObjects.Tables
             return index;
         }
 
-        public bool Modify(DimensionStyle newSettings, int index, bool quiet)
-        {
-            var style = ReplaceNamed(index, newSettings, x => x.Duplicate());
-            if (style is null) return false;
-            RhinoDoc.RaiseDimensionStyleTableEvent(new DimStyleTableEventArgs(Document, DimStyleTableEventType.Modified, index, style, Items[index]));
-            return true;
-        }
-
         // The current style is kept.
         public bool Delete(int index, bool quiet)
         {

@@ -9,11 +9,7 @@ namespace Rhino.DocObjects.Tables
     {
         internal GroupTable(RhinoDoc document) : base(document) { }
 
-        public int Add() => Add(null, Enumerable.Empty<Guid>());
-
         public int Add(string groupName) => Add(groupName, Enumerable.Empty<Guid>());
-
-        public int Add(IEnumerable<Guid> objectIds) => Add(null, objectIds);
 
         // An unnamed group gets the next free "Group NN" name; -1 for a name already used.
         public int Add(string groupName, IEnumerable<Guid> objectIds)
@@ -45,38 +41,5 @@ namespace Rhino.DocObjects.Tables
         }
 
         public int Find(string groupName) => Named(groupName)?.Index ?? -1;
-
-        public RhinoObject[] GroupMembers(int groupIndex) =>
-            Document.Objects.Where(x => x.Attributes.GetGroupList()?.Contains(groupIndex) == true).ToArray();
-
-        public bool ChangeGroupName(int groupIndex, string newName)
-        {
-            var group = Live(groupIndex);
-            if (group is null || !ModelComponent.IsValidComponentName(newName) || Find(newName) >= 0)
-                return false;
-            var old = new Group { Id = group.Id, Name = group.Name };
-            group.Name = newName;
-            RhinoDoc.RaiseGroupTableEvent(new GroupTableEventArgs(Document, GroupTableEventType.Modified, groupIndex, old, group));
-            return true;
-        }
-
-        // The members stay in the document; they only leave the group.
-        public bool Delete(int groupIndex)
-        {
-            var group = Live(groupIndex);
-            if (group is null)
-                return false;
-            foreach (var obj in GroupMembers(groupIndex))
-            {
-                var attributes = obj.Attributes.Duplicate();
-                attributes.RemoveFromGroup(groupIndex);
-                Document.Objects.ModifyAttributes(obj, attributes, true);
-            }
-            group.IsDeleted = true;
-            RhinoDoc.RaiseGroupTableEvent(new GroupTableEventArgs(Document, GroupTableEventType.Deleted, groupIndex, group, null));
-            return true;
-        }
-
-        public bool Delete(Group group) => Delete(group?.Index ?? -1);
     }
 }

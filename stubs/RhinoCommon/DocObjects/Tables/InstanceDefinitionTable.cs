@@ -10,15 +10,6 @@ namespace Rhino.DocObjects.Tables
     {
         internal InstanceDefinitionTable(RhinoDoc document) : base(document) { }
 
-        public int Add(string name, string description, Point3d basePoint, GeometryBase geometry, ObjectAttributes attributes) =>
-            Add(name, description, basePoint, new[] { geometry }, new[] { attributes });
-
-        public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry) =>
-            Add(name, description, basePoint, geometry, null);
-
-        public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes) =>
-            Add(name, description, null, null, basePoint, geometry, attributes);
-
         // The geometry is copied and moved so that basePoint becomes the definition's origin;
         // -1 for an invalid name, a name already used, or no geometry.
         public int Add(string name, string description, string url, string urlTag, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
@@ -65,42 +56,6 @@ namespace Rhino.DocObjects.Tables
 
         public InstanceDefinition Find(string instanceDefinitionName) => Named(instanceDefinitionName);
 
-        public bool Modify(int idefIndex, string newName, string newDescription, bool quiet) =>
-            Modify(idefIndex, newName, newDescription, Live(idefIndex)?.Url, Live(idefIndex)?.UrlDescription, quiet);
-
-        public bool Modify(InstanceDefinition idef, string newName, string newDescription, bool quiet) =>
-            Modify(idef?.Index ?? -1, newName, newDescription, quiet);
-
-        public bool Modify(int idefIndex, string newName, string newDescription, string newUrl, string newUrlTag, bool quiet)
-        {
-            var definition = Live(idefIndex);
-            if (definition is null || !ModelComponent.IsValidComponentName(newName))
-                return false;
-            var found = Find(newName);
-            if (found != null && found != definition)
-                return false;
-            var old = Snapshot(definition);
-            definition.Name = newName;
-            definition.Description = newDescription;
-            definition.Url = newUrl;
-            definition.UrlDescription = newUrlTag;
-            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Modified, idefIndex, old, definition));
-            return true;
-        }
-
-        // The new geometry replaces the old in place, so every instance shows it.
-        public bool ModifyGeometry(int idefIndex, IEnumerable<GeometryBase> newGeometry, IEnumerable<ObjectAttributes> newAttributes)
-        {
-            var definition = Live(idefIndex);
-            if (definition is null || newGeometry is null)
-                return false;
-            var old = Snapshot(definition);
-            if (!SetObjects(definition, Point3d.Origin, newGeometry, newAttributes))
-                return false;
-            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Modified, idefIndex, old, definition));
-            return true;
-        }
-
         // With references and deleteReferences false nothing is deleted; otherwise the instances go first.
         public bool Delete(int idefIndex, bool deleteReferences, bool quiet)
         {
@@ -117,35 +72,6 @@ namespace Rhino.DocObjects.Tables
             definition.IsDeleted = true;
             RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Deleted, idefIndex, definition, null));
             return true;
-        }
-
-        public bool Delete(InstanceDefinition idef) => Delete(idef?.Index ?? -1, true, true);
-
-        public bool Undelete(int idefIndex)
-        {
-            var definition = this[idefIndex];
-            if (definition is null || !definition.IsDeleted || Find(definition.Name) != null)
-                return false;
-            definition.IsDeleted = false;
-            RhinoDoc.RaiseInstanceDefinitionTableEvent(new InstanceDefinitionTableEventArgs(Document, InstanceDefinitionTableEventType.Undeleted, idefIndex, null, definition));
-            return true;
-        }
-
-        static InstanceDefinition Snapshot(InstanceDefinition definition)
-        {
-            var old = new InstanceDefinition
-            {
-                Id = definition.Id,
-                Name = definition.Name,
-                Description = definition.Description,
-                Url = definition.Url,
-                UrlDescription = definition.UrlDescription,
-                UpdateType = definition.UpdateType,
-                SourceArchive = definition.SourceArchive,
-                UnitSystem = definition.UnitSystem,
-            };
-            old.Objects.AddRange(definition.Objects);
-            return old;
         }
     }
 }

@@ -11,8 +11,6 @@ namespace Rhino.DocObjects.Tables
 
         public int CurrentLayerIndex { get; private set; }
 
-        public Layer CurrentLayer => this[CurrentLayerIndex];
-
         // A hidden or locked layer, or a deleted one, cannot be current.
         public bool SetCurrentLayerIndex(int layerIndex, bool quiet)
         {
@@ -43,10 +41,6 @@ namespace Rhino.DocObjects.Tables
             return index;
         }
 
-        public int Add(string layerName, Color layerColor) => Add(new Layer { Name = layerName, Color = layerColor });
-
-        public Layer FindName(string layerName) => Named(layerName);
-
         public int FindByFullPath(string layerPath, int notFoundReturnValue) =>
             Items.FirstOrDefault(x => !x.IsDeleted && string.Equals(x.FullPath, layerPath, StringComparison.OrdinalIgnoreCase))?.Index ?? notFoundReturnValue;
 
@@ -64,10 +58,6 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public bool Modify(Layer newSettings, Guid layerId, bool quiet) => Modify(newSettings, FindId(layerId)?.Index ?? -1, quiet);
-
-        public bool Delete(Layer layer, bool quiet) => Delete(layer?.Index ?? -1, quiet);
-
         // The current layer, a layer with objects and a parent of live layers are kept.
         public bool Delete(int layerIndex, bool quiet)
         {
@@ -80,16 +70,6 @@ namespace Rhino.DocObjects.Tables
                 return false;
             layer.IsDeleted = true;
             RhinoDoc.RaiseLayerTableEvent(new LayerTableEventArgs(Document, LayerTableEventType.Deleted, layerIndex, layer, null));
-            return true;
-        }
-
-        public bool Undelete(int layerIndex)
-        {
-            var layer = this[layerIndex];
-            if (layer is null || !layer.IsDeleted)
-                return false;
-            layer.IsDeleted = false;
-            RhinoDoc.RaiseLayerTableEvent(new LayerTableEventArgs(Document, LayerTableEventType.Undeleted, layerIndex, null, layer));
             return true;
         }
 

@@ -7,7 +7,7 @@ using Rhino.Geometry;
 
 namespace Rhino.DocObjects.Tables
 {
-    public enum LightTableEventType { Added, Deleted, Undeleted, Modified, Sorted }
+    public enum LightTableEventType { Added }
 
     public partial class LightTableEventArgs : EventArgs
     {
@@ -26,10 +26,7 @@ namespace Rhino.DocObjects.Tables
         internal LightTable(RhinoDoc document) { Document = document; }
 
         public RhinoDoc Document { get; }
-        public int Count => lights.Count;
         public LightObject this[int index] => index >= 0 && index < lights.Count ? lights[index] : null;
-
-        public int Add(Light light) => Add(light, null);
 
         /// <summary>Adds a copy of the light as a light object; its index, or -1.</summary>
         public int Add(Light light, ObjectAttributes attributes)

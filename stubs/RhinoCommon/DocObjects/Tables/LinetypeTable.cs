@@ -22,17 +22,6 @@ namespace Rhino.DocObjects.Tables
 
         public Linetype FindName(string name) => this[Find(name)];
 
-        public bool Modify(Linetype newSettings, int index, bool quiet)
-        {
-            var linetype = ReplaceNamed(index, newSettings, x => x.Duplicate());
-            if (linetype is null)
-                return false;
-            var old = linetype.Duplicate();
-            old.Id = linetype.Id;
-            RhinoDoc.RaiseLinetypeTableEvent(new LinetypeTableEventArgs(Document, LinetypeTableEventType.Modified, index, old, Items[index]));
-            return true;
-        }
-
         // A linetype still used by a live object or layer is kept.
         public bool Delete(int index, bool quiet)
         {

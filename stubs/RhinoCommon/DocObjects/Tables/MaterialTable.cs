@@ -8,8 +8,6 @@ namespace Rhino.DocObjects.Tables
     {
         internal MaterialTable(RhinoDoc document) : base(document) { }
 
-        public int Add() => Add(new Material());
-
         public int Add(Material material)
         {
             if (material is null)
@@ -23,18 +21,6 @@ namespace Rhino.DocObjects.Tables
 
         public int Find(string materialName, bool ignoreDeletedMaterials) =>
             Items.FirstOrDefault(x => (!ignoreDeletedMaterials || !x.IsDeleted) && string.Equals(x.Name, materialName, StringComparison.OrdinalIgnoreCase))?.Index ?? -1;
-
-        public bool Modify(Material newSettings, int materialIndex, bool quiet)
-        {
-            var material = Live(materialIndex);
-            if (material is null || newSettings is null)
-                return false;
-            var old = material.Duplicate();
-            material.Name = newSettings.Name;
-            material.DiffuseColor = newSettings.DiffuseColor;
-            RhinoDoc.RaiseMaterialTableEvent(new MaterialTableEventArgs(Document, MaterialTableEventType.Modified, materialIndex, old));
-            return true;
-        }
 
         // A material still used by a live object or layer is kept.
         public bool DeleteAt(int materialIndex)

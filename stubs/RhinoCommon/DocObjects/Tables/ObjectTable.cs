@@ -16,14 +16,9 @@ namespace Rhino.DocObjects.Tables
 
         public RhinoDoc Document { get; }
 
-        // Live model objects, block definition geometry left out.
-        public int Count => objects.Count(x => !x.IsDeleted && !x.IsInstanceDefinitionGeometry);
-
         internal IEnumerable<RhinoObject> All => objects;
 
         #region add
-        public Guid Add(GeometryBase geometry) => Add(geometry, null);
-
         public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
         {
             if (geometry is null)
@@ -32,28 +27,16 @@ namespace Rhino.DocObjects.Tables
             return AddObject(obj, attributes);
         }
 
-        public Guid AddPoint(Point3d point) => AddPoint(point, null);
         public Guid AddPoint(Point3d point, ObjectAttributes attributes) => AddObject(new PointObject(new Point(point)), attributes);
 
-        public Guid AddPointCloud(PointCloud cloud) => Add(cloud, null);
-        public Guid AddPointCloud(PointCloud cloud, ObjectAttributes attributes) => Add(cloud, attributes);
-        public Guid AddPointCloud(IEnumerable<Point3d> points) => AddPointCloud(points, null);
         public Guid AddPointCloud(IEnumerable<Point3d> points, ObjectAttributes attributes) => AddObject(new PointCloudObject(new PointCloud(points)), attributes);
 
-        public Guid AddCurve(Curve curve) => Add(curve, null);
         public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
-        public Guid AddLine(Line line) => AddLine(line, null);
         public Guid AddLine(Line line, ObjectAttributes attributes) => AddObject(new CurveObject(new LineCurve(line)), attributes);
-        public Guid AddPolyline(IEnumerable<Point3d> points) => AddPolyline(points, null);
         public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes) => AddObject(new CurveObject(new PolylineCurve(new Polyline(points))), attributes);
-
-        public Guid AddBrep(Brep brep) => Add(brep, null);
-        public Guid AddBrep(Brep brep, ObjectAttributes attributes) => Add(brep, attributes);
 
         public Guid AddMesh(Mesh mesh) => Add(mesh, null);
         public Guid AddMesh(Mesh mesh, ObjectAttributes attributes) => Add(mesh, attributes);
-
-        public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform) => AddInstanceObject(instanceDefinitionIndex, instanceXform, null);
 
         public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes)
         {
@@ -119,15 +102,7 @@ namespace Rhino.DocObjects.Tables
 
         public RhinoObject Find(Guid id) => FindId(id);
 
-        public GeometryBase FindGeometry(Guid id) => FindId(id)?.Geometry;
-
-        public RhinoObject[] FindByLayer(Layer layer) => objects.Where(x => !x.IsDeleted && !x.IsInstanceDefinitionGeometry && x.Attributes.LayerIndex == layer?.Index).ToArray();
-
         public IEnumerable<RhinoObject> GetObjectList(ObjectEnumeratorSettings settings) => objects.Where(settings.Accepts).ToList();
-
-        public IEnumerable<RhinoObject> GetObjectList(ObjectType typeFilter) => GetObjectList(new ObjectEnumeratorSettings { ObjectTypeFilter = typeFilter, HiddenObjects = true });
-
-        public IEnumerable<RhinoObject> GetObjectList(Type typeFilter) => GetObjectList(new ObjectEnumeratorSettings { ClassTypeFilter = typeFilter, HiddenObjects = true });
 
         // Every live model object, hidden and locked ones included.
         public IEnumerator<RhinoObject> GetEnumerator() => GetObjectList(new ObjectEnumeratorSettings { HiddenObjects = true }).GetEnumerator();
@@ -136,10 +111,6 @@ namespace Rhino.DocObjects.Tables
         #endregion
 
         #region delete
-        public bool Delete(Guid objectId, bool quiet) => Delete(FindId(objectId), quiet, false);
-
-        public bool Delete(Guid objectId, bool quiet, bool ignoreModes) => Delete(FindId(objectId), quiet, ignoreModes);
-
         public bool Delete(RhinoObject obj, bool quiet) => Delete(obj, quiet, false);
 
         // A locked object is kept unless ignoreModes is true.
@@ -152,19 +123,6 @@ namespace Rhino.DocObjects.Tables
             obj.Select(false);
             obj.IsDeleted = true;
             RhinoDoc.RaiseDeleteRhinoObject(obj);
-            return true;
-        }
-
-        public int Delete(IEnumerable<Guid> objectIds, bool quiet) => objectIds.Count(id => Delete(id, quiet));
-
-        public bool Undelete(Guid objectId) => Undelete(objects.FirstOrDefault(x => x.Id == objectId && x.IsDeleted));
-
-        public bool Undelete(RhinoObject obj)
-        {
-            if (obj is null || obj.Document != Document || !obj.IsDeleted || !objects.Contains(obj))
-                return false;
-            obj.IsDeleted = false;
-            RhinoDoc.RaiseUndeleteRhinoObject(obj);
             return true;
         }
         #endregion
@@ -192,8 +150,6 @@ namespace Rhino.DocObjects.Tables
             return true;
         }
 
-        public bool Replace(Guid objectId, Point3d point) => Replace(objectId, new Point(point));
-
         public bool ModifyAttributes(Guid objectId, ObjectAttributes newAttributes, bool quiet) => ModifyAttributes(FindId(objectId), newAttributes, quiet);
 
         public bool ModifyAttributes(RhinoObject obj, ObjectAttributes newAttributes, bool quiet)
@@ -213,8 +169,6 @@ namespace Rhino.DocObjects.Tables
         #endregion
 
         #region bounds
-        public BoundingBox BoundingBox => Bounds(this.ToList());
-
         public BoundingBox BoundingBoxVisible => Bounds(this.Where(x => x.Visible && !(Document.Layers[x.Attributes.LayerIndex]?.IsVisible == false)).ToList());
 
         static BoundingBox Bounds(IEnumerable<RhinoObject> items)

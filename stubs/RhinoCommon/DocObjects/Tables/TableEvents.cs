@@ -5,13 +5,13 @@ namespace Rhino.DocObjects.Tables
 {
     public enum LayerTableEventType { Added, Deleted, Undeleted, Modified, Sorted, Current }
 
-    public enum LinetypeTableEventType { Added, Deleted, Undeleted, Modified, Sorted, Current }
+    public enum LinetypeTableEventType { Added, Deleted, Undeleted, Modified }
 
-    public enum GroupTableEventType { Added, Deleted, Undeleted, Modified, Sorted }
+    public enum GroupTableEventType { Added, Deleted, Undeleted, Modified }
 
-    public enum InstanceDefinitionTableEventType { Added, Deleted, Undeleted, Modified, Sorted }
+    public enum InstanceDefinitionTableEventType { Added, Deleted, Undeleted, Modified }
 
-    public enum MaterialTableEventType { Added, Deleted, Undeleted, Modified, Sorted, Current }
+    public enum MaterialTableEventType { Added, Deleted, Undeleted, Modified }
 
     public partial class LayerTableEventArgs : EventArgs
     {

@@ -107,7 +107,6 @@ namespace Rhino.DocObjects.Tables
         internal NamedViewTable(RhinoDoc document) { Document = document; }
 
         public RhinoDoc Document { get; }
-        public int Count => items.Count;
         public ViewInfo this[int index] => index >= 0 && index < items.Count ? items[index] : null;
 
         public int FindByName(string name) => items.FindIndex(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase));

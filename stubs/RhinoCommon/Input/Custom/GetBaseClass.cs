@@ -58,8 +58,6 @@ namespace Rhino.Input.Custom
         /// <summary>The index of the option chosen by the last get, or -1.</summary>
         public int OptionIndex() => option?.Index ?? -1;
 
-        public GetResult Result() => result;
-
         public void Dispose() { }
 
         /// <summary>The prompt as the command line shows it: "Prompt &lt;default&gt; ( A=5  Undo ):".</summary>
