@@ -5,8 +5,6 @@ namespace Rhino.Commands
 {
     public partial class UndoRedoEventArgs : EventArgs
     {
-        internal UndoRedoEventArgs(bool isBeforeEndRecording, bool isEndRecording) { IsBeforeEndRecording = isBeforeEndRecording; IsEndRecording = isEndRecording; }
-
         public bool IsBeforeEndRecording { get; }
         public bool IsEndRecording { get; }
     }

@@ -10,9 +10,6 @@ public enum MeshType
 {
     Default = 0,
     Render = 1,
-    Analysis = 2,
-    Preview = 3,
-    Any = 4,
 }
 
 /// <summary>Triangle (C == D) or quad of vertex indices.</summary>
@@ -44,7 +41,6 @@ public partial class MeshFaceList : List<MeshFace>
 {
     public int AddFace(int a, int b, int c) { Add(new MeshFace(a, b, c)); return Count - 1; }
     public int AddFace(int a, int b, int c, int d) { Add(new MeshFace(a, b, c, d)); return Count - 1; }
-    public int AddFace(MeshFace face) { Add(face); return Count - 1; }
 }
 
 public partial class Mesh : GeometryBase
