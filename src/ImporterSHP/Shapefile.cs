@@ -106,13 +106,13 @@ namespace IOComponents.ImporterSHP
       var offset = HeaderLength;
       while (offset + 8 <= end)
       {
-        var length = 2L * EndianBitConverter.ToInt32(data, offset + 4, EndianOrder.BigEndian);
+        var length = 2 * EndianBitConverter.ToInt32(data, offset + 4, EndianOrder.BigEndian);
         var content = offset + 8;
 
         var shape = ReadShape(data, content);
         if (shape != null) { result.Add(shape); }
 
-        offset = content + (int) length;
+        offset = content + length;
       }
 
       return result;

@@ -128,8 +128,7 @@ namespace Grasshopper.Kernel
             // Outputs apply their data mapping once every iteration has set its data, as inputs do when they collect.
             foreach (var p in Params.Output)
             {
-                if (p.DataMapping == GH_DataMapping.Flatten) p.VolatileData.Flatten();
-                else if (p.DataMapping == GH_DataMapping.Graft) p.VolatileData.Graft();
+                p.VolatileData.Map(p.DataMapping);
                 p.Phase = GH_SolutionPhase.Computed;
             }
             Phase = GH_SolutionPhase.Computed;

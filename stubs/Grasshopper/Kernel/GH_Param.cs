@@ -144,8 +144,7 @@ namespace Grasshopper.Kernel
                 }
             }
             else CollectVolatileData_Custom();
-            if (DataMapping == GH_DataMapping.Flatten) m_data.Flatten();
-            else if (DataMapping == GH_DataMapping.Graft) m_data.Graft();
+            m_data.Map(DataMapping);
             Phase = GH_SolutionPhase.Collected;
         }
         protected virtual void CollectVolatileData_Custom() { }

@@ -38,8 +38,7 @@ namespace Grasshopper.Kernel.Data
         IList get_Branch(GH_Path path);
         IEnumerable<IGH_Goo> AllData(bool skipNulls);
         bool IsEmpty { get; }
-        void Flatten();
-        void Graft(bool skipNulls = false);
+        void Map(GH_DataMapping mapping);
     }
 
     public partial class GH_Structure<T> : IGH_Structure, IEnumerable<T> where T : IGH_Goo
@@ -75,6 +74,12 @@ namespace Grasshopper.Kernel.Data
         }
         public void Clear() => branches.Clear();
         public void Flatten() { var all = AllData(false).Cast<T>().ToList(); Clear(); AppendRange(all); }
+        /// <summary>Flattens or grafts the data as a parameter's data mapping says.</summary>
+        public void Map(GH_DataMapping mapping)
+        {
+            if (mapping == GH_DataMapping.Flatten) Flatten();
+            else if (mapping == GH_DataMapping.Graft) Graft();
+        }
         public void Graft(bool skipNulls = false)
         {
             var old = branches.ToList(); Clear();
