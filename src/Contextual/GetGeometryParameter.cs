@@ -98,16 +98,16 @@ namespace IOComponents.Contextual
 
     public override bool Read(GH_IO.Serialization.GH_IReader reader)
     {
-      // Keys that are missing leave these values at false or zero.
+      // Keys that are missing leave these values at false or at the default filters.
       bool value = false;
       reader.TryGetBoolean("DeleteInput", ref value);
       DeleteInput = value;
 
-      long int64_v = 0;
+      long int64_v = (long)DefaultObjectTypeFilter;
       reader.TryGetInt64("Filter", ref int64_v);
       ObjectTypeFilter = (ObjectType)int64_v;
 
-      int64_v = 0;
+      int64_v = (long)DefaultAnnotationTypeFilter;
       reader.TryGetInt64("AnnotationTypeFilter", ref int64_v);
       AnnotationTypeFilter = (AnnotationTypeFlags)int64_v;
 
@@ -319,9 +319,9 @@ namespace IOComponents.Contextual
           go.GeometryFilter = GeometryFilter;
           go.SetCustomGeometryFilter(CustomGeometryFilter);
           go.SetCommandPrompt(string.Format(ImpliedPrompt, geometries.Count));
-          // A limit of one uses a single-object get. GetMultiple takes -1 to mean no upper limit,
-          // so an unbounded AtMost of int.MaxValue is passed as -1.
-          var get = AtMost == 1 ? go.Get() : go.GetMultiple(AtLeast, AtMost == int.MaxValue ? -1 : AtMost);
+          // A limit of one uses a single-object get. GetMultiple takes 0 to mean no upper limit,
+          // so an unbounded AtMost of int.MaxValue is passed as 0.
+          var get = AtMost == 1 ? go.Get() : go.GetMultiple(AtLeast, AtMost == int.MaxValue ? 0 : AtMost);
           if (get == Rhino.Input.GetResult.Cancel)
           {
             // On cancel the selection is cleared and the view redrawn before returning, so no
