@@ -289,16 +289,16 @@ namespace IOComponents.Contextual
                   if (this.OptionPrefix.Count > 0)
                   {
                     gn.AddOption(this.OptionPrefix[i], number.ToString(), false);
+                    directIndexs.Add(i);
                   }
                 }
+                else
+                {
+                  option = RhinoGet.StringToCommandOptionName(this.Presets[i].Name);
+                  gn.AddOption(option);
+                  directIndexs.Add(i);
+                }
               }
-              else
-              {
-                option = RhinoGet.StringToCommandOptionName(this.Presets[i].Name);
-                gn.AddOption(option);
-              }
-
-              directIndexs.Add(i);
             }
           }
           #endregion
@@ -362,8 +362,8 @@ namespace IOComponents.Contextual
                 CommandLineOption cmdOption = gn.Option();
                 if (cmdOption is not null)
                 {
-                  // Option indices start at 1, so option 1 maps to preset 0.
-                  if (int.TryParse(this.Presets[cmdOption.Index - 1].Name, out int optionValue))
+                  // Option indices start at 1, so option 1 maps to the first added preset.
+                  if (int.TryParse(this.Presets[directIndexs[cmdOption.Index - 1]].Name, out int optionValue))
                   {
                     values.Add(optionValue);
                   }
