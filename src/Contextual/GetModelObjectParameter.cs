@@ -101,18 +101,18 @@ namespace IOComponents.Contextual
         }
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            // A missing key leaves the default in place: DeleteInput false and both filters zero,
-            // which means nothing is pickable rather than the default filters.
+            // A missing key leaves the default in place: DeleteInput false and both filters at
+            // their default values.
             bool del = false;
             reader.TryGetBoolean("DeleteInput", ref del);
             DeleteInput = del;
 
-            long typeFilter = 0;
+            long typeFilter = (uint)DefaultObjectTypeFilter;
             reader.TryGetInt64("ObjectTypeFilter", ref typeFilter);
             // Read back through uint to mirror the cast used in Write.
             ObjectTypeFilter = (ObjectType)(uint)typeFilter;
 
-            long annotationFilter = 0;
+            long annotationFilter = (uint)DefaultAnnotationTypeFilter;
             reader.TryGetInt64("AnnotationTypeFilter", ref annotationFilter);
             AnnotationTypeFilter = (AnnotationTypeFlags)annotationFilter;
 
@@ -345,9 +345,9 @@ namespace IOComponents.Contextual
                     gs.SetCommandPrompt(string.Format(ImpliedPrompt, objects.Count));
 
                     // A single Get is used when At Most is 1; otherwise GetMultiple takes At Least
-                    // as the minimum, and an unbounded At Most (int.MaxValue) becomes -1, meaning
+                    // as the minimum, and an unbounded At Most (int.MaxValue) becomes 0, meaning
                     // no upper limit.
-                    var res = AtMost == 1 ? gs.Get() : gs.GetMultiple(AtLeast, AtMost == int.MaxValue ? -1 : AtMost);
+                    var res = AtMost == 1 ? gs.Get() : gs.GetMultiple(AtLeast, AtMost == int.MaxValue ? 0 : AtMost);
 
                     if (res == GetResult.Cancel)
                     {
