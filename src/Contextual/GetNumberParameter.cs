@@ -292,27 +292,25 @@ namespace IOComponents.Contextual
             {
               string option = this.Presets[i].Name;
 
-              // Presets whose names parse as numbers become prefixed options that show the value.
-              // An empty name goes through the else branch instead.
+              // Presets whose names parse as numbers become prefixed options that show the value;
+              // other named presets become options named after them, and an empty name gives none.
               if (option.Length > 0)
               {
                 if (double.TryParse(option, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double number))
                 {
                   if (this.OptionPrefix.Count > 0)
                   {
-                    // A numeric preset gets no option when OptionPrefix is empty, so option
-                    // indices no longer follow preset order.
                     gn.AddOption(this.OptionPrefix[i], number.ToString(), false);
+                    directIndexs.Add(i);
                   }
                 }
+                else
+                {
+                  option = RhinoGet.StringToCommandOptionName(this.Presets[i].Name);
+                  gn.AddOption(option);
+                  directIndexs.Add(i);
+                }
               }
-              else
-              {
-                option = RhinoGet.StringToCommandOptionName(this.Presets[i].Name);
-                gn.AddOption(option);
-              }
-
-              directIndexs.Add(i);
             }
           }
           #endregion
@@ -392,9 +390,9 @@ namespace IOComponents.Contextual
                 if (cmdOption is not null)
                 {
                   double number = 0;
-                  // Command-line option indices start at 1, so option 1 maps to preset 0. This
-                  // holds only while every earlier preset added an option.
-                  int optionIndex = cmdOption.Index - 1;
+                  // Command-line option indices start at 1, so option 1 maps to the first entry
+                  // of directIndexs, which holds the preset index of each added option.
+                  int optionIndex = directIndexs[cmdOption.Index - 1];
                   if (double.TryParse(this.Presets[optionIndex].Name, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out number))
                   {
                     values.Add(number);

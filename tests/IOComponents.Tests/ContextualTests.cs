@@ -206,6 +206,11 @@ namespace IOComponents.Tests
       var console = Typing(Unlimited + "1\n3\n\nA\nb\n\n", () => step = host.RunStep("Get Integer", "!menu=Prompt", "!menu=Presets", "!contextual"));
       Assert.Contains("( A=1  B=3  Undo ): ", console);
       Assert.Equal(new[] { "1", "3" }, TestHost.Items(step, "Get Integer"));
+      // A preset named by text is an option too, so the letters still pick their own presets.
+      Typing(Unlimited + "x\n3\n\nB\n\n", () => step = host.RunStep("Get Integer", "!menu=Prompt", "!menu=Presets", "!contextual"));
+      Assert.Equal(new[] { "3" }, TestHost.Items(step, "Get Integer"));
+      Typing(Unlimited + "ten\n5\n\nB\n\n", () => step = host.RunStep("Get Number", "!menu=Prompt", "!menu=Presets", "!contextual"));
+      Assert.Equal(new[] { "5" }, TestHost.Items(step, "Get Number"));
     }
 
     [Fact]
