@@ -268,7 +268,7 @@ namespace IOComponents.Contextual
           }
           else if (res == GetResult.Option && gp.OptionIndex() == iPointUndo)
           {
-            if (i == 2)
+            if (i == 0)
             {
               if (planes.Count > 0)
               {
@@ -284,8 +284,9 @@ namespace IOComponents.Contextual
                 context.SolveIndex--;
                 return true;
               }
+              --i;
             }
-            else --i;
+            else i -= 2;
           }
         }
       }

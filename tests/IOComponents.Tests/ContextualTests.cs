@@ -127,6 +127,9 @@ namespace IOComponents.Tests
       IGH_DocumentObject step = null;
       Typing("1,1,0\n1,3,0\n-5,1,0\n", () => step = host.RunStep("Get Plane", "!contextual"));
       Assert.Equal(new[] { "Plane {1,1,0} {0,1,0} {-1,0,0}" }, TestHost.Items(step, "Get Plane"));
+      // Undo while the X axis is asked goes back to the origin.
+      Typing(Unlimited + "0,0,0\n1,0,0\n0,1,0\n5,5,5\nUndo\n7,7,0\n8,7,0\n7,8,0\n\n", () => step = host.RunStep("Get Plane", "!menu=Prompt", "!contextual"));
+      Assert.Equal(new[] { "{0,0,0}", "{7,7,0}" }, TestHost.Items(step, "Get Plane").Select(x => x.Split(' ')[1]));
     }
 
     [Fact]
