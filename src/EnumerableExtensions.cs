@@ -186,8 +186,8 @@ namespace IOComponents
           return false;
       }
 
-      // IsSelected returns 2 for a fully selected object and 3 for a sub-object selection.
-      if (settings.SelectedObjectsFilter && obj.IsSelected(false) != 2)
+      // IsSelected returns 0 for an unselected object, 1 or 2 for a selected one and 3 for a sub-object selection.
+      if (settings.SelectedObjectsFilter && obj.IsSelected(false) == 0)
         return false;
 
       if (settings.SubObjectSelected && obj.IsSelected(false) != 3)
