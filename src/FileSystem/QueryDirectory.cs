@@ -187,12 +187,12 @@ namespace IOComponents.FileSystem
 							continue;
 						}
 
-						var obsolete = false;
+						var obsolete = StringComparer.OrdinalIgnoreCase.Equals(path.TrimEnd(Path.DirectorySeparatorChar), target.Path.TrimEnd(Path.DirectorySeparatorChar));
 
 						var index = component.Params.IndexOfOutputParam("Files");
-						// A component expires only when the changed path equals one of its current
-						// Files or Directories results, so changes to items that were never listed
-						// are ignored, and so are new items.
+						// A component expires only when the changed path equals the watched directory
+						// or one of its current Files or Directories results, so changes to items that
+						// were never listed are ignored; new items are reported by their parent folder.
 						if (!obsolete && index >= 0)
 						{
 							obsolete |= component.Params.Output[index].VolatileData.AllData(true)
@@ -256,7 +256,7 @@ namespace IOComponents.FileSystem
 
 							void Target_Changed(object sender, FileSystemEventArgs e)
 							{
-								OnDirectoryChanged(sender as FileSystemWatcher, e.FullPath);
+								OnDirectoryChanged(sender as FileSystemWatcher, e.ChangeType == WatcherChangeTypes.Created ? Path.GetDirectoryName(e.FullPath) : e.FullPath);
 							}
 							void Target_Renamed(object sender, RenamedEventArgs e)
 							{
