@@ -113,11 +113,19 @@ namespace IOComponents.ImporterSHP
             case ShapeType.PolygonZ:
             case ShapeType.PolygonM: {
                 var polygon = (shape as ShapePolygon);
+                var rings = new List<Curve>();
                 foreach (var part in polygon.Parts)
                 {
                   var lrx = new Polyline(part.Length);
                   foreach (var p in part) { lrx.Add(p.X, p.Y, 0d); }
-                  crx.Add(new GH_Curve(new PolylineCurve(lrx)));
+                  var ring = new PolylineCurve(lrx);
+                  rings.Add(ring);
+                  crx.Add(new GH_Curve(ring));
+                }
+                var regions = Brep.CreatePlanarBreps(rings, DocumentTolerance());
+                if (regions != null)
+                {
+                  foreach (var region in regions) { bps.Add(new GH_Brep(region)); }
                 }
                 break;
               }

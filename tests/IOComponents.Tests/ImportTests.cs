@@ -50,6 +50,7 @@ namespace IOComponents.Tests
       var step = host.RunStep("SHP", "F=" + shp);
       Assert.Equal(new[] { "{1.5,-2,0}", "{7,8,0}", "{-9,1,0}" }, TestHost.Items(step, "Points"));
       Assert.Equal(new[] { "Polyline {0,0,0} {10,0,0} {10,5,0}", "Polyline {0,0,0} {0,1,0} {1,1,0} {0,0,0}" }, TestHost.Items(step, "Curves"));
+      Assert.Single(TestHost.Items(step, "Regions"));
 
       File.Delete(Path.ChangeExtension(shp, ".dbf"));
       var missing = host.RunStep("SHP", "F=" + shp);
