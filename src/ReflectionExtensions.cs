@@ -132,11 +132,11 @@ namespace IOComponents
                 c = c + 1;
 
                 // Parse Literal
-                if (!TryParseLiteral(text, ref c, out var index))
+                if (c >= text.Length || !TryParseLiteral(text, ref c, out var index))
                     return false;
 
                 // Closing bracket
-                if (text[c] != ']')
+                if (c >= text.Length || text[c] != ']')
                     return false;
                 c = c + 1;
 
