@@ -19,6 +19,8 @@ namespace IOComponents.Tests
       var step = host.RunStep("Aligned Dimension", "A={0,0,0}", "B={10,0,0}", "O=3", "T=<> mm");
       Assert.Equal(new[] { "Linear Dimension \"10.00 mm\" {0,0,0}" }, TestHost.Items(step, "D"));
       Assert.Equal(new[] { "3" }, TestHost.Items(step, "O"));
+      // A new style alone keeps the dimension's own text.
+      Assert.Equal(new[] { "Linear Dimension \"10.00 mm\" {0,0,0} (Plain)" }, TestHost.Items(host.RunStep("DimAligned", "D=@1.D", "As=Plain"), "D"));
       Assert.Empty(TestHost.Items(host.RunStep("DimAligned", "A={1,1,0}", "B={1,1,0}"), "D"));
     }
 

@@ -212,6 +212,7 @@ namespace IOComponents.Rhinoceros.Annotations
       // outputs unchanged.
       if (IO.ZuiComponent.AnyHasValue(new object[] { pointa, pointb, offset, plType, text, newStyle, textSettings, dimensionSettings, arrowSettings, unitsSettings, toleranceSettings }))
       {
+        bool pointsGiven = pointa != null || pointb != null || offset != null;
         if (dimension?.Value != null)
         {
           // take missing inputs from the existing dimension
@@ -230,10 +231,10 @@ namespace IOComponents.Rhinoceros.Annotations
         if (plType.HasValue)
           dim.Plane = plType.Value;
 
-        // The dimension is rebuilt from scratch only when a point or an offset is known, either
-        // from the inputs or taken from the existing dimension above; a change to only the plane,
+        // The dimension is rebuilt from scratch only when a point or an offset is given as an
+        // input, with the rest taken from the existing dimension above; a change to only the plane,
         // text, style or settings keeps the duplicated geometry.
-        if (pointa != null || pointb != null || offset != null)
+        if (pointsGiven)
         {
           // A missing point falls back to the plane origin, or the world origin when there is no
           // plane. If both points are missing they coincide and the zero-length check below ends
