@@ -122,7 +122,10 @@ namespace IOComponents.Rhinoceros.Annotations
 
                     // Angles come from Atan2 of the plane-local X and Y coordinates, e.g. a point
                     // at (0, 3) gives π/2.
-                    var interval = new Interval(Math.Atan2(a.Y, a.X), Math.Atan2(b.Y, b.X));
+                    var startAngle = Math.Atan2(a.Y, a.X);
+                    var endAngle = Math.Atan2(b.Y, b.X);
+                    if (endAngle <= startAngle) endAngle += 2.0 * Math.PI;
+                    var interval = new Interval(startAngle, endAngle);
                     arc = new Arc(new Circle(newDim.Plane, o), interval);
                 }
 
