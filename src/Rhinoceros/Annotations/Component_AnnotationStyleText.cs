@@ -229,11 +229,11 @@ namespace IOComponents.Rhinoceros.Annotations
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.Font);
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.TextHeight);
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.TextGap);
-                // This inverts the input mapping. An unset DrawTextMask gives null, a set
-                // MaskColorSource gives its value plus one (1 or 2), and otherwise the flag alone
-                // gives 1 or 0. Example: a MaskColorSource of 1 outputs 2, which read back as
+                // This inverts the input mapping. An unset DrawTextMask gives null, a false one
+                // gives 0, a set MaskColorSource gives its value plus one (1 or 2), and otherwise
+                // the flag alone gives 1. Example: a MaskColorSource of 1 outputs 2, which read back as
                 // input selects the same source.
-                TrySetData(DA, outputs[iOutput++].Param.Name, () => !textSettings.DrawTextMask.HasValue ? (int?)null : textSettings.MaskColorSource.HasValue ? (int)textSettings.MaskColorSource + 1 : textSettings.DrawTextMask.Value ? 1 : 0);
+                TrySetData(DA, outputs[iOutput++].Param.Name, () => !textSettings.DrawTextMask.HasValue ? (int?)null : !textSettings.DrawTextMask.Value ? 0 : textSettings.MaskColorSource.HasValue ? (int)textSettings.MaskColorSource + 1 : 1);
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.MaskColor);
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.MaskOffset);
                 TrySetData(DA, outputs[iOutput++].Param.Name, () => textSettings.MaskFrame);
