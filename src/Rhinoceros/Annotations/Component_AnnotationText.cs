@@ -63,6 +63,7 @@ namespace IOComponents.Rhinoceros.Annotations
             // still resolve.
             if (!goo1.CastTo<AnnotationBase>(out AnnotationBase ann))
                 ann = goo1.ScriptVariable() as AnnotationBase;
+            ann = ann?.Duplicate() as AnnotationBase;
 
             if (ann != null)
             {
