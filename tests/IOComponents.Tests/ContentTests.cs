@@ -103,6 +103,8 @@ namespace IOComponents.Tests
       var host = TestHost.Create();
       var signal = host.RunStep(new Component_DataSignal(), "Stream 0=5");
       Assert.Empty(TestHost.Items(signal, "Stream 0"));
+      ((IGH_Component)signal).ExpireSolution(true);
+      Assert.Equal(new[] { "1" }, TestHost.Items(signal, "Solution"));
       var toggle = new GH_BooleanToggle { Value = true };
       host.Document.AddObject(toggle, false);
       var input = ((IGH_Component)signal).Params.Input[0];

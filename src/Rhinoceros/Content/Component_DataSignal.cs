@@ -260,9 +260,9 @@ namespace IOComponents.Rhinoceros.Content
         ExpireNow = runVariable.AllData(true).OfType<GH_Boolean>().Any(x => x.Value);
       }
 
-      // The counter is increased after solving, so it is negated here to report it as a skipped
+      // The counter is increased after solving, so it is reported here as the skipped
       // amount.
-      DA.SetData(0, -Skipped);
+      DA.SetData(0, Skipped);
     }
 
     protected override void AfterSolveInstance()
