@@ -229,7 +229,7 @@ namespace IOComponents.Rhinoceros.Display
         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Repeat value must be larger than 1.0");
 
       // Input Processing
-      var wrap = false;
+      var wrap = source_grad?.Repeat < 0.0;
       // Without an incoming gradient the defaults are Repeat 1, linear reflected and unset points.
       // Any input left unset then passes its default through unchanged.
       var attributes = source_grad ?? new ColorGradient
@@ -245,10 +245,10 @@ namespace IOComponents.Rhinoceros.Display
       // type unchanged.
       if (source_type is int _type) switch (_type)
         {
-          case 0: attributes.GradientType = GradientType.Solid; break;
-          case 1: attributes.GradientType = GradientType.LinearReflected; break;
+          case 0: attributes.GradientType = GradientType.Solid; wrap = false; break;
+          case 1: attributes.GradientType = GradientType.LinearReflected; wrap = false; break;
           case 2: attributes.GradientType = GradientType.LinearReflected; wrap = true; break;
-          case 3: attributes.GradientType = GradientType.RadialReflected; break;
+          case 3: attributes.GradientType = GradientType.RadialReflected; wrap = false; break;
           case 4: attributes.GradientType = GradientType.RadialReflected; wrap = true; break;
         }
 
@@ -258,6 +258,7 @@ namespace IOComponents.Rhinoceros.Display
       // example, an input of 0.5 with type 2 stores -1.0, and an input of -3 with type 1 stores
       // 3.0.
       if (source_rep is double _rep) attributes.Repeat = Math.Max(Math.Abs(_rep), 1.0) * (wrap ? -1.0 : 1.0);
+      else attributes.Repeat = Math.Abs(attributes.Repeat) * (wrap ? -1.0 : 1.0);
 
       if (source_stops is ColorStop[] _stops)
       {
