@@ -143,13 +143,13 @@ namespace IOComponents.Rhinoceros.Query
           objectTypeFilter |= (ObjectType) param.Tag;
       ObjectTypeFilter = objectTypeFilter;
 
-      // This is true only if the Locked input exists and every value in it is true. An input with
-      // no data also counts as true, but a removed input counts as false. When false, events
+      // This is true only if every value in the Locked input is true. An input with no data also
+      // counts as true, and so does a removed input. When false, events
       // touching only locked objects are ignored.
       var includeLocked = (Params.IndexOfInputParam(_Locked_) is int iLc && iLc >= 0 ? Params.Input[iLc] as Param_Boolean : null)?.
-        VolatileData?.AllData(true).OfType<GH_Boolean>().All(x => x.Value) == true;
+        VolatileData?.AllData(true).OfType<GH_Boolean>().All(x => x.Value) != false;
       var includeHidden = (Params.IndexOfInputParam(_Hidden_) is int iHd && iHd >= 0 ? Params.Input[iHd] as Param_Boolean : null)?.
-        VolatileData?.AllData(true).OfType<GH_Boolean>().All(x => x.Value) == true;
+        VolatileData?.AllData(true).OfType<GH_Boolean>().All(x => x.Value) != false;
       IncludeLocked = includeLocked;
       IncludeHidden = includeHidden;
 
