@@ -140,6 +140,8 @@ namespace IOComponents.Tests
       Assert.Equal(("Picture Material", "wood", "bitmap-texture"), (picture.TypeName, picture.Name, picture.FirstChild.ChildSlotName));
       Assert.True(picture.FirstChild.Fields.TryGetValue("rdk-texture-size", out Vector3d size));
       using (var image = Image.FromFile(png)) Assert.Equal(120 / image.HorizontalResolution * 0.0254, size.X, 9);
+      var hdr = host.RunStep("I-Material", "F=" + Write("sky.hdr", "#?RADIANCE\n"));
+      Assert.Equal("sky", Value<ModelRenderMaterial>(hdr, "Material").RenderMaterial.Name);
 
       var missing = host.RunStep("I-Material", "F=" + Path.Combine(TestHost.TempFolder(), "none.rmtl"));
       Assert.Contains(TestHost.Messages(missing, GH_RuntimeMessageLevel.Error), m => m.EndsWith("file is missing."));

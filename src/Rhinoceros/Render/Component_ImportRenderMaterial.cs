@@ -55,6 +55,15 @@ namespace IOComponents.Rhinoceros.Render
         /// </summary>
         static string SupportFolder => Path.Combine(ModuleOptions.RoamingSupportLocalizationFolder, "Render Content");
 
+        /// <summary>
+        /// Returns null for picture formats the imaging library cannot decode.
+        /// </summary>
+        static Image TryLoadImage(string path)
+        {
+            try { return Image.FromFile(path); }
+            catch (OutOfMemoryException) { return null; }
+        }
+
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             int inIndex = 0;
@@ -83,11 +92,12 @@ namespace IOComponents.Rhinoceros.Render
 
                     RenderMaterial textureMaterial1 = RenderContentType.NewContentFromTypeId(ContentUuids.PictureMaterialType) as RenderMaterial;
                     // Only an unnamed texture, as loaded from a plain picture file, gets a name
-                    // and a size derived from the image; a named texture keeps its own settings.
+                    // and, when the image can be read, a size derived from it; a named texture
+                    // keeps its own settings.
                     if (string.IsNullOrEmpty(textureMaterial.Name))
                     {
                         textureMaterial.Name = Path.GetFileNameWithoutExtension(v);
-                        using (Image image = Image.FromFile(v))
+                        using (Image image = TryLoadImage(v))
                         {
                             if (image != null)
                             {
