@@ -116,10 +116,10 @@ namespace IOComponents.Rhinoceros.Render
 			if (env == null)
 				return;
 
-			// Only changes to direct children of the skylighting environment refresh the output; a
-			// change to the environment itself has no parent and is ignored.
+			// Changes to the skylighting environment itself or to its direct children refresh the
+			// output.
 			var parentId = e.Content?.Parent?.Id;
-			if (parentId != env.Id)
+			if (e.Content?.Id != env.Id && parentId != env.Id)
 				return;
 
 			DocumentModified(e.Document);
