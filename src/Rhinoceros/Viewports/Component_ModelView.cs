@@ -318,7 +318,7 @@ namespace IOComponents.Rhinoceros.Viewports
 
       // SetFrustum returns false when the extents are rejected; only on success is the screen port
       // resized, keeping its width and deriving height from the frustum aspect, e.g. width 600
-      // with aspect 0.5 gives height 300.
+      // with aspect 2 gives height 300.
       if (info.SetFrustum
       (
         xExtents.Value.Min,
@@ -328,7 +328,7 @@ namespace IOComponents.Rhinoceros.Viewports
         Math.Max(zExtents.Value.Min, info.IsPerspectiveProjection ? info.PerspectiveMinNearDist : 1e-9),
         zExtents.Value.Max
       ))
-        info.ScreenPort = new System.Drawing.Rectangle(0, 0, info.ScreenPort.Width, (int)Math.Round(info.ScreenPort.Width * info.FrustumAspect));
+        info.ScreenPort = new System.Drawing.Rectangle(0, 0, info.ScreenPort.Width, (int)Math.Round(info.ScreenPort.Width / info.FrustumAspect));
 
       // An explicit title replaces the incoming view's title; when neither exists the title stays
       // null.
