@@ -138,7 +138,7 @@ namespace IOComponents.Rhinoceros.Annotations
                     // Below this threshold the offset counts as zero and the dimension is fitted
                     // from the centre, start, end and mid points of the arc itself.
                     if (Math.Abs(newArc.Radius - arc.Value.Radius) >
-                        2.3283064365386963e-10)
+                        Rhino.RhinoMath.ZeroTolerance)
                         newDim.AdjustFromPoints(arc.Value.Plane,
                             arc.Value.StartPoint, arc.Value.EndPoint,
                             newArc.StartPoint, newArc.EndPoint, newArc.MidPoint);

@@ -92,7 +92,7 @@ namespace IOComponents.Rhinoceros.Annotations
                     if (t.HasValue)
                     {
                         double r = RhinoMath.IsValidDouble(centermark?.Value.Radius ?? double.NaN) ? centermark.Value.Radius : 1.0;
-                        crv = new ArcCurve(new Circle(plane, r < 2.3283064365386963E-10 ? 1.0 : r));
+                        crv = new ArcCurve(new Circle(plane, r < RhinoMath.ZeroTolerance ? 1.0 : r));
                         var i = Params.IndexOfInputParam(inputs[2].Param.Name);
                         if (i < 0 || (Params.Input[i] is Param_Curve param_Curve && param_Curve.Reparameterize.GetValueOrDefault(false)))
                             crv.Domain = new Interval(0.0, 1.0);

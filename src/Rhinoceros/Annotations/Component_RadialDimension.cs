@@ -405,7 +405,7 @@ namespace IOComponents.Rhinoceros.Annotations
         {
           // The short-curve threshold is a fixed model-space length. Degenerate curves are
           // rejected before they can produce meaningless curvature.
-          if (curve.IsShort(1.490116119385E-08) || !curve.IsValid)
+          if (curve.IsShort(RhinoMath.SqrtEpsilon) || !curve.IsValid)
           {
             AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Curve is too short or invalid.");
             return;

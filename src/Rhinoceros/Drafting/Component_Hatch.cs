@@ -118,7 +118,7 @@ namespace IOComponents.Rhinoceros.Drafting {
             // gives Y (-0.6,0,0). For a horizontal boundary the normal is along Z, so Y falls back
             // to (Z,0,-X), e.g. (1,0,0) for normal (0,0,1).
             var planeY = Vector3d.Zero;
-            if (!planeY.EpsilonEquals(new Vector3d(patternPlane.ZAxis.X, patternPlane.ZAxis.Y, 0), 1.490116119385e-08))
+            if (!planeY.EpsilonEquals(new Vector3d(patternPlane.ZAxis.X, patternPlane.ZAxis.Y, 0), RhinoMath.SqrtEpsilon))
               planeY = new Vector3d(-patternPlane.ZAxis.Y, patternPlane.ZAxis.X, 0);
             else
               planeY = new Vector3d(patternPlane.ZAxis.Z, 0, -patternPlane.ZAxis.X);
