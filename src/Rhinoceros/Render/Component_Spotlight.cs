@@ -234,7 +234,7 @@ namespace IOComponents.Rhinoceros.Render
 			// The live parameter is checked rather than the static definition, so degree mode
 			// follows the user's setting. For example, 30 becomes about 0.5236 rad.
 			if (spotAngle.HasValue && ((Param_Number)this.Params.Input[this.Params.IndexOfInputParam("Spotlight Angle")]).UseDegrees)
-				spotAngle = new double?(RhinoMath.ToRadians(spotAngle.Value));
+				spotAngle = RhinoMath.ToRadians(spotAngle.Value);
 			// Without an explicit target, the target is derived from the given light. For a light
 			// at (0,0,10) with direction (0,0,-10), the target is (0,0,0). A new location of
 			// (5,0,10) then gives the direction (-5,0,-10).
@@ -261,7 +261,7 @@ namespace IOComponents.Rhinoceros.Render
 			// assignment is repeated further down.
 			spotlight.Value.AttenuationType = falloff ?? light?.Value?.AttenuationType ?? default(Rhino.Geometry.Light.Attenuation);
 			if (intensity.HasValue)
-				intensity = new double?(RhinoMath.Clamp(intensity.Value, 0.0, double.MaxValue));
+				intensity = RhinoMath.Clamp(intensity.Value, 0.0, double.MaxValue);
 			// Non-constant falloff stores intensity at 1000 times the input value, and the
 			// Intensity output divides by the same factor. With Linear, an input of 2 is stored as
 			// 2000 and output as 2. This factor must stay in step with the output lambda.
@@ -270,13 +270,13 @@ namespace IOComponents.Rhinoceros.Render
 			// intensity is taken as it is, without scaling.
 			spotlight.Value.Intensity = intensity * intensityScale ?? light?.Value?.Intensity ?? 1.0;
 			if (shadowIntensity.HasValue)
-				shadowIntensity = new double?(RhinoMath.Clamp(shadowIntensity.Value, 0.0, 1.0));
+				shadowIntensity = RhinoMath.Clamp(shadowIntensity.Value, 0.0, 1.0);
 			spotlight.Value.ShadowIntensity = shadowIntensity ?? light?.Value?.ShadowIntensity ?? 1.0;
 			if (hotSpot.HasValue)
-				hotSpot = new double?(RhinoMath.Clamp(hotSpot.Value, 0.0, 1.0));
+				hotSpot = RhinoMath.Clamp(hotSpot.Value, 0.0, 1.0);
 			spotlight.Value.HotSpot = hotSpot ?? light?.Value?.HotSpot ?? 0.5;
 			if (spotAngle.HasValue)
-				spotAngle = new double?(RhinoMath.Clamp(spotAngle.Value, 0.0, 1.5707963267948966));
+				spotAngle = RhinoMath.Clamp(spotAngle.Value, 0.0, 1.5707963267948966);
 			spotlight.Value.SpotAngleRadians = spotAngle ?? light?.Value?.SpotAngleRadians ?? RhinoMath.ToRadians(45.0);
 			spotlight.Value.AttenuationType = falloff ?? light?.Value?.AttenuationType ?? default(Rhino.Geometry.Light.Attenuation);
 			// An integer input can name a value outside the enum, for example 7. In that case a
