@@ -66,9 +66,8 @@ namespace IOComponents.Rhinoceros.Content
                   }
                   else
                   {
-                    var temp = flag;
                     // Once the flag is true it stays true; a false item never overrides it.
-                    flag = item.Value ? true : temp;
+                    flag = item.Value ? true : flag;
                   }
                 }
               }
