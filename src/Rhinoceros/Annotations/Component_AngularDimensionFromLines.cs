@@ -369,13 +369,13 @@ namespace IOComponents.Rhinoceros.Annotations
           double rad = Math.Max(baseLine1.Value.To.DistanceTo(linPlane.Origin),
             baseLine2.Value.To.DistanceTo(linPlane.Origin));
 
-          linPlane.ClosestParameter(baseLine1.Value.To, out double dummy1, out double dummy2);
-          linPlane.ClosestParameter(baseLine2.Value.To, out double dummy3, out double dummy4);
+          linPlane.ClosestParameter(baseLine1.Value.To, out double a0x, out double a0y);
+          linPlane.ClosestParameter(baseLine2.Value.To, out double a1x, out double a1y);
 
           // Angles come from Atan2 in plane coordinates and lie in (-π, π]; an end below the start
           // is moved up by 2π so the interval is increasing, e.g. start 3.0 and end -3.0 become
           // start 3.0 and end about 3.28.
-          Interval inter = new Interval(Math.Atan2(dummy2, dummy1), Math.Atan2(dummy4, dummy3));
+          Interval inter = new Interval(Math.Atan2(a0y, a0x), Math.Atan2(a1y, a1x));
           inter = new Interval(inter.T0, inter.T1 < inter.T0 ? RhinoMath.TwoPI + inter.T1 : inter.T1);
 
           // The midpoint of this arc serves as the arc location, so the dimension lies between the
