@@ -223,8 +223,9 @@ namespace IOComponents
           return 0;
 
         case TypeCode.Char:
-          // A char is hashed by its one-character text rather than by its numeric value.
-          return Convert.ToString(obj, CultureInfo.InvariantCulture).GetHashCode();
+          // A char is hashed by its numeric value, as the numbers below, since Equals makes it
+          // equal to a number of the same value. Convert.ToDouble does not take a char.
+          return ((double)(char)obj).GetHashCode();
 
         case TypeCode.Boolean:
         case TypeCode.SByte:
@@ -452,7 +453,7 @@ namespace IOComponents
 
                               // DBNull vs.
                               { (x, y) => false, (x, y) => EqualsNoExcept(x, y), (x, y) => true,
-                                (x, y) => (DBNull)x != null == (bool)y, (x, y) => false,
+                                (x, y) => false, (x, y) => false,
                                 (x, y) => false, (x, y) => false, (x, y) => false, (x, y) => false,
                                 (x, y) => false, (x, y) => false, (x, y) => false, (x, y) => false,
                                 (x, y) => false, (x, y) => false, (x, y) => false,

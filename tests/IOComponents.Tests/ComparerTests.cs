@@ -23,6 +23,16 @@ namespace IOComponents.Tests
       Assert.True(Comparer.Equals(1, 1.0));
       Assert.Equal(Comparer.GetHashCode(1), Comparer.GetHashCode(1.0));
       Assert.False(Comparer.Equals(1, 2.0));
+      Assert.True(Comparer.Equals('A', (byte)65));
+      Assert.Equal(Comparer.GetHashCode((byte)65), Comparer.GetHashCode('A'));
+    }
+
+    [Fact]
+    public void DBNullEqualsNoBooleanEitherWay()
+    {
+      Assert.False(Comparer.Equals(System.DBNull.Value, true));
+      Assert.False(Comparer.Equals(true, System.DBNull.Value));
+      Assert.True(Comparer.Equals(System.DBNull.Value, System.DBNull.Value));
     }
 
     [Fact]

@@ -130,6 +130,11 @@ namespace IOComponents.Tests
       Assert.Empty(TestHost.Items(step, "Layers"));
       var a = doc.Layers.Add(new Layer { Name = "A1", Color = Color.Black });
       Assert.Equal(new[] { "Model Layer: Alpha", "Model Layer: A1" }, TestHost.Items(step, "Layers"));
+      // A change that keeps the name shows too, as the list holds the layers' values.
+      var red = doc.Layers[a].Duplicate();
+      red.Color = Color.Red;
+      doc.Layers.Modify(red, a, true);
+      Assert.Equal(Color.Red, ((Grasshopper.Rhinoceros.Model.ModelLayer)((IGH_Component)step).Params.Output[0].VolatileData.AllData(true).Last()).DisplayColor);
       doc.Layers.Delete(a, true);
       Assert.Equal(new[] { "Model Layer: Alpha" }, TestHost.Items(step, "Layers"));
     }

@@ -99,14 +99,6 @@ namespace IOComponents.Rhinoceros.Query
             if (!IsRelevantDocument(e.Document) || e.NewState?.IsReference == true || e.OldState?.IsReference == true)
                 return;
 
-            if (e.EventType == LayerTableEventType.Modified)
-            {
-                // A modification that keeps the full layer name cannot change filter results or
-                // list membership, so it is ignored.
-                if (ModelContentName.From(e.OldState) == ModelContentName.From(e.NewState))
-                    return;
-            }
-
             var param = Params.Input[0] as Param_MatchText;
             var data = param.VolatileData;
             // With no filter every change counts; otherwise only a layer whose new or old name
